@@ -1,0 +1,11 @@
+/// <summary>
+/// Untyped enumeration contract behind the typed cursor.
+/// </summary>
+internal interface IEnumeratorBase
+{
+    bool MoveNext();
+
+    object Current();
+
+    void Reset();
+}

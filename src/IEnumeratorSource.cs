@@ -1,0 +1,7 @@
+/// <summary>
+/// Creates untyped enumerators.
+/// </summary>
+internal interface IEnumeratorSource
+{
+    IEnumeratorBase CreateEnumerator();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Frees resources held by an enumerator or cursor.
+/// </summary>
+internal interface IReleasable
+{
+    void Release();
+}

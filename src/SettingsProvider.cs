@@ -1,0 +1,81 @@
+using System.Windows.Forms;
+using BosMon.Data;
+using TelegramNetIO;
+
+/// <summary>
+/// Telegram source provider
+/// </summary>
+sealed class SettingsProvider : ITelegramInputProvider
+{
+    private readonly AppContext mPlugin;
+
+    public SettingsProvider(AppContext plugin)
+    {
+        mPlugin = plugin;
+    }
+
+    public System.Drawing.Image Image
+    {
+        get
+        {
+            return IconResources.GetTCPServerImage();
+        }
+    }
+    public string Name
+    {
+        get
+        {
+            return Common.PROVIDER_NAME;
+        }
+    }
+    public string Category
+    {
+        get
+        {
+            return Common.PROVIDER_CATEGORY;
+        }
+    }
+    public string Description
+    {
+        get
+        {
+            return Common.PROVIDER_DESCRIPTION;
+        }
+    }
+    public DialogResult EditSettings(ITelegramSource source)
+    {
+        // Throws InvalidCastException if the source came from another provider.
+        SettingsSource descriptor = (SettingsSource) source;
+        SettingsData set = (SettingsData) descriptor.GetSettings();
+
+        // Open dialog
+        SettingsEditor dialog = new SettingsEditor(set);
+        // Cancel and Ignore leave the stored URI and the registered descriptor unchanged; only OK
+        // writes back.
+        DialogResult result = dialog.ShowDialog(); 
+        if (result == DialogResult.OK)
+        {
+            set.SetSourceUri(dialog.GetUri());
+            // Re-registers the descriptor so the host picks up the new URI.
+            mPlugin.UpdateDescriptor(descriptor);
+        }
+        return result;
+    }
+
+    public ITelegramSource CreateSettings()
+    {
+        SettingsData set = new SettingsData();
+        SettingsSource descriptor = new SettingsSource(mPlugin, set);
+        // The new descriptor is registered at once with false, before any settings have been
+        // entered.
+        mPlugin.RegisterDescriptor(descriptor, false);
+        return descriptor;
+    }
+
+    public void DeleteSettings(ITelegramSource a)
+    {
+        SettingsSource descriptor = (SettingsSource) a;
+
+        mPlugin.DeleteDescriptor(descriptor);
+    }
+}

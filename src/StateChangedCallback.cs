@@ -1,0 +1,4 @@
+/// <summary>
+/// Callback used to report a state change.
+/// </summary>
+internal delegate void StateChangedCallback(object state);
