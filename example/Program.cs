@@ -1,0 +1,59 @@
+// The host example: builds the stand-in host, loads the plug-in into it and reads typed commands.
+// Usage: ExampleHost [--port N] [--settings FILE]   (binds to 127.0.0.1 only)
+using BosMon.Host;
+using System;
+using System.Collections.Generic;
+using TelegramNetIO;
+
+static class Program
+{
+    static StandInHost host;
+    static TelegramNetIOPlugin plugin;
+    static int port = 8080;
+    static string settingsFile = "telegramnetio-settings.xml";
+
+    static readonly Dictionary<string, (string help, Action<string[]> run)> commands = new Dictionary<string, (string, Action<string[]>)>
+    {
+        ["help"] = ("list the commands", a => Help()),
+        ["quit"] = ("stop the plug-in and leave", a => { }),
+    };
+
+    [STAThread]
+    static int Main(string[] args)
+    {
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--port") port = int.Parse(args[i + 1]);
+            else if (args[i] == "--settings") settingsFile = args[i + 1];
+            else { Console.Error.WriteLine("usage: ExampleHost [--port N] [--settings FILE]"); return 2; }
+        }
+        host = new StandInHost();
+        host.Message += line => Console.WriteLine("[host] " + line);
+        plugin = new TelegramNetIOPlugin();
+        plugin.PluginHost = host;
+        plugin.ConfigurationStorage = new FileConfigurationStorage(settingsFile);
+        plugin.InitializePlugin();
+        plugin.StartPlugin();
+        Console.WriteLine($"{plugin.PluginName} initialized and started (127.0.0.1:{port}, settings {settingsFile}); type help");
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            if (words[0] == "quit") break;
+            if (!commands.TryGetValue(words[0], out var command)) { Console.WriteLine("unknown command; type help"); continue; }
+            try { command.run(words); }
+            catch (Exception ex) { Console.WriteLine("error: " + ex.Message); }
+        }
+        plugin.StopPlugin();
+        plugin.Dispose();
+        Console.WriteLine("stopped");
+        return 0;
+    }
+
+    static void Help()
+    {
+        foreach (var c in commands)
+            Console.WriteLine($"  {c.Key,-12} {c.Value.help}");
+    }
+}
