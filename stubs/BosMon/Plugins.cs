@@ -1,4 +1,6 @@
 // Stand-in for the host program's API (plug-in contract): only the members the plug-in calls.
+using BosMon.Data;
+using BosMon.Data.Processors;
 using BosMon.Prefs;
 using BosMon.Utils;
 
@@ -28,5 +30,10 @@ namespace BosMon.Plugins
     public interface IBosMonHost
     {
         void AddMessage(MessageType type, string message);
+
+        /// <summary>The host's event processor of that name (the stand-in has one for every name).</summary>
+        IEventProcessor GetEventProcessor(string name);
+
+        IMonitoredSourcesManager GetMonitoredSources();
     }
 }

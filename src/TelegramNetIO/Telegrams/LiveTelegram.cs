@@ -9,6 +9,10 @@ namespace TelegramNetIO.Telegrams
     /// </summary>
     public class LiveTelegram : IBosMonSerializable
     {
+        // Both tag sets name it "timestamp", as HttpXmlTelegramPage.CreateChunkedTimestamp writes it.
+        private const string TELEGRAM_TAG_NAME_LIVE_TIMESTAMP = "timestamp";
+        private const string TELEGRAM_TAG_NAME_LIVE_TIMESTAMP_NUMERIC = "timestamp";
+
         private long _timestamp;
 
         public LiveTelegram(long timestamp)

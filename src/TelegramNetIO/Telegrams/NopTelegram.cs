@@ -9,6 +9,10 @@ namespace TelegramNetIO.Telegrams
     /// </summary>
     public class NopTelegram : IBosMonSerializable
     {
+        // Both tag sets name the keep-alive "nop", as HttpXmlTelegramPage.CreateChunkedNop writes it.
+        private const string TELEGRAM_TAG_NAME_NOP = "nop";
+        private const string TELEGRAM_TAG_NAME_NOP_NUMERIC = "nop";
+
         public void GetSerializedData(IBosMonSerializationWriter writer, IBosMonSerializationAdditionalInfo additionalInfo)
         {
             ITelegramSerializationAdditionalInfo tInfo = additionalInfo as ITelegramSerializationAdditionalInfo;
