@@ -3,7 +3,7 @@ using BosMon.Prefs;
 
 namespace BosMon.Host
 {
-    public class FileConfigurationStorage : IBosMonConfigurationStorage
+    public partial class FileConfigurationStorage : IBosMonConfigurationStorage
     {
         public readonly string Path;
 

@@ -7,8 +7,13 @@ using System.Collections.Generic;
 
 namespace BosMon.Host
 {
-    public class StandInHost : IBosMonHost
+    public partial class StandInHost : IBosMonHost
     {
+        public StandInHost()
+        {
+            BosMon.BosMonClasses.Host.Current = this;
+        }
+
         public readonly List<string> Messages = new List<string>();
 
         public event Action<string> Message;

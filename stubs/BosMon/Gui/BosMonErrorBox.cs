@@ -9,6 +9,11 @@ namespace BosMon.Gui
         /// <summary>The last error shown, for the host to inspect.</summary>
         public static Exception LastError { get; private set; }
 
+        public static DialogResult Show(Exception ex)
+        {
+            return Show(ex, "Error");
+        }
+
         public static DialogResult Show(Exception ex, string caption)
         {
             LastError = ex;
