@@ -11,8 +11,13 @@ using System.Threading;
 
 namespace BosMon.Host
 {
-    public class StandInHost : IBosMonHost
+    public partial class StandInHost : IBosMonHost
     {
+        public StandInHost()
+        {
+            BosMon.BosMonClasses.Host.Current = this;
+        }
+
         public readonly List<string> Messages = new List<string>();
 
         public event Action<string> Message;
