@@ -1,6 +1,7 @@
 // The host example: builds the stand-in host, loads the plug-in into it and reads typed commands.
 // Usage: ExampleHost [--port N] [--settings FILE]   (binds to 127.0.0.1 only)
 using BosMon.Host;
+using BosMon.Utils;
 using System;
 using System.Collections.Generic;
 using TelegramNetIO;
@@ -15,6 +16,7 @@ static class Program
     static readonly Dictionary<string, (string help, Action<string[]> run)> commands = new Dictionary<string, (string, Action<string[]>)>
     {
         ["help"] = ("list the commands", a => Help()),
+        ["settings"] = ("print the stored settings (channels, endpoints) as kept in the settings file", a => Console.WriteLine(plugin.ConfigurationStorage)),
         ["quit"] = ("stop the plug-in and leave", a => { }),
     };
 
@@ -29,6 +31,7 @@ static class Program
         }
         host = new StandInHost();
         host.Message += line => Console.WriteLine("[host] " + line);
+        BosMonLog.Written += (severity, line) => Console.WriteLine($"[log {severity}] {line}");
         plugin = new TelegramNetIOPlugin();
         plugin.PluginHost = host;
         plugin.ConfigurationStorage = new FileConfigurationStorage(settingsFile);

@@ -36,7 +36,7 @@ internal class AlarmSettings : ChannelBase
         if (value <= 0)
             throw new BosMon.Exceptions.BosMonArgumentException();
         this._repeatCount = value;
-        BosMonConfigurationTools.WriteIfNotNull(__n6f5ee9d9949bc1828461591b(), Resources.strHTTPAPIPortPersistence, value);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), Resources.strHTTPAPIPortPersistence, value);
     }
 
     public virtual string GetHost()
@@ -47,7 +47,7 @@ internal class AlarmSettings : ChannelBase
     public virtual void SetHost(string value)
     {
         this._host = value;
-        BosMonConfigurationTools.WriteIfNotNull(__n6f5ee9d9949bc1828461591b(), Resources.strHTTPAPIHostPersistence, value);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), Resources.strHTTPAPIHostPersistence, value);
     }
 
     public bool IsEnabled()
@@ -58,7 +58,7 @@ internal class AlarmSettings : ChannelBase
     public void SetEnabled(bool value)
     {
         this._enabled = value;
-        BosMonConfigurationTools.WriteIfNotNull(__n6f5ee9d9949bc1828461591b(), Resources.strHTTPAPIEnabledPersistence, value);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), Resources.strHTTPAPIEnabledPersistence, value);
     }
 
     protected override void CopyFrom(ChannelBase defaults)
@@ -74,7 +74,7 @@ internal class AlarmSettings : ChannelBase
     protected override void LoadSettings()
     {
         base.LoadSettings();
-        IBosMonConfigurationStorage persistence = __n6f5ee9d9949bc1828461591b();
+        IBosMonConfigurationStorage persistence = GetStorage();
         if (persistence != null)
         {
             this._host = persistence.ReadString(Resources.strHTTPAPIHostPersistence);
@@ -87,7 +87,7 @@ internal class AlarmSettings : ChannelBase
     protected override void SaveSettings()
     {
         base.SaveSettings();
-        IBosMonConfigurationStorage persistence = __n6f5ee9d9949bc1828461591b();
+        IBosMonConfigurationStorage persistence = GetStorage();
         if (persistence != null)
         {
             persistence.Write(Resources.strHTTPAPIHostPersistence, this._host);

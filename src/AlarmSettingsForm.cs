@@ -270,7 +270,7 @@ sealed partial class AlarmSettingsForm : Form
 
         //	Override default values for this dialog
         this.mCfgNameText.Text = c.GetLabel();
-        this.mOnlyRangeCheck.Checked = c.GetEnabled();
+        this.mOnlyRangeCheck.Checked = c.IsEnabled();
         this.mStartingTimeText.Text = c.GetStartTime();
         this.mEndingTimeText.Text = c.GetEndTime().ToString();
         this.mShowReceivedCheck.Checked = c.IsSoundEnabled();

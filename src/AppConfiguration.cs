@@ -193,7 +193,7 @@ sealed class AppConfiguration : IBosMonConfigurationTemplate
                 channel = new MonitorSettingsTemplate(section);
                 return (true);
             case 2:
-                channel = new AppSettings(section);
+                channel = new SettingsData(section);
                 return (true);
             case 3:
                 channel = new SettingsData(section);

@@ -12,6 +12,8 @@ public class AppContext
 
     private bool started;
 
+    private AppConfiguration settings;
+
     public AppContext(TelegramNetIOPlugin plugin)
     {
         this.plugin = plugin;
@@ -27,8 +29,25 @@ public class AppContext
         return started;
     }
 
+    /// <summary>
+    /// The plug-in's settings, loaded from its ConfigurationStorage when the plug-in starts.
+    /// </summary>
+    internal AppConfiguration GetSettings()
+    {
+        return settings;
+    }
+
+    /// <summary>
+    /// Writes the settings storage now (every setter has already written its value into it).
+    /// </summary>
+    public void SaveSettings()
+    {
+        plugin.ConfigurationStorage.Save();
+    }
+
     public Task startPluginAsync()
     {
+        settings = new AppConfiguration(plugin.ConfigurationStorage);
         started = true;
         return Task.CompletedTask;
     }

@@ -35,7 +35,7 @@ partial class ChannelBase
 
 
     /// <summary>
-    /// A channel bound to storage keeps uniqueId at zero until LoadFromStorage or SetUniqueId
+    /// A channel bound to storage keeps uniqueId at zero until LoadSettings or SetUniqueId
     /// supplies one.
     /// </summary>
     public ChannelBase(IBosMonConfigurationStorage s, ChannelBase.AlarmState t)
@@ -142,7 +142,7 @@ partial class ChannelBase
 
         if (configurationStorage != null)
         {
-            configurationStorage.Write("ProtocolVersion", (int)p);
+            configurationStorage.Write(StringTable.Get(-1719609093), (int)p);
         }
     }
 
@@ -197,7 +197,7 @@ partial class ChannelBase
     public virtual void SetStorage(IBosMonConfigurationStorage p)
     {
         storage = p;
-        SaveToStorage();
+        SaveSettings();
     }
 
 
@@ -244,7 +244,7 @@ partial class ChannelBase
     /// <summary>
     /// A failed protocol read falls back to the enum default instead of aborting the load.
     /// </summary>
-    protected virtual void LoadFromStorage()
+    protected virtual void LoadSettings()
     {
 
         IBosMonConfigurationStorage configurationStorage = storage;
@@ -260,7 +260,7 @@ partial class ChannelBase
 
             try
             {
-                kind = (ChannelBase.AlarmState)configurationStorage.ReadInteger("ProtocolVersion");
+                kind = (ChannelBase.AlarmState)configurationStorage.ReadInteger(StringTable.Get(-1719609093));
             }
             catch (Exception)
             {
@@ -280,7 +280,7 @@ partial class ChannelBase
     }
 
 
-    protected virtual void SaveToStorage()
+    protected virtual void SaveSettings()
     {
 
         IBosMonConfigurationStorage configurationStorage = storage;
@@ -294,7 +294,7 @@ partial class ChannelBase
 
             configurationStorage.Write("TelegramNet_SourceName", label);
 
-            configurationStorage.Write("ProtocolVersion", (int)kind);
+            configurationStorage.Write(StringTable.Get(-1719609093), (int)kind);
         }
     }
 
@@ -303,7 +303,7 @@ partial class ChannelBase
 
 
     /// <summary>
-    /// Keys and defaults must match the strings used in LoadFromStorage and SaveToStorage.
+    /// Keys and defaults must match the strings used in LoadSettings and SaveSettings.
     /// </summary>
     public virtual TKeyVal<bool>[] BoolVariables
     {
@@ -325,7 +325,7 @@ partial class ChannelBase
             return  new TKeyVal<int>[]
             {
                 new TKeyVal<int>("UID", 0),
-                new TKeyVal<int>("ProtocolVersion", -1)
+                new TKeyVal<int>(StringTable.Get(-1719609093), -1)
             };
         }
     }

@@ -7,15 +7,26 @@ using BosMon.Prefs;
 /// </summary>
 internal sealed class ConfigTemplate:ChannelBase, IBosMonConfigurationTemplate {
 
+	public ConfigTemplate() : base( ChannelBase.AlarmState.WEBSERVER ) {
+	}
+
+	/// <summary>
+	/// Loads the channel from its storage section; missing keys take the template defaults first.
+	/// </summary>
+	public ConfigTemplate( IBosMonConfigurationStorage storage ) : base( storage, ChannelBase.AlarmState.WEBSERVER ) {
+		storage.ApplyTemplate( this );
+		LoadSettings();
+	}
+
 	public void CopyFrom( ConfigTemplate source ) {
 		base.CopyFrom( source );
 	}
 
 	public string GetLabel() {
-		return base.GetName();
+		return base.GetLabel();
 	}
 
 	public void SetLabel( string val ) {
-		base.SetName( val );
+		base.SetLabel( val );
 	}
 }

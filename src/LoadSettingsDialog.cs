@@ -193,7 +193,7 @@ internal sealed class LoadSettingsDialog : Form
         // flag and toggle the group boxes, which is why LoadSettingsDialog_Load resets the flag
         // afterwards.
         MonitorSettingsTemplate current = this.settings;
-        this.enabledCheckBox.Checked = current.GetEnabled();
+        this.enabledCheckBox.Checked = current.IsEnabled();
         this.hostTextBox.Text = current.GetHost();
         this.repeatCountTextBox.Text = current.GetRepeatCount().ToString();
         this.logCheckBox.Checked = current.GetLogEnabled();

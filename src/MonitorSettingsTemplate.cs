@@ -52,6 +52,14 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 
     private int idleTimeoutMs = 90000;
 
+    /// <summary>
+    /// The lines that open and close one telegram in the server's XML stream, each on a line of
+    /// its own.
+    /// </summary>
+    public string XmlTelegramBegin => "<telegram>";
+
+    public string XmlTelegramEnd => "</telegram>";
+
     public RangeAlarmConfiguration GetRangeAlarmConfiguration()
     {
 		return rangeAlarmConfiguration;
@@ -227,7 +235,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 
     public ChannelBase.AlarmState GetMode()
     {
-		return rx();
+		return GetKind();
 	}
 
 	public void SetMode(ChannelBase.AlarmState a)
@@ -238,7 +246,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		{
 			throw new BosMonArgumentException();
 		}
-		ry(a);
+		SetKind(a);
 	}
 
     public override IBosMonConfigurationStorage GetStorage()
@@ -246,7 +254,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		return base.GetStorage();
 	}
 
-    public override void ApplyStorage(IBosMonConfigurationStorage a)
+    public override void SetStorage(IBosMonConfigurationStorage a)
     {
         // The template is applied before the base reads storage, so the keys declared below exist
         // with their defaults.
@@ -254,7 +262,10 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		{
 			a.ApplyTemplate(this);
 		}
-		base.ApplyStorage(a);
+		base.SetStorage(a);
+		// The range alarm configuration moves to the new storage's section too, so it is saved
+		// with the channel.
+		rangeAlarmConfiguration.Storage = a?.GetSection("Progovator");
 	}
 
 	public void CopyFrom(MonitorSettingsTemplate a)
@@ -272,7 +283,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		soundEnabled = a.GetSoundEnabled();
 		alarmEnabled = a.GetAlarmEnabled();
 		sourceName = a.GetSourceName();
-		ry(a.rx());
+		SetKind(a.GetKind());
 		// Imports into the existing range configuration object rather than replacing the
 		// reference.
 		rangeAlarmConfiguration.Import(a.rangeAlarmConfiguration);

@@ -15,6 +15,24 @@ using BosMon.Utils;
 /// </summary>
 internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTemplate
 {
+    private const string STR_AutoLoadVar = "WebSocket.AlarmEnabled";
+    private const string STR_FilenameVar = "WebSocket.FileName";
+    private const string STR_HttpAutoLoadPathVar = "WebSocket.ReportPath";
+    private const string STR_HttpHourSplitVar = "WebSocket.SoundEnabled";
+    private const string STR_HttpLineSplitVar = "WebSocket.AutoStart";
+    private const string STR_TimestampVar = "WebSocket.Title";
+    private const string STR_LoadHourVar = "WebSocket.StrictLoad";
+    private const string STR_LoadModeVar = "WebSocket.LoadMode";
+    private const string STR_LoadFromVar = "WebSocket.MaxCount";
+    private const string STR_LoadToVar = "WebSocket.MinCount";
+    private const string STR_LoadBackupVar = "WebSocket.EnabledByDefault";
+    private const string STR_SendBufferedKeyInterval = "WebSocket.Timeout";
+    private const string STR_AliveTimeoutVar = "WebSocket.RetryInterval";
+    private const string STR_SkipDistribution = "WebSocket.Flagged";
+    /// <summary>Section that holds the range alarm configuration.</summary>
+    private const string INT_RangeAlarmCfgvar = "WebSocket.RangeAlarm";
+    /// <summary>What reading STR_AutoLoadVar gives while the key was never written.</summary>
+    private const string _AutoLoadVar = "WebSocket.AlarmEnabled.Unset";
     private DemodWaveBML.RangeAlarm.RangeAlarmConfiguration _rangeAlarmConfiguration;
     public enum LOAD_MODES { ALL, HOURS, LINES };
     /// <summary>
@@ -47,10 +65,10 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
 
         // The template must be applied before the section is read and before LoadSettings runs, so
         // the storage knows the declared keys, defaults and sections.
-        GetConfigurationStorage().ApplyTemplate(this);
+        GetStorage().ApplyTemplate(this);
         // The range-alarm configuration works on its own storage section, declared in Sections;
         // the parameterless constructor builds one without any storage.
-        _rangeAlarmConfiguration = new DemodWaveBML.RangeAlarm.RangeAlarmConfiguration(GetConfigurationStorage().GetSection(INT_RangeAlarmCfgvar));
+        _rangeAlarmConfiguration = new DemodWaveBML.RangeAlarm.RangeAlarmConfiguration(GetStorage().GetSection(INT_RangeAlarmCfgvar));
         LoadSettings();
     }
 
@@ -76,7 +94,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         // Every setter updates the field and at once writes the value under its storage key; the
         // key names do not match the property names, so keep them in step with LoadSettings,
         // SaveSettings and the variable lists.
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_HttpAutoLoadPathVar, aPath);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpAutoLoadPathVar, aPath);
     }
 
     private bool _AlarmEnabled = false;
@@ -87,7 +105,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetAlarmEnabled(bool aAlarmEnabled)
     {
         _AlarmEnabled = aAlarmEnabled;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_AutoLoadVar, aAlarmEnabled);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_AutoLoadVar, aAlarmEnabled);
     }
 
     private bool _SoundEnabled = false;
@@ -98,7 +116,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetSoundEnabled(bool aSoundEnabled)
     {
         _SoundEnabled = aSoundEnabled;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_HttpHourSplitVar, aSoundEnabled);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpHourSplitVar, aSoundEnabled);
     }
 
     private bool _AutoStart = false;
@@ -109,7 +127,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetAutoStart(bool aAutoStart)
     {
         _AutoStart = aAutoStart;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_HttpLineSplitVar, aAutoStart);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpLineSplitVar, aAutoStart);
     }
 
     private string _Title = string.Empty;
@@ -120,7 +138,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetTitle(string aTitle)
     {
         _Title = aTitle;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_TimestampVar, aTitle);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_TimestampVar, aTitle);
     }
 
     private string _Filename = string.Empty;
@@ -135,7 +153,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetFileName(string aFilename)
     {
         _Filename = aFilename;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_FilenameVar, SettingsCipher.Encrypt(aFilename));
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_FilenameVar, SettingsCipher.Encrypt(aFilename));
     }
 
     private bool _StrictLoad = false;
@@ -146,7 +164,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetStrictLoad(bool aStrictLoad)
     {
         _StrictLoad = aStrictLoad;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_LoadHourVar, aStrictLoad);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadHourVar, aStrictLoad);
     }
 
     private LOAD_MODES _LoadMode = LOAD_MODES.ALL;
@@ -157,7 +175,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetLoadMode(LOAD_MODES aLoadMode)
     {
         _LoadMode = aLoadMode;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_LoadModeVar, (int)aLoadMode);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadModeVar, (int)aLoadMode);
     }
 
     private int _MaxCount = 0;
@@ -173,7 +191,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
             throw new BosMonArgumentException();
         }
         _MaxCount = aMaxCount;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_LoadFromVar, aMaxCount);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadFromVar, aMaxCount);
     }
     private int _MinCount = 0;
     public int GetMinCount()
@@ -187,7 +205,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
             throw new BosMonArgumentException();
         }
         _MinCount = aMinCount;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_LoadToVar, aMinCount);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadToVar, aMinCount);
     }
 
     private bool _EnabledByDefault = true;
@@ -198,7 +216,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetEnabledByDefault(bool aEnabledByDefault)
     {
         _EnabledByDefault = aEnabledByDefault;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_LoadBackupVar, aEnabledByDefault);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadBackupVar, aEnabledByDefault);
     }
 
     private int _TimeoutMs = 30000;
@@ -217,7 +235,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         if(aTimeoutMs <= 0)
             { throw new BosMonArgumentException("Intervall muss größer als Null sein."); }
         _TimeoutMs = aTimeoutMs;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_SendBufferedKeyInterval, aTimeoutMs);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_SendBufferedKeyInterval, aTimeoutMs);
     }
 
 
@@ -235,7 +253,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         if(aRetryIntervalMs <= 0)
             { throw new BosMonArgumentException("Intervall muss größer als Null sein."); }
         _RetryIntervalMs = aRetryIntervalMs;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_AliveTimeoutVar, aRetryIntervalMs);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_AliveTimeoutVar, aRetryIntervalMs);
     }
 
 
@@ -247,7 +265,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     /// <returns></returns>
     public ChannelBase.AlarmState GetMode()
     {
-        return GetAlarmState();
+        return GetKind();
     }
     public void SetMode(ChannelBase.AlarmState aMode)
     {
@@ -255,7 +273,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         // unchanged.
         if(aMode == ChannelBase.AlarmState.NETWORKIO || aMode == ChannelBase.AlarmState.FILEIO)
         {
-            SetAlarmState(aMode);
+            SetKind(aMode);
         }
         else throw new BosMonArgumentException();
     }
@@ -265,21 +283,24 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     /// internal getter
     /// </summary>
     /// <returns></returns>
-    public override IBosMonConfigurationStorage GetConfigurationStorage()
+    public override IBosMonConfigurationStorage GetStorage()
     {
-        return base.GetConfigurationStorage();
+        return base.GetStorage();
     }
 
     /// <summary>
     /// internal setter
     /// </summary>
     /// <param name="aConf"></param>
-    public override void SetConfigurationStorage(IBosMonConfigurationStorage aConf)
+    public override void SetStorage(IBosMonConfigurationStorage aConf)
     {
         //Wir sind die Template, also muss das Storage das Template auschecken
         if(aConf != null)
             { aConf.ApplyTemplate (this); }
-        base.SetConfigurationStorage(aConf);
+        base.SetStorage(aConf);
+        // The range alarm configuration moves to the new storage's section too, so it is saved
+        // with the channel.
+        _rangeAlarmConfiguration.Storage = aConf?.GetSection(INT_RangeAlarmCfgvar);
     }
 
     private bool _Flagged = false;
@@ -288,7 +309,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void SetFlagged(bool aFlagged)
     {
         _Flagged = aFlagged;
-        BosMonConfigurationTools.WriteIfNotNull(GetConfigurationStorage(), STR_SkipDistribution, aFlagged);
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_SkipDistribution, aFlagged);
     }
 
 
@@ -308,7 +329,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         _Flagged = aConf.IsFlagged();
         // Goes through the base setter, so the mode is taken over without the NETWORKIO/FILEIO
         // check of SetMode.
-        SetAlarmState(aConf.GetAlarmState());
+        SetKind(aConf.GetKind());
         _rangeAlarmConfiguration.Import(aConf._rangeAlarmConfiguration);
 
         // The fields above were assigned directly without writing to storage, so everything is
@@ -323,7 +344,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     protected override void LoadSettings()
     {
         base.LoadSettings();
-        IBosMonConfigurationStorage Storage = GetConfigurationStorage();
+        IBosMonConfigurationStorage Storage = GetStorage();
         if(Storage != null)
         {
             _SoundEnabled = Storage.ReadBoolean (STR_HttpHourSplitVar);
@@ -384,7 +405,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     protected override void SaveSettings()
     {
         base.SaveSettings();
-        IBosMonConfigurationStorage Storage = GetConfigurationStorage();
+        IBosMonConfigurationStorage Storage = GetStorage();
         if(Storage != null)
         {
             Storage.Write (STR_AutoLoadVar, _AlarmEnabled);

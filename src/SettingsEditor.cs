@@ -175,7 +175,7 @@ sealed class SettingsEditor : Form
 
         nameTextBox.Text = settings.GetLabel();
 
-        tcpCheckBox.Checked = settings.GetEnabled();
+        tcpCheckBox.Checked = settings.IsEnabled();
 
         serverTextBox.Text = settings.GetServerAddress();
 
@@ -223,7 +223,7 @@ sealed class SettingsEditor : Form
 
         // With TCP off, server, port, SSL, password and both Enabled flags stay at a fresh
         // object's defaults, and the values in the boxes are lost.
-        if (teleNetIOOptions.GetEnabled())
+        if (teleNetIOOptions.IsEnabled())
         {
 
             teleNetIOOptions.SetServerAddress(serverTextBox.Text);

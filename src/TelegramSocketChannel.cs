@@ -39,13 +39,13 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		public readonly AutoResetEvent SleepEvent = new AutoResetEvent( false );
 	}
 
-	private AppSettings settings;
+	private SettingsData settings;
 	protected ChannelSession session;
 	private int connectionTryCount;
 
 	private IPocsagRepeatitionHandler pocsagRepeatitionHandler;
 
-	public TelegramSocketChannel( AppContext context, AppSettings settings ):base( context ) {
+	public TelegramSocketChannel( AppContext context, SettingsData settings ):base( context ) {
 		if ( settings==null ) { throw new BosMonArgumentNullException(); }
 
 		SetConfiguration( settings );
@@ -202,7 +202,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 							// both the ZVEI and the DTMF telegram.
 							differentialZvei=session.LastZveiTelegram!=null &&
 							session.LastZveiTelegram.Address==buffer.Address &&
-							session.LastZveiTelegram.Timestamp+((AppSettings)GetConfiguration()).GetReadTimeout()*10000L>=buffer.Timestamp;
+							session.LastZveiTelegram.Timestamp+((SettingsData)GetConfiguration()).GetReadTimeout()*10000L>=buffer.Timestamp;
 							if ( differentialZvei ) {
 								telegramFlags|=1;
 								buffer.Flags=telegramFlags;
@@ -241,8 +241,8 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			AppContext.Timers.Schedule( new StateChangedCallback( CheckKeepAlive ), session, settings.GetCacheDuration() );
 		}
 
-		if ( settings.GetAutoLogin() ) {
-			string login=StringTable.Get( -1719609956 )+settings.GetStoredValue()+StringTable.Get( -1719600464 );
+		if ( settings.GetUseSsl() ) {
+			string login=StringTable.Get( -1719609956 )+settings.GetMqttPassword()+StringTable.Get( -1719600464 );
 			byte[] data=Encoding.GetEncoding( 28591 ).GetBytes( login );
 			GetSocket().Send( data );
 		}
@@ -308,7 +308,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 	protected override void SetConfiguration( AlarmSettings configuration ) {
 		base.SetConfiguration( configuration );
-		settings=(AppSettings)configuration;
+		settings=(SettingsData)configuration;
 	}
 
 	ChannelBase IConnectionEvents.GetConfiguration() {
@@ -316,7 +316,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 	}
 
 	public override bool GetEnabled() {
-		return GetConfiguration().GetEnabled();
+		return GetConfiguration().IsEnabled();
 	}
 
 	protected override void SetEnabled( bool value ) {

@@ -15,5 +15,17 @@ namespace BosMon.Gui
             Console.Error.WriteLine(caption + ": " + ex);
             return DialogResult.OK;
         }
+
+        public static DialogResult Show(Exception ex)
+        {
+            return Show(ex, ex.GetType().Name);
+        }
+
+        public static DialogResult Show(string message)
+        {
+            LastError = new Exception(message);
+            Console.Error.WriteLine(message);
+            return DialogResult.OK;
+        }
     }
 }

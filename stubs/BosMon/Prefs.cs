@@ -1,7 +1,0 @@
-// Stand-in for the host program's API (configuration storage): only the members the plug-in calls.
-namespace BosMon.Prefs
-{
-    public interface IBosMonConfigurationStorage
-    {
-    }
-}
