@@ -8,9 +8,3 @@ namespace BosMon.Plugins
     }
 }
 
-namespace BosMon.UserManagement
-{
-    public class AccessManager
-    {
-    }
-}
