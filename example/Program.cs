@@ -17,6 +17,11 @@ static class Program
     {
         ["help"] = ("list the commands", a => Help()),
         ["settings"] = ("print the stored settings (channels, endpoints) as kept in the settings file", a => Console.WriteLine(plugin.ConfigurationStorage)),
+        ["providers"] = ("list the input providers the plug-in registered", a => ListProviders()),
+        ["sources"] = ("list the telegram sources", a => ListSources()),
+        ["add"] = ("add N: create a source through provider N and open its dialog", a => { var source = host.InputProviders[int.Parse(a[1])].CreateSettings(); if (source != null) source.Provider.EditSettings(source); }),
+        ["edit"] = ("edit ID: open the dialog of source ID", a => FindSource(a[1]).Provider.EditSettings(FindSource(a[1]))),
+        ["delete"] = ("delete ID: delete source ID through its provider", a => FindSource(a[1]).Provider.DeleteSettings(FindSource(a[1]))),
         ["quit"] = ("stop the plug-in and leave", a => { }),
     };
 
@@ -52,6 +57,25 @@ static class Program
         plugin.Dispose();
         Console.WriteLine("stopped");
         return 0;
+    }
+
+    static void ListProviders()
+    {
+        for (int i = 0; i < host.InputProviders.Count; i++)
+            Console.WriteLine($"  {i}: {host.InputProviders[i].Name} ({host.InputProviders[i].Category})");
+    }
+
+    static void ListSources()
+    {
+        foreach (var source in host.EventProcessor.Sources)
+            Console.WriteLine($"  {source.Id}: {source.SourceName} - {source.Description} ({(source as BosMon.Data.IMonitoredSource)?.SourceState})");
+    }
+
+    static BosMon.Data.ITelegramSource FindSource(string id)
+    {
+        if (!host.EventProcessor.Sources.TryGetValue(int.Parse(id), out var source))
+            throw new ArgumentException("no source " + id);
+        return source;
     }
 
     static void Help()

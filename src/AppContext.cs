@@ -1,18 +1,25 @@
+using BosMon.Data;
+using BosMon.Data.Processors;
 using BosMon.Plugins;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using TelegramNetIO;
 
 /// <summary>
 /// The plug-in's hub: created by TelegramNetIOPlugin.InitializePlugin, started and stopped with
-/// the plug-in.
+/// the plug-in. It keeps the settings, the input providers and one source per stored channel.
 /// </summary>
 public class AppContext
 {
     private readonly TelegramNetIOPlugin plugin;
 
-    private bool started;
-
     private AppConfiguration settings;
+
+    private readonly List<ITelegramInputProvider> providers = new List<ITelegramInputProvider>();
+
+    private readonly List<TelegramSourceBase> sources = new List<TelegramSourceBase>();
 
     public AppContext(TelegramNetIOPlugin plugin)
     {
@@ -22,11 +29,6 @@ public class AppContext
     public IBosMonHost GetPluginHost()
     {
         return plugin.PluginHost;
-    }
-
-    public bool IsStarted()
-    {
-        return started;
     }
 
     /// <summary>
@@ -48,13 +50,82 @@ public class AppContext
     public Task startPluginAsync()
     {
         settings = new AppConfiguration(plugin.ConfigurationStorage);
-        started = true;
+        foreach (ITelegramInputProvider provider in providers)
+            GetPluginHost().RegisterInputProvider(provider);
+        foreach (ChannelBase channel in settings.GetChannels())
+        {
+            TelegramSourceBase source = CreateSource(channel);
+            if (source != null)
+                AttachSource(source, true);
+        }
         return Task.CompletedTask;
     }
 
     public Task stopPluginAsync()
     {
-        started = false;
+        foreach (TelegramSourceBase source in sources.ToArray())
+            DetachSource(source);
+        foreach (ITelegramInputProvider provider in providers)
+            GetPluginHost().UnregisterInputProvider(provider);
         return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// The source for a stored channel, chosen by the channel's settings class.
+    /// </summary>
+    private TelegramSourceBase CreateSource(ChannelBase channel)
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// A provider made a new source: its channel joins the stored list; it is started only when
+    /// asked, since a new source still has default settings.
+    /// </summary>
+    internal void DoCallAllSourcesSourceAdded(TelegramSourceBase source, bool start)
+    {
+        settings.SetChannels(settings.GetChannels().Append(((IConnectionEvents)source).GetSettings()).ToArray());
+        AttachSource(source, start);
+    }
+
+    /// <summary>
+    /// A source's settings were edited: they are stored again and the source restarts with them.
+    /// </summary>
+    internal void DoCallAllSourcesSourceUpdated(TelegramSourceBase source)
+    {
+        settings.SetChannels(settings.GetChannels());
+        source.SourceStop();
+        source.SourceStart();
+    }
+
+    internal void DoCallAllSourcesSourceRemoved(TelegramSourceBase source)
+    {
+        ChannelBase channel = ((IConnectionEvents)source).GetSettings();
+        settings.SetChannels(settings.GetChannels().Where(c => c != channel).ToArray());
+        DetachSource(source);
+    }
+
+    private void AttachSource(TelegramSourceBase source, bool start)
+    {
+        sources.Add(source);
+        source.AddTelegramReceivedHandler((sender, e) => OnTelegram(source, e.Telegram));
+        source.RegisterSource();
+        if (start)
+            source.SourceStart();
+    }
+
+    private void DetachSource(TelegramSourceBase source)
+    {
+        source.SourceStop();
+        source.UnregisterSource();
+        sources.Remove(source);
+    }
+
+    /// <summary>
+    /// Every telegram a source raises goes to the host's telegram processor.
+    /// </summary>
+    private void OnTelegram(TelegramSourceBase source, BosMon.Data.Telegrams.ITelegram telegram)
+    {
+        (GetPluginHost().GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor)?.ProcessTelegram(source, telegram);
     }
 }

@@ -22,5 +22,5 @@ internal interface IConnectionEvents
 
     void UnregisterSource();
 
-    ChannelBase GetChannel();
+    ChannelBase GetSettings();
 }
