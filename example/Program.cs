@@ -1,21 +1,24 @@
 // The host example: builds the stand-in host, loads the plug-in into it and reads typed commands.
-// Usage: ExampleHost [--port N] [--settings FILE]   (binds to 127.0.0.1 only)
+// Usage: ExampleHost [--port N] [--settings FILE]   (--port starts the web server on 127.0.0.1)
 using BosMon.Host;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TelegramNetIO;
 
 static class Program
 {
     static StandInHost host;
     static TelegramNetIOPlugin plugin;
-    static int port = 8080;
+    static int? port;
     static string settingsFile = "telegramnetio-settings.xml";
 
     static readonly Dictionary<string, (string help, Action<string[]> run)> commands = new Dictionary<string, (string, Action<string[]>)>
     {
         ["help"] = ("list the commands", a => Help()),
         ["quit"] = ("stop the plug-in and leave", a => { }),
+        ["account"] = ("account NAME PASSWORD [TAG|/PATH ...]: add (or replace) an account; no NAME lists them", Account),
+        ["auth"] = ("auth on|off: whether the web server needs an account's Basic credentials", a => host.WebServerPlugin.IsAuthenticationEnabled = a[1] == "on"),
     };
 
     [STAThread]
@@ -29,12 +32,14 @@ static class Program
         }
         host = new StandInHost();
         host.Message += line => Console.WriteLine("[host] " + line);
+        if (port != null)
+            host.StartWebServer(port.Value);
         plugin = new TelegramNetIOPlugin();
         plugin.PluginHost = host;
         plugin.ConfigurationStorage = new FileConfigurationStorage(settingsFile);
         plugin.InitializePlugin();
         plugin.StartPlugin();
-        Console.WriteLine($"{plugin.PluginName} initialized and started (127.0.0.1:{port}, settings {settingsFile}); type help");
+        Console.WriteLine($"{plugin.PluginName} initialized and started (web server {(port == null ? "off" : "127.0.0.1:" + port)}, settings {settingsFile}); type help");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -47,8 +52,23 @@ static class Program
         }
         plugin.StopPlugin();
         plugin.Dispose();
+        host.StopWebServer();
         Console.WriteLine("stopped");
         return 0;
+    }
+
+    static void Account(string[] a)
+    {
+        var accessManager = host.GetAccessManager();
+        if (a.Length >= 3)
+        {
+            var rest = a.Skip(3).ToArray();
+            accessManager.Accounts.Add(a[1], a[2], rest.Where(w => !w.StartsWith("/")).Select(accessManager.GetOrAddTag), rest.Where(w => w.StartsWith("/")));
+        }
+        else if (a.Length != 1)
+            throw new ArgumentException("account NAME PASSWORD [TAG|/PATH ...]");
+        foreach (var account in accessManager.Accounts.Get<BosMon.UserManagement.Account>())
+            Console.WriteLine($"  {account.Id} {account.UserName} tags: {string.Join(",", account.Qualifiers.Select(t => t.Name))} paths: {string.Join(",", account.AllowedPaths)}");
     }
 
     static void Help()

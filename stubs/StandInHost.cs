@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace BosMon.Host
 {
-    public class StandInHost : IBosMonHost
+    public partial class StandInHost : IBosMonHost
     {
         public readonly List<string> Messages = new List<string>();
 

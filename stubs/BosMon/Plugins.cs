@@ -25,7 +25,7 @@ namespace BosMon.Plugins
         void StopPlugin();
     }
 
-    public interface IBosMonHost
+    public partial interface IBosMonHost
     {
         void AddMessage(MessageType type, string message);
     }
