@@ -13,3 +13,10 @@ namespace BosMon.Settings { internal static class NamespaceMarker { } }
 namespace DemodWaveBML { internal static class NamespaceMarker { } }
 namespace TelegramFilter { internal static class NamespaceMarker { } }
 namespace TelegramsEvents.Speech { internal static class NamespaceMarker { } }
+namespace BosMon.Net { internal static class NamespaceMarker { } }
+namespace BosMon.ResponseManager { internal static class NamespaceMarker { } }
+namespace BosMon.Web { internal static class NamespaceMarker { } }
+namespace HttpServer.Components.BosMon { internal static class NamespaceMarker { } }
+namespace HttpServer.HttpPages { internal static class NamespaceMarker { } }
+namespace Unosquare.Labs.EmbedIO { internal static class NamespaceMarker { } }
+namespace Unosquare.Labs.EmbedIO.Modules { internal static class NamespaceMarker { } }

@@ -13,11 +13,6 @@ namespace BosMon.Host
 {
     public partial class StandInHost : IBosMonHost
     {
-        public StandInHost()
-        {
-            BosMon.BosMonClasses.Host.Current = this;
-        }
-
         public readonly List<string> Messages = new List<string>();
 
         public event Action<string> Message;

@@ -1,28 +1,20 @@
-// Stand-in for the host program's API (host services for code that has no host at hand): forwards
-// to the host program the plug-ins run in, which sets itself as Current when it starts.
-using BosMon.Plugins;
+// Stand-in for the host program's API: the running host's members, reached without a plug-in
+// object (they act on BosMon.Plugins.BosMonClasses.Host).
 using BosMon.UserManagement;
 using BosMon.Utils;
+using System;
 
 namespace BosMon.BosMonClasses
 {
     public static class Host
     {
-        public static IBosMonHost Current { get; set; }
+        private static BosMon.Plugins.IBosMonHost Current =>
+            BosMon.Plugins.BosMonClasses.Host ?? throw new InvalidOperationException("No host program is running.");
 
-        public static void AddMessage(MessageType type, string message)
-        {
-            Current.AddMessage(type, message);
-        }
+        public static AccessManager GetAccessManager() => Current.GetAccessManager();
 
-        public static object GetEventProcessor(string name)
-        {
-            return Current.GetEventProcessor(name);
-        }
+        public static object GetEventProcessor(string name) => Current.GetEventProcessor(name);
 
-        public static AccessManager GetAccessManager()
-        {
-            return Current.GetAccessManager();
-        }
+        public static void AddMessage(MessageType type, string message) => Current.AddMessage(type, message);
     }
 }

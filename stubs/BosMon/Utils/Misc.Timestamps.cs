@@ -1,5 +1,5 @@
-// Stand-in for the host program's API (BosMon.Utils.Misc, time conversions only; pending: not in
-// the telegrams area). Ticks are DateTime ticks; utc false means they are of local time.
+// Stand-in for the host program's API (BosMon.Utils.Misc, time conversions). Ticks are DateTime
+// ticks; utc false means they are of local time.
 using System;
 
 namespace BosMon.Utils
