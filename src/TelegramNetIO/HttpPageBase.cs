@@ -105,6 +105,10 @@ namespace TelegramNetIO
 		{
 		}
 
+		protected HttpTelegramPageBase(string moduleName) : base(moduleName)
+		{
+		}
+
 		#region Private methods
 
 		private static ITelegramExtensionManager GetTelegramExtensionManager()

@@ -19,6 +19,12 @@ namespace TelegramNetIO
     /// </summary>
     public abstract class HttpXmlTelegramPage : HttpTelegramPageBase
     {
+        public const string RESPONSE_CONTENT_TYPE_UTF8 = "text/xml; charset=utf-8";
+
+        protected HttpXmlTelegramPage(string moduleName) : base(moduleName)
+        {
+        }
+
         /// <summary>
         /// Prolog sent once before any chunk; the trailing newline separates it from the first
         /// element.
