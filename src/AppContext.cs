@@ -21,9 +21,30 @@ public class AppContext
 
     private readonly List<TelegramSourceBase> sources = new List<TelegramSourceBase>();
 
+    private readonly SettingsProvider inputProvider;
+
+    /// <summary>
+    /// The sources' timers; its timer runs while a callback is registered.
+    /// </summary>
+    internal static readonly TimedCallbackScheduler Timers = new TimedCallbackScheduler();
+
     public AppContext(TelegramNetIOPlugin plugin)
     {
         this.plugin = plugin;
+        providers.Add(inputProvider = new SettingsProvider(this));
+    }
+
+    /// <summary>
+    /// The running plug-in's telegram processor: its sources and unique timestamps.
+    /// </summary>
+    internal static ITelegramEventProcessor GetTelegramSources()
+    {
+        return TelegramNetIOPlugin.GetInstance().PluginHost.GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor;
+    }
+
+    internal SettingsProvider GetInputProvider()
+    {
+        return inputProvider;
     }
 
     public IBosMonHost GetPluginHost()
@@ -75,6 +96,8 @@ public class AppContext
     /// </summary>
     private TelegramSourceBase CreateSource(ChannelBase channel)
     {
+        if (channel is SettingsData tcpSettings)
+            return new TelegramSocketChannel(this, tcpSettings);
         return null;
     }
 

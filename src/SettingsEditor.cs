@@ -177,9 +177,9 @@ sealed class SettingsEditor : Form
 
         tcpCheckBox.Checked = settings.IsEnabled();
 
-        serverTextBox.Text = settings.GetServerAddress();
+        serverTextBox.Text = settings.GetHost();
 
-        portTextBox.Text = settings.GetServerPort().ToString();
+        portTextBox.Text = settings.GetRepeatCount().ToString();
 
         mqttPasswordTextBox.Text = settings.GetMqttPassword();
 
@@ -226,11 +226,11 @@ sealed class SettingsEditor : Form
         if (teleNetIOOptions.IsEnabled())
         {
 
-            teleNetIOOptions.SetServerAddress(serverTextBox.Text);
+            teleNetIOOptions.SetHost(serverTextBox.Text);
 
             // Safe to convert here only because OkButtonClick validated the port when TCP is on,
             // the one case that reaches this line.
-            teleNetIOOptions.SetServerPort(Convert.ToInt32(portTextBox.Text));
+            teleNetIOOptions.SetRepeatCount(Convert.ToInt32(portTextBox.Text));
 
 
             teleNetIOOptions.SetUseSsl(sslCheckBox.Checked);

@@ -45,19 +45,19 @@ sealed class SettingsProvider : ITelegramInputProvider
     public DialogResult EditSettings(ITelegramSource source)
     {
         // Throws InvalidCastException if the source came from another provider.
-        SettingsSource descriptor = (SettingsSource) source;
+        TelegramSocketChannel descriptor = (TelegramSocketChannel) source;
         SettingsData set = (SettingsData) descriptor.GetSettings();
 
         // Open dialog
         SettingsEditor dialog = new SettingsEditor(set);
-        // Cancel and Ignore leave the stored URI and the registered descriptor unchanged; only OK
+        // Cancel and Ignore leave the stored settings and the registered descriptor unchanged; only OK
         // writes back.
         DialogResult result = dialog.ShowDialog(); 
         if (result == DialogResult.OK)
         {
-            set.SetSourceUri(dialog.GetUri());
-            // Re-registers the descriptor so the host picks up the new URI.
-            mPlugin.UpdateDescriptor(descriptor);
+            set.CopyFrom(dialog.GetSettings());
+            // Re-registers the descriptor so the host picks up the new settings.
+            mPlugin.DoCallAllSourcesSourceUpdated(descriptor);
         }
         return result;
     }
@@ -65,17 +65,17 @@ sealed class SettingsProvider : ITelegramInputProvider
     public ITelegramSource CreateSettings()
     {
         SettingsData set = new SettingsData();
-        SettingsSource descriptor = new SettingsSource(mPlugin, set);
+        TelegramSocketChannel descriptor = new TelegramSocketChannel(mPlugin, set);
         // The new descriptor is registered at once with false, before any settings have been
         // entered.
-        mPlugin.RegisterDescriptor(descriptor, false);
+        mPlugin.DoCallAllSourcesSourceAdded(descriptor, false);
         return descriptor;
     }
 
     public void DeleteSettings(ITelegramSource a)
     {
-        SettingsSource descriptor = (SettingsSource) a;
+        TelegramSocketChannel descriptor = (TelegramSocketChannel) a;
 
-        mPlugin.DeleteDescriptor(descriptor);
+        mPlugin.DoCallAllSourcesSourceRemoved(descriptor);
     }
 }

@@ -177,7 +177,7 @@ internal abstract class TcpChannel : TelegramSourceBase
 						OnConnecting();
 						try
 						{
-							IAsyncResult asyncResult = client.BeginConnect(settings.__n96adae8bc62cbff64961aaf0(), settings.GetRepeatCount(), null, null);
+							IAsyncResult asyncResult = client.BeginConnect(settings.GetHost(), settings.GetRepeatCount(), null, null);
 							using (asyncResult.AsyncWaitHandle)
 							{
 								// Index 0 is stopEvent: a stop wins over a pending connect and

@@ -34,7 +34,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		public Stream Stream = null;
 		public bool IsInitializing = true;
 		/// <summary>
-		/// Lets OnStopping wake a reconnect back-off sleep at once.
+		/// Lets SignalStop wake a reconnect back-off sleep at once.
 		/// </summary>
 		public readonly AutoResetEvent SleepEvent = new AutoResetEvent( false );
 	}
@@ -48,7 +48,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 	public TelegramSocketChannel( AppContext context, SettingsData settings ):base( context ) {
 		if ( settings==null ) { throw new BosMonArgumentNullException(); }
 
-		SetConfiguration( settings );
+		SetSettings( settings );
 		this.settings=settings;
 	}
 
@@ -128,10 +128,10 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			if ( session.IsInitializing ) {
 				session.IsInitializing=false;
 
-				AppContext.Timers.Cancel( new StateChangedCallback( CheckKeepAlive ) );
+				AppContext.Timers.Unregister( new StateChangedCallback( CheckKeepAlive ) );
 
 				if ( settings.GetCacheDuration()>=0 ) {
-					AppContext.Timers.Schedule( new StateChangedCallback( CheckKeepAlive ), session, settings.GetCacheDuration() );
+					AppContext.Timers.Register( new StateChangedCallback( CheckKeepAlive ), session, settings.GetCacheDuration() );
 				}
 			}
 
@@ -164,7 +164,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 						}
 
 						if ( toks[12].Length==1 && FmsTelegram.IsAddressValid( toks[1] ) && Byte.TryParse( toks[6], out status ) ) {
-							buffer=new FmsTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], status, direction, telegramFlags, GetConfiguration().GetSourceId(), incident, null );
+							buffer=new FmsTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], status, direction, telegramFlags, GetSettings().GetUniqueId(), incident, null );
 							telegramReceived.Invoke( this, new TelegramEventArgs2( buffer ) );
 						}
 					} else if ( toks[0].Equals( "POC", StringComparison.OrdinalIgnoreCase ) && toks.Length>=5 ) {
@@ -176,7 +176,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 						pocsagSpeed=toks[2].Length>0 ? toks[2][0] : '\0';
 						if ( PocsagTelegram.IsAddressValid( toks[1] ) && pocsagSpeed>='1' && pocsagSpeed<='4' ) {
 							// Speed digit '1'..'4' maps to the letters "a".."d".
-							buffer=new PocsagTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], toks[3], ((char)( 'a'+( pocsagSpeed-'1' ) )).ToString(), 0, GetConfiguration().GetSourceId(), null );
+							buffer=new PocsagTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], toks[3], ((char)( 'a'+( pocsagSpeed-'1' ) )).ToString(), 0, GetSettings().GetUniqueId(), null );
 
 							// With a repetition handler set, the telegram goes out through
 							// pocsagHandler_TelegramEvent instead of being raised here.
@@ -196,13 +196,13 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 						if ( ZveiTelegram.IsAddressValid( toks[1] ) ) {
 
-							buffer=new ZveiTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], telegramFlags, GetConfiguration().GetSourceId(), null );
+							buffer=new ZveiTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], telegramFlags, GetSettings().GetUniqueId(), null );
 
 							// The same address again within the read-timeout window sets flag 1 on
 							// both the ZVEI and the DTMF telegram.
 							differentialZvei=session.LastZveiTelegram!=null &&
 							session.LastZveiTelegram.Address==buffer.Address &&
-							session.LastZveiTelegram.Timestamp+((SettingsData)GetConfiguration()).GetReadTimeout()*10000L>=buffer.Timestamp;
+							session.LastZveiTelegram.Timestamp+((SettingsData)GetSettings()).GetReadTimeout()*10000L>=buffer.Timestamp;
 							if ( differentialZvei ) {
 								telegramFlags|=1;
 								buffer.Flags=telegramFlags;
@@ -211,7 +211,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 							telegramReceived.Invoke( this, new TelegramEventArgs2( buffer ) );
 
-							buffer=new ZveiDtmfTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], null, telegramFlags, GetConfiguration().GetSourceId(), null );
+							buffer=new ZveiDtmfTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], null, telegramFlags, GetSettings().GetUniqueId(), null );
 							telegramReceived.Invoke( this, new TelegramEventArgs2( buffer ) );
 						}
 					}
@@ -236,9 +236,9 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		// A retry delay of 0 or more takes priority; the cache-duration timer is used only when
 		// the delay is negative.
 		if ( settings.GetRetryDelay()>=0 ) {
-			AppContext.Timers.Schedule( new StateChangedCallback( CheckKeepAlive ), session, settings.GetRetryDelay() );
+			AppContext.Timers.Register( new StateChangedCallback( CheckKeepAlive ), session, settings.GetRetryDelay() );
 		} else if ( settings.GetCacheDuration()>=0 ) {
-			AppContext.Timers.Schedule( new StateChangedCallback( CheckKeepAlive ), session, settings.GetCacheDuration() );
+			AppContext.Timers.Register( new StateChangedCallback( CheckKeepAlive ), session, settings.GetCacheDuration() );
 		}
 
 		if ( settings.GetUseSsl() ) {
@@ -250,7 +250,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 	protected override void OnDisconnected() {
 		base.OnDisconnected();
-		AppContext.Timers.Cancel( new StateChangedCallback( CheckKeepAlive ) );
+		AppContext.Timers.Unregister( new StateChangedCallback( CheckKeepAlive ) );
 		session.Stream=null;
 	}
 
@@ -261,7 +261,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		session=new ChannelSession();
 		session.IsInitializing=true;
 
-		// Back-off: 60 s for each of the first 29 retries, then 300 s; OnStopping ends the wait
+		// Back-off: 60 s for each of the first 29 retries, then 300 s; SignalStop ends the wait
 		// early.
 		if ( connectionTryCount>0 ) {
 			if ( connectionTryCount<30 ) {
@@ -282,9 +282,9 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		session.Stream=GetStream();
 	}
 
-	protected override void OnStopping() {
+	protected override void SignalStop() {
 		session.SleepEvent.Set();
-		base.OnStopping();
+		base.SignalStop();
 	}
 
 	protected override void OnRetryWait() {
@@ -302,42 +302,42 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		pocsagRepeatitionHandler=null;
 	}
 
-	public override AlarmSettings GetConfiguration() {
-		return base.GetConfiguration();
+	public override AlarmSettings GetSettings() {
+		return base.GetSettings();
 	}
 
-	protected override void SetConfiguration( AlarmSettings configuration ) {
-		base.SetConfiguration( configuration );
+	protected override void SetSettings( AlarmSettings configuration ) {
+		base.SetSettings( configuration );
 		settings=(SettingsData)configuration;
 	}
 
-	ChannelBase IConnectionEvents.GetConfiguration() {
-		return GetConfiguration();
+	ChannelBase IConnectionEvents.GetSettings() {
+		return GetSettings();
 	}
 
 	public override bool GetEnabled() {
-		return GetConfiguration().IsEnabled();
+		return GetSettings().IsEnabled();
 	}
 
 	protected override void SetEnabled( bool value ) {
-		GetConfiguration().SetEnabled( value );
+		GetSettings().SetEnabled( value );
 	}
 
 	#region Zugriffsmethoden
 	public override int Id {
 		get {
-			return GetConfiguration().GetSourceId();
+			return GetSettings().GetUniqueId();
 		}
 	}
 
 	public override string SourceName {
 		get {
-			return GetConfiguration().GetName()+" (TCP Server)";
+			return GetSettings().GetLabel()+" (TCP Server)";
 		}
 	}
 	public override string Description {
 		get {
-			return GetConfiguration().GetName();
+			return GetSettings().GetLabel();
 		}
 	}
 	public override string MonitoredSourceGroupName {
@@ -347,12 +347,12 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 	}
 	public override int MonitoredSourceId {
 		get {
-			return GetConfiguration().GetSourceId();
+			return GetSettings().GetUniqueId();
 		}
 	}
 	public override string MonitoredSourceName {
 		get {
-			return GetConfiguration().GetName();
+			return GetSettings().GetLabel();
 		}
 	}
 	public override ITelegramInputProvider Provider {
