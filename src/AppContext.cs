@@ -52,6 +52,11 @@ public class AppContext
         return plugin.PluginHost;
     }
 
+    public HttpServer.IBosMonWebServer GetWebServer()
+    {
+        return GetPluginHost().GetWebServer();
+    }
+
     /// <summary>
     /// The plug-in's settings, loaded from its ConfigurationStorage when the plug-in starts.
     /// </summary>
