@@ -271,8 +271,8 @@ sealed partial class AlarmSettingsForm : Form
         //	Override default values for this dialog
         this.mCfgNameText.Text = c.GetLabel();
         this.mOnlyRangeCheck.Checked = c.IsEnabled();
-        this.mStartingTimeText.Text = c.GetStartTime();
-        this.mEndingTimeText.Text = c.GetEndTime().ToString();
+        this.mStartingTimeText.Text = c.GetHost();
+        this.mEndingTimeText.Text = c.GetRepeatCount().ToString();
         this.mShowReceivedCheck.Checked = c.IsSoundEnabled();
         this.mLabelText.Text = c.GetReportPath();
         this.mReceiveDeviceInfoCheck.Checked = c.IsAutoStart();
@@ -347,10 +347,10 @@ sealed partial class AlarmSettingsForm : Form
         filter.SetEnabled(this.mOnlyRangeCheck.Checked);
         filter.SetLabel(this.mCfgNameText.Text);
         filter.SetSoundEnabled(this.mShowReceivedCheck.Checked);
-        filter.SetStartTime(this.mStartingTimeText.Text);
+        filter.SetHost(this.mStartingTimeText.Text);
         // CheckTimeTexts has already ensured this parses as a positive integer, so the conversion
         // does not throw here.
-        filter.SetEndTime(Convert.ToInt32(this.mEndingTimeText.Text));
+        filter.SetRepeatCount(Convert.ToInt32(this.mEndingTimeText.Text));
         filter.SetAutoStart(this.mReceiveDeviceInfoCheck.Checked);
         filter.SetTitle(this.mLoginText.Text);
         filter.SetFileName(this.mPasswordText.Text);

@@ -21,14 +21,26 @@ public class AppContext
 
     private readonly List<TelegramSourceBase> sources = new List<TelegramSourceBase>();
 
+    private readonly TelegramInputProvider4 avIoProvider;
+
     public AppContext(TelegramNetIOPlugin plugin)
     {
         this.plugin = plugin;
+        avIoProvider = new TelegramInputProvider4(this);
+        providers.Add(avIoProvider);
     }
 
     public IBosMonHost GetPluginHost()
     {
         return plugin.PluginHost;
+    }
+
+    /// <summary>
+    /// The provider of the WebSocket client sources.
+    /// </summary>
+    internal TelegramInputProvider4 AvIoProvider()
+    {
+        return avIoProvider;
     }
 
     /// <summary>
@@ -75,6 +87,11 @@ public class AppContext
     /// </summary>
     private TelegramSourceBase CreateSource(ChannelBase channel)
     {
+        switch (channel)
+        {
+            case RangeAlarmPrefs rangeAlarmPrefs:
+                return new WebSocketInChannel(this, rangeAlarmPrefs);
+        }
         return null;
     }
 

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Plug-in entry that names the legacy telegram source and opens its settings dialog; the app
-/// context is held only to build new sources.
+/// context is held to announce the sources it builds, edits and deletes.
 /// </summary>
 sealed class TelegramInputProvider4 : ITelegramInputProvider
 {
@@ -63,13 +63,13 @@ sealed class TelegramInputProvider4 : ITelegramInputProvider
 
 
     /// <summary>
-    /// The source must be a TelegramSourceAdapter or the cast throws. Stored prefs change only when
+    /// The source must be a WebSocketInChannel or the cast throws. Stored prefs change only when
     /// the dialog returns OK.
     /// </summary>
     public DialogResult EditSettings(ITelegramSource itelegramsource)
     {
 
-        RangeAlarmPrefs teleNetIOSettings = ((TelegramSourceAdapter)itelegramsource).GetPrefs();
+        RangeAlarmPrefs teleNetIOSettings = ((WebSocketInChannel)itelegramsource).GetConfig();
 
         AlarmSettingsForm dlgTelegramNetIO = new AlarmSettingsForm(teleNetIOSettings);
 
@@ -80,6 +80,7 @@ sealed class TelegramInputProvider4 : ITelegramInputProvider
             // Copying into the existing prefs object keeps every holder of that reference in step
             // with the edit.
             teleNetIOSettings.CopyFrom(dlgTelegramNetIO.GetCurrentSettings());
+            context.DoCallAllSourcesSourceUpdated((WebSocketInChannel)itelegramsource);
         }
 
         return r;
@@ -88,16 +89,18 @@ sealed class TelegramInputProvider4 : ITelegramInputProvider
 
 
     /// <summary>
-    /// Builds prefs and an adapter, yet the caller always receives null from this method.
+    /// Builds prefs and a source with default settings; it is announced, not yet started.
     /// </summary>
     public ITelegramSource CreateSettings()
     {
 
         RangeAlarmPrefs teleNetIOSettings = new RangeAlarmPrefs();
 
-        TelegramSourceAdapter teleNetIOTelegramProvider = new TelegramSourceAdapter(context, teleNetIOSettings);
+        WebSocketInChannel teleNetIOTelegramProvider = new WebSocketInChannel(context, teleNetIOSettings);
 
-        return null;
+        context.DoCallAllSourcesSourceAdded(teleNetIOTelegramProvider, false);
+
+        return teleNetIOTelegramProvider;
 
     }
 
@@ -106,7 +109,9 @@ sealed class TelegramInputProvider4 : ITelegramInputProvider
     public void DeleteSettings(ITelegramSource itelegramsource)
     {
 
-        TelegramSourceAdapter teleNetIOTelegramProvider = (TelegramSourceAdapter)itelegramsource;
+        WebSocketInChannel teleNetIOTelegramProvider = (WebSocketInChannel)itelegramsource;
+
+        context.DoCallAllSourcesSourceRemoved(teleNetIOTelegramProvider);
 
     }
 

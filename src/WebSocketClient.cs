@@ -212,7 +212,7 @@ abstract class WebSocketClient
 		{
 			// Exceptions from state reporting are logged, not rethrown, so they stay inside the
 			// close callback.
-			ChangeState(ConnectionStates.Closed);
+			ChangeState(ConnectionStates.DISCONNECTED);
 		}
 		catch (Exception ex)
 		{
@@ -230,7 +230,7 @@ abstract class WebSocketClient
 	{
 		try
 		{
-			ChangeState(ConnectionStates.Open);
+			ChangeState(ConnectionStates.CONNECTED);
 		}
 		catch (Exception ex)
 		{

@@ -16,6 +16,7 @@ using TelegramNetIO.InChannel;
 internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents, IDisposable
 {
     #region Privát mezők
+    private const string LOGOBJ = nameof(WebSocketInChannel); // Naplóbejegyzések forrása
     private X509Certificate mCert = null;              // Klienstanúsítvány
     private bool bDisposedValue = false;               // Jelzi, hogy az erőforrások fel lettek-e szabadítva
     private RangeAlarmPrefs mConfig = null;            // Konfiguráció
@@ -47,7 +48,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
         mConfig = val;
     }
 
-    ChannelBase IConnectionEvents.Config()
+    ChannelBase IConnectionEvents.GetSettings()
     {
         return GetConfig();
     }
@@ -59,14 +60,14 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
 
     protected override void SetEnabled(bool value)
     {
-        GetConfig().EnabledSet(value);
+        GetConfig().SetEnabled(value);
     }
 
     public override int Id
     {
         get
         {
-            return GetConfig().AVID();
+            return GetConfig().GetUniqueId();
         }
     }
 
@@ -76,7 +77,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
         {
             // The source name is the channel name with "1" appended; Description returns the plain
             // name.
-            return GetConfig().AVName() + "1";
+            return GetConfig().GetLabel() + "1";
         }
     }
 
@@ -84,7 +85,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
     {
         get
         {
-            return GetConfig().AVName();
+            return GetConfig().GetLabel();
         }
     }
 
@@ -108,7 +109,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
     {
         get
         {
-            return GetConfig().AVID();
+            return GetConfig().GetUniqueId();
         }
     }
 
@@ -116,7 +117,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
     {
         get
         {
-            return GetConfig().AVName();
+            return GetConfig().GetLabel();
         }
     }
 
@@ -160,7 +161,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
                 // checks for null before stopping it.
                 if (mConfig.GetRangeAlarmConfiguration().Enabled)
                 {
-                    mRaHandler = RangeAlarmManager.CreateHandler(mConfig.AVID(), mConfig.AVID(), mConfig.GetRangeAlarmConfiguration());
+                    mRaHandler = RangeAlarmManager.CreateHandler(mConfig.GetUniqueId(), mConfig.GetUniqueId(), mConfig.GetRangeAlarmConfiguration());
                     mRaHandler.Start();
                 }
 
@@ -240,7 +241,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
 
     private void ReconnectScheduledEvent(string reason)
     {
-        ChangeState(this, InChannelState.Connecting, "A(z) " + mConfig.AVName() + " csatorna: " + reason + ".");
+        ChangeState(this, InChannelState.Connecting, "A(z) " + mConfig.GetLabel() + " csatorna: " + reason + ".");
     }
 
     private void ReconnectingEvent()
@@ -359,18 +360,18 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
     {
         StringBuilder sb = new StringBuilder();
         sb.Append((conf.IsSoundEnabled()) ? "wss://" : "ws://");
-        sb.Append(conf.Host());
+        sb.Append(conf.GetHost());
         sb.Append(":");
         // The port number comes from GetRepeatCount(), directly after the host.
         sb.Append(conf.GetRepeatCount());
 
-        if (conf.Provider() == ChannelBase.AlarmState.AudioModem)
+        if (conf.GetMode() == ChannelBase.AlarmState.AudioModem)
         {
             sb.Append("/api/tlg/");
             sb.Append(conf.GetReportPath());
             sb.Append("/full");
         }
-        else if (conf.Provider() == ChannelBase.AlarmState.ASPECT)
+        else if (conf.GetMode() == ChannelBase.AlarmState.ASPECT)
         {
             sb.Append("/parlgw/v1/");
             sb.Append(conf.GetReportPath());
@@ -395,11 +396,11 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
         {
             // The since parameter is added only in strict load. If the stored value is 0 or less
             // and no load mode matches, no since parameter is sent at all.
-            if ((mConfig.SinceAsUnixUtcMs() > 0))
+            if ((mConfig.GetLastSeen() > 0))
             {
                 // The value is one millisecond past the stored moment, so the backlog starts
                 // strictly after it. A stored value takes priority over every load mode below.
-                sb.Append("&since=").Append(Misc.ConvertToUnixTimestampMilli(mConfig.SinceAsUnixUtcMs(), false) + 1);
+                sb.Append("&since=").Append(Misc.ConvertToUnixTimestampMilli(mConfig.GetLastSeen(), false) + 1);
             }
             else if (mConfig.GetLoadMode() == RangeAlarmPrefs.LOAD_MODES.ALL)
             {
