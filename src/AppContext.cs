@@ -23,6 +23,8 @@ public class AppContext
 
     private readonly SettingsProvider inputProvider;
 
+    private readonly TelegramInputProvider4 avIoProvider;
+
     /// <summary>
     /// The sources' timers; its timer runs while a callback is registered.
     /// </summary>
@@ -32,6 +34,7 @@ public class AppContext
     {
         this.plugin = plugin;
         providers.Add(inputProvider = new SettingsProvider(this));
+        providers.Add(avIoProvider = new TelegramInputProvider4(this));
     }
 
     /// <summary>
@@ -55,6 +58,14 @@ public class AppContext
     public HttpServer.IBosMonWebServer GetWebServer()
     {
         return GetPluginHost().GetWebServer();
+    }
+
+    /// <summary>
+    /// The provider of the WebSocket client sources.
+    /// </summary>
+    internal TelegramInputProvider4 AvIoProvider()
+    {
+        return avIoProvider;
     }
 
     /// <summary>
@@ -101,8 +112,13 @@ public class AppContext
     /// </summary>
     private TelegramSourceBase CreateSource(ChannelBase channel)
     {
-        if (channel is SettingsData tcpSettings)
-            return new TelegramSocketChannel(this, tcpSettings);
+        switch (channel)
+        {
+            case SettingsData tcpSettings:
+                return new TelegramSocketChannel(this, tcpSettings);
+            case RangeAlarmPrefs rangeAlarmPrefs:
+                return new WebSocketInChannel(this, rangeAlarmPrefs);
+        }
         return null;
     }
 
