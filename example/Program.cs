@@ -26,6 +26,8 @@ static class Program
         ["quit"] = ("stop the plug-in and leave", a => { }),
         ["account"] = ("account NAME PASSWORD [TAG|/PATH ...]: add (or replace) an account; no NAME lists them", Account),
         ["auth"] = ("auth on|off: whether the web server needs an account's Basic credentials", a => host.WebServerPlugin.IsAuthenticationEnabled = a[1] == "on"),
+        ["prefs"] = ("open the plug-in's preferences pages; OK saves them", a => Preferences()),
+        ["registration"] = ("registration on|off [prevent|allow] [PASSWORD]: device registration, re-registration of locked accounts, password for accounts without one", Registration),
     };
 
     [STAThread]
@@ -96,6 +98,21 @@ static class Program
             throw new ArgumentException("account NAME PASSWORD [TAG|/PATH ...]");
         foreach (var account in accessManager.Accounts.Get<BosMon.UserManagement.Account>())
             Console.WriteLine($"  {account.Id} {account.UserName} tags: {string.Join(",", account.Qualifiers.Select(t => t.Name))} paths: {string.Join(",", account.AllowedPaths)}");
+    }
+
+    static void Preferences()
+    {
+        using (var dialog = new PreferencesDialog(host))
+            Console.WriteLine(dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK ? "preferences saved" : "preferences not saved");
+    }
+
+    static void Registration(string[] a)
+    {
+        var accessManager = host.GetAccessManager();
+        if (a.Length > 1) accessManager.AllowDeviceRegistration = a[1] == "on";
+        if (a.Length > 2) accessManager.PreventDeviceReregistration = a[2] == "prevent";
+        if (a.Length > 3) accessManager.DefaultRegistrationPassword = a[3];
+        Console.WriteLine($"  registration {(accessManager.AllowDeviceRegistration ? "on" : "off")}, re-registration {(accessManager.PreventDeviceReregistration ? "prevented" : "allowed")}, password {(string.IsNullOrEmpty(accessManager.DefaultRegistrationPassword) ? "none" : "set")}");
     }
 
     static void Help()

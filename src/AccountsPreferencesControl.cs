@@ -43,7 +43,7 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
 
     public void LoadSettings()
     {
-        checkBox_endpoints.Checked = _context.GetSettings().GetUseEndPoints();
+        checkBox_endpoints.Checked = _context.GetSettings().GetIsLogging();
         LoadEndpoints();
         // Selecting the first item keeps the edit and remove buttons in step through
         // SelectedIndexChanged.
@@ -62,14 +62,14 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
     /// </summary>
     public bool SaveSettings()
     {
-        _context.GetSettings().SetUseEndPoints(checkBox_endpoints.Checked);
+        _context.GetSettings().SetIsLogging(checkBox_endpoints.Checked);
         SaveEndpoints();
         _context.SaveSettings();
         _context.StopTelegramIO();
         _context.StartTelegramIO();
 
         // Endpoints are initialized only after the restart, and only while the switch is on.
-        if (_context.GetSettings().GetUseEndPoints())
+        if (_context.GetSettings().GetIsLogging())
         {
             _context.InitializeEndPoints();
         }
@@ -77,7 +77,7 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
         return true;
     }
 
-    public void ResetState()
+    public void ResetSettings()
     {
 
     }
@@ -95,7 +95,7 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
         string strUseSource = string.Empty;
         foreach (int id in endpoint.GetChannelIds())
         {
-            if (AppContext.GetAllSources().Sources.TryGetValue(id, out source))
+            if (AppContext.GetTelegramSources().Sources.TryGetValue(id, out source))
             {
                 strUseSource += ", " + source.SourceName;
             }
@@ -120,14 +120,14 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
     private void LoadEndpoints()
     {
         // With no stored list, the current rows are left untouched.
-        if (_context.GetSettings().GetEndPoints() != null)
+        if (_context.GetSettings().GetSources() != null)
         {
             listView_endpoints.BeginUpdate();
             listView_endpoints.Items.Clear();
 
             try
             {
-                foreach (SourceConfiguration endpoint in _context.GetSettings().GetEndPoints())
+                foreach (SourceConfiguration endpoint in _context.GetSettings().GetSources())
                 {
                     AddEndpoint(endpoint);
                 }
@@ -162,7 +162,7 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
             }
 
             // Save endpoints.
-            _context.GetSettings().SetEndPoints(endPoints);
+            _context.GetSettings().SetSources(endPoints);
         }
     }
 

@@ -11,7 +11,7 @@ using TelegramNetIO;
 /// The plug-in's hub: created by TelegramNetIOPlugin.InitializePlugin, started and stopped with
 /// the plug-in. It keeps the settings, the input providers and one source per stored channel.
 /// </summary>
-public class AppContext
+public partial class AppContext
 {
     private readonly TelegramNetIOPlugin plugin;
 
@@ -84,11 +84,17 @@ public class AppContext
             if (source != null)
                 AttachSource(source, true);
         }
+        StartTelegramIO();
+        if (settings.GetIsLogging())
+            InitializeEndPoints();
+        OfferPreferencesPages();
         return Task.CompletedTask;
     }
 
     public Task stopPluginAsync()
     {
+        WithdrawPreferencesPages();
+        StopTelegramIO();
         foreach (TelegramSourceBase source in sources.ToArray())
             DetachSource(source);
         foreach (ITelegramInputProvider provider in providers)

@@ -14,6 +14,10 @@ using TelegramNetIO;
 
 internal sealed class DeviceRegistrationPage : HttpPageBase
 {
+    public DeviceRegistrationPage() : base(Common.HTTP_REGISTRATION_MODULE)
+    {
+    }
+
     private static string GenerateCode(int length)
     {
         const string charSet = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";

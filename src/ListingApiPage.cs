@@ -48,8 +48,8 @@ internal sealed class ListingApiPage : ApiPage, IBosMonSerializable
 
 		// The source count is only a capacity hint. The list may end up shorter after access
 		// filtering, or empty, which still serializes as an empty collection.
-		var filesystemSourcesSerializable = new List<IBosMonSerializable>(m_AppContext.GetAudioPathConfig().GetSources().Length);
-		foreach(SourceConfiguration source in m_AppContext.GetAudioPathConfig().GetSources())
+		var filesystemSourcesSerializable = new List<IBosMonSerializable>(m_AppContext.GetSettings().GetSources().Length);
+		foreach(SourceConfiguration source in m_AppContext.GetSettings().GetSources())
 		{
 			// When authentication is on, a source is listed only if the user is granted its own
 			// ".api" path under "lib/storage/", so the listing never reveals a source the user

@@ -36,7 +36,7 @@ internal sealed class TelegramListPage : HttpXmlTelegramPage
     /// </summary>
     private async Task<HttpStatusCode> HttpGetReq(IBosMonHttpListenerContext a, System.Threading.CancellationToken b)
     {
-        var channelDescriptors = mPlugin.GetSourceManager().GetDescriptors();
+        var channelDescriptors = mPlugin.GetSettings().GetChannels();
 
         var xmlBuilder = new StringBuilder("<ListenersConfig>");
         xmlBuilder.AppendLine();
@@ -54,7 +54,7 @@ internal sealed class TelegramListPage : HttpXmlTelegramPage
                 {
                     /// Get allowed instances
                     if (HttpServerPlugin.GetInstance().IsAuthenticationEnabled == true)
-                        if (AccessManager.GetInstance().CheckPath(a.Username, Common.HTTP_BASEURI + descriptor.GetLabel() + HttpXmlConfigHandler.MODELXML_URI_ADDRESS) != AccessResult.Success)
+                        if (AccessManager.GetInstance().CheckPath(a.Username, Common.HTTP_BASEURI + descriptor.GetLabel() + Common.HTTP_MODELXML_URI) != AccessResult.Success)
                             continue;
 
                     xmlBuilder.AppendLine("<DescriptionEntry>");

@@ -64,8 +64,9 @@ namespace HttpServer
             {
                 var charset = RequestContentType.CharSet;
                 var encoding = string.IsNullOrEmpty(charset) ? Encoding.UTF8 : Encoding.GetEncoding(charset);
-                using (var reader = new StreamReader(context.Request.InputStream, encoding))
-                    body = reader.ReadToEnd();
+                // The request stream stays open: the listener reads it to its end before it takes
+                // the connection's next request.
+                body = new StreamReader(context.Request.InputStream, encoding).ReadToEnd();
             }
             return body;
         }

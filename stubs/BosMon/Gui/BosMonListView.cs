@@ -30,7 +30,12 @@ namespace BosMon.Gui
                 lastSelected = SelectedItems[0];
             else if (ForbidEmptySelection && lastSelected != null && lastSelected.ListView == this)
             {
-                lastSelected.Selected = true;
+                // A click on another item first clears the selection: the last item is selected
+                // again only when the selection is still empty after the click.
+                if (IsHandleCreated)
+                    BeginInvoke(new Action(() => { if (SelectedItems.Count == 0 && lastSelected.ListView == this) lastSelected.Selected = true; }));
+                else
+                    lastSelected.Selected = true;
                 return;
             }
             base.OnSelectedIndexChanged(e);
