@@ -32,6 +32,7 @@ public class AppContext
     {
         this.plugin = plugin;
         providers.Add(inputProvider = new SettingsProvider(this));
+        providers.Add(new TelegramInputProvider(this));
     }
 
     /// <summary>
@@ -103,7 +104,17 @@ public class AppContext
     {
         if (channel is SettingsData tcpSettings)
             return new TelegramSocketChannel(this, tcpSettings);
+        if (channel is ConfigTemplate webSettings)
+            return new ChannelSource(this, webSettings, providers.OfType<TelegramInputProvider>().Single());
         return null;
+    }
+
+    /// <summary>
+    /// The web input channels' sources.
+    /// </summary>
+    internal IEnumerable<ChannelSource> GetInChannels()
+    {
+        return sources.OfType<ChannelSource>();
     }
 
     /// <summary>

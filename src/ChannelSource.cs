@@ -49,14 +49,14 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
     {
         get 
         {
-            return mSettings.GetIndex();
+            return mSettings.GetUniqueId();
         }
     }
     public override string Description 
     {
         get 
         {
-            return this.GetSettings().SourceUri;
+            return this.GetSettings().GetLabel();
         }
     }
     public override string SourceName 
@@ -65,14 +65,14 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
         {
             // Same text as Description with a fixed group suffix, e.g. "alarm" gives "alarm
             // (Windows WebServer)".
-            return this.GetSettings().SourceUri + " (Windows WebServer)";
+            return this.GetSettings().GetLabel() + " (Windows WebServer)";
         }
     }
     public override string MonitoredSourceName 
     {
         get 
         {
-            return this.GetSettings().SourceUri;
+            return this.GetSettings().GetLabel();
         }
     }
     public override string MonitoredSourceGroupName 
@@ -86,7 +86,7 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
     {
         get 
         {
-            return mSettings.GetIndex();
+            return mSettings.GetUniqueId();
         }
     }
   
@@ -111,8 +111,8 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
             walk.RegisterHttpHandler(GetHost().GetWebServer());
         }
 
-        SetChannelState(TelegramNetIO.InChannel.InChannelState.CONNECTED);
-        ChangeState(this, TelegramNetIO.InChannel.InChannelState.CONNECTED);
+        SetChannelState(TelegramNetIO.InChannel.InChannelState.Connected);
+        ChangeState(this, TelegramNetIO.InChannel.InChannelState.Connected);
     }
 
     /// <summary>
@@ -146,7 +146,7 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
         }
 
         /// Send info event
-        SetChannelState(TelegramNetIO.InChannel.InChannelState.DISCONNECTED);
-        ChangeState(this, TelegramNetIO.InChannel.InChannelState.DISCONNECTED);
+        SetChannelState(TelegramNetIO.InChannel.InChannelState.Disconnected);
+        ChangeState(this, TelegramNetIO.InChannel.InChannelState.Disconnected);
     }
 }

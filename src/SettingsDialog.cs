@@ -59,7 +59,7 @@ sealed class SettingsDialog : Form
 
             // Casts every in-channel to IConnectionEvents; one that does not implement it throws
             // InvalidCastException.
-            if (walk.GetSettings().SourceUri.Equals(textBoxUri.Text, StringComparison.OrdinalIgnoreCase) == true)
+            if (walk.GetSettings().GetLabel().Equals(textBoxUri.Text, StringComparison.OrdinalIgnoreCase) == true)
                 throw new BosMonException(Common.LANGUAGE_HANDLER("00026"));
         }
     }
@@ -92,8 +92,8 @@ sealed class SettingsDialog : Form
     {
         // Setting Checked here fires OnCheckedChanged when the value differs from the default,
         // marking the config changed on load.
-        checkBox.Checked = mChannelSetting.GetForwardTelegrams();
-        textBoxUri.Text = mChannelSetting.SourceUri;
+        checkBox.Checked = mChannelSetting.GetEnabled();
+        textBoxUri.Text = mChannelSetting.GetLabel();
     }
 
     private void OnOkClick(object sender, EventArgs e)
@@ -104,8 +104,8 @@ sealed class SettingsDialog : Form
         /// Fill settings
         if (mConfigChanged == true)
         {
-            mChannelSetting.SourceUri = textBoxUri.Text;
-            mChannelSetting.SetForwardTelegrams(checkBox.Checked);
+            mChannelSetting.SetLabel(textBoxUri.Text);
+            mChannelSetting.SetEnabled(checkBox.Checked);
 
             mConfigChanged = false;
             

@@ -11,6 +11,7 @@ using BosMon.Exceptions;
 using HttpServer.Exceptions;
 using BosMon.Data.Serialization;
 using TelegramNetIO;
+using Resources = TelegramNetIO.Resources.Resources;
 
 /// <summary>
 /// Channel page that turns WebSocket messages, GET queries and POST bodies into telegrams and
@@ -88,7 +89,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
     /// </summary>
     protected override async Task HandleHttpGetRequestAsync(IBosMonHttpListenerContext context, IHttpChannelContext channelContext, CancellationToken ct)
     {
-        QueryTelegramBuilder argumentsParser = new QueryTelegramBuilder(context, GetChannel().GetTrack());
+        QueryTelegramBuilder argumentsParser = new QueryTelegramBuilder(context, GetChannel().GetUniqueId());
         this.TelegramReceived?.Invoke(this, new TelegramEventArgs2(argumentsParser.GetTelegram()));
     }
 
@@ -108,7 +109,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
             // format.
             try
             {
-                if (!XmlTelegramFactory.TryFromXml(data, GetChannel().GetTrack(), out telegrams, showUnknowns: true))
+                if (!XmlTelegramFactory.TryFromXml(data, GetChannel().GetUniqueId(), out telegrams, showUnknowns: true))
                 {
                     throw new BadRequestException(Resources.HttpBadRequestBodyXmlFormatUnrecognized);
                 }
@@ -132,7 +133,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
 
             try
             {
-                if (!JsonTelegramFactory.TryFromJson(data, GetChannel().GetTrack(), out telegrams, showUnknowns: true))
+                if (!JsonTelegramFactory.TryFromJson(data, GetChannel().GetUniqueId(), out telegrams, showUnknowns: true))
                 {
                     throw new BadRequestException(Resources.HttpBadRequestBodyXmlFormatUnrecognized);
                 }
@@ -149,7 +150,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
         }
         else if (context.RequestContentType.MediaType == Resources.HttpConstMimeUrlFormEncoded)
         {
-            FormTelegramBuilder argumentsParser = new FormTelegramBuilder(context, GetChannel().GetTrack());
+            FormTelegramBuilder argumentsParser = new FormTelegramBuilder(context, GetChannel().GetUniqueId());
             // The builder always either creates a telegram or throws, so this null check only
             // matters if CreateTelegram ever returns null.
             if (!(argumentsParser.GetTelegram() is null))
@@ -335,13 +336,13 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
             switch (GetTelegramType())
             {
                 case TypZvei:
-                    return new ZveiTelegram(AppContext.GetTimeStampProvider().GetUniqueTimestamp(), GetAddress(), GetFlags(), track);
+                    return new ZveiTelegram(AppContext.GetTelegramSources().GetUniqueTimestamp(), GetAddress(), GetFlags(), track);
                 case TypZveiDtmf:
-                    return new ZveiDtmfTelegram(AppContext.GetTimeStampProvider().GetUniqueTimestamp(), GetAddress(), GetDtmfCode(), GetFlags(), track);
+                    return new ZveiDtmfTelegram(AppContext.GetTelegramSources().GetUniqueTimestamp(), GetAddress(), GetDtmfCode(), GetFlags(), track);
                 case TypFms:
-                    return new FmsTelegram(AppContext.GetTimeStampProvider().GetUniqueTimestamp(), GetAddress(), GetFmsStatus(), GetFmsDirection(), GetFlags(), track, GetMessage());
+                    return new FmsTelegram(AppContext.GetTelegramSources().GetUniqueTimestamp(), GetAddress(), GetFmsStatus(), GetFmsDirection(), GetFlags(), track, GetMessage());
                 case TypPocsag:
-                    return new PocsagTelegram(AppContext.GetTimeStampProvider().GetUniqueTimestamp(), GetAddress(), GetMessage(), GetCapcode(), GetFlags(), track);
+                    return new PocsagTelegram(AppContext.GetTelegramSources().GetUniqueTimestamp(), GetAddress(), GetMessage(), GetCapcode(), GetFlags(), track);
                 default:
                     // Only reached if the type was set to something ParseTelegramType never
                     // returns.

@@ -29,13 +29,13 @@ sealed class TelegramInputProvider : ITelegramInputProvider
     public DialogResult EditSettings(ITelegramSource input)
     {
         ChannelSource win32 = (ChannelSource)input;
-        ConfigTemplate prefs = (ConfigTemplate)win32.__nf4cbab2b645be25e6c122cea();
+        ConfigTemplate prefs = (ConfigTemplate)win32.GetSettings();
         SettingsDialog settings = new SettingsDialog(this._prot, prefs);
         DialogResult ret = settings.ShowDialog();
         if (ret == DialogResult.OK)
         {
             prefs.CopyFrom(settings.GetSource());
-            this._prot.aos(win32);
+            this._prot.DoCallAllSourcesSourceUpdated(win32);
         }
         return ret;
     }
@@ -46,13 +46,13 @@ sealed class TelegramInputProvider : ITelegramInputProvider
         // this provider.
         ConfigTemplate prefs = new ConfigTemplate();
         ChannelSource win32 = new ChannelSource(this._prot, prefs, this);
-        this._prot.aot(win32, false);
+        this._prot.DoCallAllSourcesSourceAdded(win32, false);
         return win32;
     }
 
     public void DeleteSettings(ITelegramSource input)
     {
         ChannelSource win32 = (ChannelSource)input;
-        this._prot.aou(win32);
+        this._prot.DoCallAllSourcesSourceRemoved(win32);
     }
 }

@@ -18,25 +18,13 @@ public class TcpDecoderTests
     /// The host running the plug-in on a settings file; every telegram its processor gets, with its
     /// source; the decoder connections its sources made.
     /// </summary>
-    sealed class Host : IDisposable
+    sealed class Host : RunningPlugin
     {
-        readonly StandInHost host = new StandInHost();
-        readonly TelegramNetIOPlugin plugin = new TelegramNetIOPlugin();
-        readonly BlockingCollection<string> telegrams = new BlockingCollection<string>();
         readonly List<TcpClient> decoders = new List<TcpClient>();
 
-        public Host(string file)
-        {
-            host.EventProcessor.TelegramEvent += (sender, e) => telegrams.Add(((ITelegramSource)sender).SourceName + ": " + e.Telegram + " flags " + e.Telegram.Flags);
-            plugin.PluginHost = host;
-            plugin.ConfigurationStorage = new FileConfigurationStorage(file);
-            plugin.InitializePlugin();
-            plugin.StartPlugin();
-        }
+        public Host(string file) : base(file) { }
 
-        public ITelegramInputProvider Provider => host.InputProviders.OfType<SettingsProvider>().Single();
-
-        public string[] Next(int count) => Enumerable.Range(0, count).Select(i => telegrams.TryTake(out string t, 5000) ? t : "none").ToArray();
+        public ITelegramInputProvider Provider => InputProvider<SettingsProvider>();
 
         /// <summary>The decoder's side of the listener's next connection.</summary>
         public TcpClient Accept(TcpListener listener)
@@ -52,9 +40,9 @@ public class TcpDecoderTests
         /// it connects again (after the decoder left) ends the process, as the connect's completion sets
         /// the wait handle TcpChannel has already disposed.
         /// </summary>
-        public void Dispose()
+        public override void Dispose()
         {
-            plugin.Dispose();
+            base.Dispose();
             decoders.ForEach(decoder => decoder.Close());
         }
     }

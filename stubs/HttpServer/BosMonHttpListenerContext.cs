@@ -64,7 +64,8 @@ namespace HttpServer
             {
                 var charset = RequestContentType.CharSet;
                 var encoding = string.IsNullOrEmpty(charset) ? Encoding.UTF8 : Encoding.GetEncoding(charset);
-                using (var reader = new StreamReader(context.Request.InputStream, encoding))
+                // The stream stays open: closing it would drop the kept-alive connection.
+                using (var reader = new StreamReader(context.Request.InputStream, encoding, false, 1024, true))
                     body = reader.ReadToEnd();
             }
             return body;
