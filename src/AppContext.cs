@@ -25,6 +25,8 @@ public partial class AppContext
 
     private readonly TelegramInputProvider4 avIoProvider;
 
+    private readonly TelegramInputProvider webInputProvider;
+
     /// <summary>
     /// The sources' timers; its timer runs while a callback is registered.
     /// </summary>
@@ -35,6 +37,7 @@ public partial class AppContext
         this.plugin = plugin;
         providers.Add(inputProvider = new SettingsProvider(this));
         providers.Add(avIoProvider = new TelegramInputProvider4(this));
+        providers.Add(webInputProvider = new TelegramInputProvider(this));
     }
 
     /// <summary>
@@ -124,8 +127,18 @@ public partial class AppContext
                 return new TelegramSocketChannel(this, tcpSettings);
             case RangeAlarmPrefs rangeAlarmPrefs:
                 return new WebSocketInChannel(this, rangeAlarmPrefs);
+            case ConfigTemplate webSettings:
+                return new ChannelSource(this, webSettings, webInputProvider);
         }
         return null;
+    }
+
+    /// <summary>
+    /// The web input channels' sources.
+    /// </summary>
+    internal IEnumerable<ChannelSource> GetInChannels()
+    {
+        return sources.OfType<ChannelSource>();
     }
 
     /// <summary>
