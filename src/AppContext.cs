@@ -23,6 +23,13 @@ public class AppContext
 
     private readonly SettingsProvider inputProvider;
 
+    private readonly TelegramInputProvider2 provider;
+
+    /// <summary>
+    /// Streams every telegram to the accounts that ask; its router keeps the last 1000 for replay.
+    /// </summary>
+    private readonly ChunkedTelegramPage chunkedPage;
+
     /// <summary>
     /// The sources' timers; its timer runs while a callback is registered.
     /// </summary>
@@ -32,6 +39,8 @@ public class AppContext
     {
         this.plugin = plugin;
         providers.Add(inputProvider = new SettingsProvider(this));
+        providers.Add(provider = new TelegramInputProvider2(this));
+        chunkedPage = new ChunkedTelegramPage(this, new RequestRouter(1000));
     }
 
     /// <summary>
@@ -40,6 +49,11 @@ public class AppContext
     internal static ITelegramEventProcessor GetTelegramSources()
     {
         return TelegramNetIOPlugin.GetInstance().PluginHost.GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor;
+    }
+
+    internal TelegramInputProvider2 GetProvider()
+    {
+        return provider;
     }
 
     internal SettingsProvider GetInputProvider()
@@ -78,6 +92,7 @@ public class AppContext
         settings = new AppConfiguration(plugin.ConfigurationStorage);
         foreach (ITelegramInputProvider provider in providers)
             GetPluginHost().RegisterInputProvider(provider);
+        chunkedPage.Register(GetWebServer());
         foreach (ChannelBase channel in settings.GetChannels())
         {
             TelegramSourceBase source = CreateSource(channel);
@@ -91,6 +106,8 @@ public class AppContext
     {
         foreach (TelegramSourceBase source in sources.ToArray())
             DetachSource(source);
+        chunkedPage.FlushChannels();
+        chunkedPage.Unregister();
         foreach (ITelegramInputProvider provider in providers)
             GetPluginHost().UnregisterInputProvider(provider);
         return Task.CompletedTask;
@@ -103,6 +120,8 @@ public class AppContext
     {
         if (channel is SettingsData tcpSettings)
             return new TelegramSocketChannel(this, tcpSettings);
+        if (channel is MonitorSettingsTemplate streamSettings)
+            return new TelegramStreamChannel(this, streamSettings);
         return null;
     }
 
@@ -150,10 +169,12 @@ public class AppContext
     }
 
     /// <summary>
-    /// Every telegram a source raises goes to the host's telegram processor.
+    /// Every telegram a source raises goes to the host's telegram processor, and to every account on
+    /// the chunked page.
     /// </summary>
     private void OnTelegram(TelegramSourceBase source, BosMon.Data.Telegrams.ITelegram telegram)
     {
         (GetPluginHost().GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor)?.ProcessTelegram(source, telegram);
+        chunkedPage.PublishTelegram(source.Id, GetPluginHost().GetAccessManager().Accounts.Get<BosMon.UserManagement.IUserName>().ToArray(), telegram);
     }
 }

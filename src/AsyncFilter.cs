@@ -2,6 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Asynchronous include-or-skip test on an fx item.
+/// Asynchronous include-or-skip test on a TelegramMessage item.
 /// </summary>
-internal delegate Task<bool> AsyncFilter(fq.fx item, CancellationToken cancellationToken);
+internal delegate Task<bool> AsyncFilter(ChunkedTelegramPage.TelegramMessage item, CancellationToken cancellationToken);

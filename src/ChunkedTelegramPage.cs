@@ -98,7 +98,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
     /// </summary>
     /// <param name="names">The receivers of a telegram.</param>
     /// <param name="login">The login name of the channel.</param>
-    private bool UserMatchesUsersOrUsergroups(IUserName[] names, string login)
+    internal static bool UserMatchesUsersOrUsergroups(IUserName[] names, string login)
     {
         // A null receiver list or login never matches.
         if (names == null || login == null) return false;
@@ -304,6 +304,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
                                 }
                                 v.SetLastTelegram(tm);
                                 v.GetMessageQueue().Enqueue(convertedXmlData);
+                                v.CompletionSource.TrySetResult(true);
                             }
                         }
 
@@ -488,7 +489,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
 
             try
             {
-                await httpResponse.RespondChunkedAsync(global::Loc.Instance.TXT("UMLAUTS_TEXT_RESPONSE") + (cargs.NumericTags ? global::Loc.Instance.LOCALIZE("XML_SERIALIZED_TELEGRAM_HEADER_XML_TAG_VERSION_100") : global::Loc.Instance.LOCALIZE("XML_SERIALIZED_TELEGRAM_HEADER_XML_STANDARD")) + global::Loc.Instance.TXT("XML_SERIALIZED_TELEGRAM_HEADER_END"), global::Loc.Instance.TXT("UMLAUTS_TEXT_RESPONSE"), ct).ConfigureAwait(false);
+                await httpResponse.RespondChunkedAsync(XML_HELLO + (cargs.NumericTags ? global::Loc.Instance.LOCALIZE("XML_SERIALIZED_TELEGRAM_HEADER_XML_TAG_VERSION_100") : global::Loc.Instance.LOCALIZE("XML_SERIALIZED_TELEGRAM_HEADER_XML_STANDARD")) + global::Loc.Instance.TXT("XML_SERIALIZED_TELEGRAM_HEADER_END"), global::Loc.Instance.TXT("UMLAUTS_TEXT_RESPONSE"), ct).ConfigureAwait(false);
 
                 await SendTelegramsInChunkedMode(httpResponse, ch, ct).ConfigureAwait(false);
 
@@ -511,6 +512,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
                     // Index 0 means the client closed the connection, which ends the loop.
                     if (idx != 1)
                         break;
+                    waiters[1] = ch.Rearm();
 
                     string str;
                     while (ch.GetMessageQueue().Dequeue(out str))
@@ -518,6 +520,8 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
                         await httpResponse.RespondChunkedAsync(Encoding.UTF8.GetBytes(str), global::Loc.Instance.TXT("UMLAUTS_TEXT_RESPONSE"), ct).ConfigureAwait(false);
                         loggingHost.AddMessage(MessageType.INFO, global::Loc.Instance.LOCALIZE("HTTP_TELEGRAMCHUNKED_LOG_SEND_SUCCESS_GENERAL_LOG") + httpResponse.Username + global::Loc.Instance.LOCALIZE("HTTP_TELEGRAMCHUNKED_LOG_IP") + IPAddressEx.ToString(httpResponse.Request.RemoteEndPoint.Address) + global::Loc.Instance.LOCALIZE("HTTP_TELEGRAMCHUNKED_LOG_SEND_SUCCESS_GENERAL_LOG_END"));
                     }
+                    if (ch.IsComplete())
+                        break;
                 }
             }
             finally 
@@ -623,7 +627,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         /// <summary>
         /// Completed by a publisher or by Complete to wake the request loop.
         /// </summary>
-        public readonly TaskCompletionSource<bool> CompletionSource;
+        public TaskCompletionSource<bool> CompletionSource;
 
         /// <summary>
         /// Budget of stored telegrams still to send when fetching backward; also passed as the

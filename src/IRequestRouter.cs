@@ -1,14 +1,13 @@
 using BosMon.Data.Serialization;
-using fq;
 using System.Threading;
 using System.Threading.Tasks;
 
 /// <summary>
-/// Routes fx items and sends path requests; the int and long id overloads are kept separate.
+/// Routes TelegramMessage items and sends path requests; the int and long id overloads are kept separate.
 /// </summary>
 internal interface IRequestRouter
 {
-    void Process(fx item);
+    void Process(ChunkedTelegramPage.TelegramMessage item);
 
     Task SendAsync(string path, long id, FetchOptions options, AsyncFilter filter, CancellationToken cancellationToken);
 

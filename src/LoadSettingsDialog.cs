@@ -188,7 +188,7 @@ internal sealed class LoadSettingsDialog : Form
     ///
     private void LoadSettings()
     {
-        this.nameTextBox.Text = this.settings.GetName();
+        this.nameTextBox.Text = this.settings.GetLabel();
         // Setting the controls below raises their change handlers. Those handlers set the changed
         // flag and toggle the group boxes, which is why LoadSettingsDialog_Load resets the flag
         // afterwards.
@@ -228,15 +228,15 @@ internal sealed class LoadSettingsDialog : Form
         MonitorSettingsTemplate target = new MonitorSettingsTemplate();
         if (settings != null)
         {
-            target.SetId(settings.GetId());
-            target.SetKey(settings.GetKey());
+            target.SetUniqueId(settings.GetUniqueId());
+            target.SetLastSeen(settings.GetLastSeen());
         }
         if (rangeAlarmConfiguration != null)
         {
             target.GetRangeAlarmConfiguration().Import(rangeAlarmConfiguration);
         }
         target.SetEnabled(enabledCheckBox.Checked);
-        target.SetName(nameTextBox.Text);
+        target.SetLabel(nameTextBox.Text);
         target.SetLogEnabled(logCheckBox.Checked);
         target.SetHost(hostTextBox.Text);
         // Parsing cannot fail here when called from OnOkClick, because CheckConnection has already

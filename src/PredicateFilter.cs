@@ -1,6 +1,4 @@
-using fq;
-
 /// <summary>
-/// Synchronous test on an fx item with caller-supplied state.
+/// Synchronous test on a TelegramMessage item with caller-supplied state.
 /// </summary>
-internal delegate bool PredicateFilter(fx item, object state);
+internal delegate bool PredicateFilter(ChunkedTelegramPage.TelegramMessage item, object state);

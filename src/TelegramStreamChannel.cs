@@ -11,6 +11,7 @@ using BosMon.Exceptions;
 using BosMon.Data.Telegrams;
 using DemodWaveBML.RangeAlarm;
 using TelegramNetIO;
+using InChannel = TelegramNetIO.InChannel;
 
 /// <summary>
 /// Telegram stream received from a remote BOSMON demodulator over HTTP.
@@ -64,11 +65,11 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 					ITelegram t;
 					// A telegram that fails to parse is dropped silently, but the buffer is still
 					// cleared, so the next begin marker starts fresh.
-					if (XmlTelegramFactory.TryFromXml(telegramXmlBuffer.ToString(), this.config.Id, out t, true, false))
+					if (XmlTelegramFactory.TryFromXml(telegramXmlBuffer.ToString(), this.config.GetUniqueId(), out t, true, false))
 					{
 						// The last receive time is updated only for telegrams that parse, before
 						// handlers run.
-						this.config.LastRxMessageTime = t.Timestamp;
+						this.config.SetLastSeen(t.Timestamp);
 						TelegramReceived(this, new TelegramEventArgs2(t));
 					}
 
@@ -196,7 +197,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 
 	public MonitorSettingsTemplate GetConfig() { return this.config; }
 	protected void SetConfig(MonitorSettingsTemplate cfg) { this.config = cfg; }
-	ChannelBase IConnectionEvents.GetProvider() { return GetConfig(); }
+	ChannelBase IConnectionEvents.GetSettings() { return GetConfig(); }
 #region overriden public members
 	public override void AddTelegramReceivedHandler(EventHandler<TelegramEventArgs2> handler)
 	{
@@ -210,17 +211,17 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 
 	public override bool GetEnabled()
 	{
-		return this.config.Enabled;
+		return this.config.IsEnabled();
 	}
 
 	protected override void SetEnabled(bool value)
 	{
-		this.config.Enabled = value;
+		this.config.SetEnabled(value);
 	}
 
 		public override int Id
 		{
-			get { return this.config.Id; }
+			get { return this.config.GetUniqueId(); }
 		}
 
 		public override string SourceName
@@ -230,7 +231,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 
 		public override string Description
 		{
-			get { return this.config.Name; }
+			get { return this.config.GetLabel(); }
 		}
 
 		public override ITelegramInputProvider Provider
@@ -240,9 +241,9 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 
 		public override string MonitoredSourceGroupName { get { return "Demodulator"; } }
 
-		public override int MonitoredSourceId { get { return this.config.Id; } }
+		public override int MonitoredSourceId { get { return this.config.GetUniqueId(); } }
 
-		public override string MonitoredSourceName { get { return this.config.Name; } }
+		public override string MonitoredSourceName { get { return this.config.GetLabel(); } }
 #endregion
 
 		/// <summary>
@@ -255,9 +256,9 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 
 			if (this.config.GetReloadOnChange())
 			{
-				if (this.config.GetSinceTimestamp() > 0)
+				if (this.config.GetLastSeen() > 0)
 				{
-					ret += string.Format("&since={0}", Misc.ConvertToUnixTimestampMilli(this.config.GetSinceTimestamp(), false) + 1);
+					ret += string.Format("&since={0}", Misc.ConvertToUnixTimestampMilli(this.config.GetLastSeen(), false) + 1);
 				}
 				else
 				{
@@ -282,8 +283,8 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 			}
 
 			// The string is built as scheme, host, ':' and then the value used as the port.
-			string connectionString = string.Format(@"{0}{1}:{2}", this.config.GetLogEnabled() ? @"wss://" : @"ws://", this.config.GetHost(), this.config.GetRepeatCount());
-			switch (this.config.GetConnectionProtocol())
+			string connectionString = string.Format(@"{0}{1}:{2}", this.config.GetLogEnabled() ? @"https://" : @"http://", this.config.GetHost(), this.config.GetRepeatCount());
+			switch (this.config.GetMode())
 			{
 				case ChannelBase.AlarmState.HTTP:
 				connectionString += string.Format(@"{0}{1}", this.config.GetOutputPath(), ret);
@@ -345,7 +346,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 
 	private void signalComThreadAccessReq(string msg)
 	{
-		ChangeState(this, InChannel.InChannelState.Connecting, string.Format(@"Trying to connect to {0}. Trying it again in a few moments. {1}", config.Name, msg));
+		ChangeState(this, InChannel.InChannelState.Connecting, string.Format(@"Trying to connect to {0}. Trying it again in a few moments. {1}", config.GetLabel(), msg));
 	}
 
 	private void signalComThreadAccessReq()
@@ -399,9 +400,9 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 			}
 			this.receiverThreadSignal.Set();//wake comTread from wait()
 
-			BosMonLog.WriteLine(LogSeverity.Debug, "InChannel", "BOSMON Receiver " + this.config.Name, "Stopping...");
+			BosMonLog.WriteLine(LogSeverity.Debug, "InChannel", "BOSMON Receiver " + this.config.GetLabel(), "Stopping...");
 			thread.Join(); //wait for thread to stop gracefully
-			BosMonLog.WriteLine(LogSeverity.Debug, "InChannel", "BOSMON Receiver " + this.config.Name, "Stopped.");
+			BosMonLog.WriteLine(LogSeverity.Debug, "InChannel", "BOSMON Receiver " + this.config.GetLabel(), "Stopped.");
 		}
 	}
 
