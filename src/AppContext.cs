@@ -27,6 +27,13 @@ public partial class AppContext
 
     private readonly TelegramInputProvider webInputProvider;
 
+    private readonly TelegramInputProvider2 provider;
+
+    /// <summary>
+    /// Streams every telegram to the accounts that ask; its router keeps the last 1000 for replay.
+    /// </summary>
+    private readonly ChunkedTelegramPage chunkedPage;
+
     /// <summary>
     /// The sources' timers; its timer runs while a callback is registered.
     /// </summary>
@@ -38,6 +45,8 @@ public partial class AppContext
         providers.Add(inputProvider = new SettingsProvider(this));
         providers.Add(avIoProvider = new TelegramInputProvider4(this));
         providers.Add(webInputProvider = new TelegramInputProvider(this));
+        providers.Add(provider = new TelegramInputProvider2(this));
+        chunkedPage = new ChunkedTelegramPage(this, new RequestRouter(1000));
     }
 
     /// <summary>
@@ -46,6 +55,11 @@ public partial class AppContext
     internal static ITelegramEventProcessor GetTelegramSources()
     {
         return TelegramNetIOPlugin.GetInstance().PluginHost.GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor;
+    }
+
+    internal TelegramInputProvider2 GetProvider()
+    {
+        return provider;
     }
 
     internal SettingsProvider GetInputProvider()
@@ -92,6 +106,7 @@ public partial class AppContext
         settings = new AppConfiguration(plugin.ConfigurationStorage);
         foreach (ITelegramInputProvider provider in providers)
             GetPluginHost().RegisterInputProvider(provider);
+        chunkedPage.Register(GetWebServer());
         foreach (ChannelBase channel in settings.GetChannels())
         {
             TelegramSourceBase source = CreateSource(channel);
@@ -111,6 +126,8 @@ public partial class AppContext
         StopTelegramIO();
         foreach (TelegramSourceBase source in sources.ToArray())
             DetachSource(source);
+        chunkedPage.FlushChannels();
+        chunkedPage.Unregister();
         foreach (ITelegramInputProvider provider in providers)
             GetPluginHost().UnregisterInputProvider(provider);
         return Task.CompletedTask;
@@ -129,6 +146,8 @@ public partial class AppContext
                 return new WebSocketInChannel(this, rangeAlarmPrefs);
             case ConfigTemplate webSettings:
                 return new ChannelSource(this, webSettings, webInputProvider);
+            case MonitorSettingsTemplate streamSettings:
+                return new TelegramStreamChannel(this, streamSettings);
         }
         return null;
     }
@@ -185,10 +204,12 @@ public partial class AppContext
     }
 
     /// <summary>
-    /// Every telegram a source raises goes to the host's telegram processor.
+    /// Every telegram a source raises goes to the host's telegram processor, and to every account on
+    /// the chunked page.
     /// </summary>
     private void OnTelegram(TelegramSourceBase source, BosMon.Data.Telegrams.ITelegram telegram)
     {
         (GetPluginHost().GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor)?.ProcessTelegram(source, telegram);
+        chunkedPage.PublishTelegram(source.Id, GetPluginHost().GetAccessManager().Accounts.Get<BosMon.UserManagement.IUserName>().ToArray(), telegram);
     }
 }
