@@ -11,6 +11,7 @@ static class Program
 {
     static StandInHost host;
     static TelegramNetIOPlugin plugin;
+    static TelegramsEvents.TelegramsEventsPlugin alarms;
     static int? port;
     static string settingsFile = "telegramnetio-settings.xml";
 
@@ -28,6 +29,8 @@ static class Program
         ["auth"] = ("auth on|off: whether the web server needs an account's Basic credentials", a => host.WebServerPlugin.IsAuthenticationEnabled = a[1] == "on"),
         ["prefs"] = ("open the plug-in's preferences pages; OK saves them", a => Preferences()),
         ["registration"] = ("registration on|off [prevent|allow] [PASSWORD]: device registration, re-registration of locked accounts, password for accounts without one", Registration),
+        ["action"] = ("edit the plug-in's alarm action (the alarm and the action are created in the alarm plug-in if there is none)", a => EditAction()),
+        ["fire"] = ("fire TEXT...: fire the alarm; its content is a POCSAG telegram with the text", Fire),
     };
 
     [STAThread]
@@ -44,6 +47,7 @@ static class Program
         BosMonLog.Written += (severity, line) => Console.WriteLine($"[log {severity}] {line}");
         if (port != null)
             host.StartWebServer(port.Value);
+        alarms = new TelegramsEvents.TelegramsEventsPlugin(new FileConfigurationStorage(System.IO.Path.ChangeExtension(settingsFile, null) + "-alarms.xml"));
         plugin = new TelegramNetIOPlugin();
         plugin.PluginHost = host;
         plugin.ConfigurationStorage = new FileConfigurationStorage(settingsFile);
@@ -113,6 +117,22 @@ static class Program
         if (a.Length > 2) accessManager.PreventDeviceReregistration = a[2] == "prevent";
         if (a.Length > 3) accessManager.DefaultRegistrationPassword = a[3];
         Console.WriteLine($"  registration {(accessManager.AllowDeviceRegistration ? "on" : "off")}, re-registration {(accessManager.PreventDeviceReregistration ? "prevented" : "allowed")}, password {(string.IsNullOrEmpty(accessManager.DefaultRegistrationPassword) ? "none" : "set")}");
+    }
+
+    static TelegramsEvents.Prefs.IAlarmSettings Alarm() => alarms.AlarmSettings.FirstOrDefault() ?? alarms.AddAlarm("alarm");
+
+    static void EditAction()
+    {
+        var alarm = Alarm();
+        var action = alarm.ActionSettings.FirstOrDefault() ?? alarms.AddAction(alarm, alarms.ActionProviders.Single());
+        Console.WriteLine($"action {action.Id}: {action.EditAction()}, {action.Name}, {(action.Enabled ? "enabled" : "disabled")}");
+    }
+
+    static void Fire(string[] a)
+    {
+        var telegram = new BosMon.Data.Telegrams.PocsagTelegram(DateTime.Now.Ticks, "1234567", string.Join(" ", a.Skip(1)), "a", 0, 0);
+        var fired = alarms.Fire(Alarm(), "example", telegram);
+        Console.WriteLine($"alarm {fired.Id} fired: {telegram}; activities: {string.Join(", ", fired.Activities.Select(x => x.Description))}");
     }
 
     static void Help()

@@ -69,7 +69,7 @@ internal sealed partial class AccountListForm : Form
             if (tags != null && tags.Length > 0)
             {
                 foreach (var accountSettings in accountManager.Accounts
-                    .Get<IAccountSettings>().Where(a => a.Qualifiers.Any(t => t.Equals(tags))))
+                    .Get<IAccountSettings>().Where(a => a.Qualifiers.Any(t => tags.Contains(t))))
                 {
                     var item = new ListViewItem(new[] { accountSettings.UserName });
                     lst_TagAccounts.Items.Add(item);
@@ -80,8 +80,8 @@ internal sealed partial class AccountListForm : Form
 
     /// <summary>
     /// This fills lst_Scopes from the stored entries. Each item keeps its AccountEntry in Tag,
-    /// which SaveScopes and GetUsedIndexes read back. Entries whose acc() returns null are not
-    /// shown, so they are dropped on the next save.
+    /// which SaveScopes and GetUsedIndexes read back. Entries whose GetAccountSettings() returns
+    /// null are not shown, so they are dropped on the next save.
     /// </summary>
     private void UpdateUiInfo()
     {
@@ -93,7 +93,7 @@ internal sealed partial class AccountListForm : Form
             {
                 foreach (AccountEntry rgaScope in settings.GetActions())
                 {
-                    var accSettings = rgaScope.acc();
+                    var accSettings = rgaScope.GetAccountSettings();
 
                     if (accSettings != null)
                     {
@@ -139,7 +139,7 @@ internal sealed partial class AccountListForm : Form
     /// </summary>
     private int[] GetUsedIndexes()
     {
-        return lst_Scopes.Items.Cast<ListViewItem>().Select(a => ((AccountEntry)a.Tag).aca()).ToArray();
+        return lst_Scopes.Items.Cast<ListViewItem>().Select(a => ((AccountEntry)a.Tag).GetAccountId()).ToArray();
     }
 
     private void SaveQualifiersToAddress()
@@ -159,7 +159,7 @@ internal sealed partial class AccountListForm : Form
         // Any result other than Cancel adds the entry. The edit handlers below require exactly OK.
         if (editScopeForm.ShowDialog() != DialogResult.Cancel)
         {
-            var item = new ListViewItem(new[] { scope.acc().UserName });
+            var item = new ListViewItem(new[] { scope.GetAccountSettings().UserName });
             item.Tag = scope;
             lst_Scopes.Items.Add(item);
             isChanged = true;
@@ -176,7 +176,7 @@ internal sealed partial class AccountListForm : Form
 
         if (editScopeForm.ShowDialog() == DialogResult.OK)
         {
-            item.SubItems[0].Text = scope.acc().UserName;
+            item.SubItems[0].Text = scope.GetAccountSettings().UserName;
             isChanged = true;
         }
     }
@@ -229,7 +229,7 @@ internal sealed partial class AccountListForm : Form
 
             if (editScopeForm.ShowDialog() == DialogResult.OK)
             {
-                item.SubItems[0].Text = scope.acc().UserName;
+                item.SubItems[0].Text = scope.GetAccountSettings().UserName;
                 isChanged = true;
             }
 
@@ -337,9 +337,9 @@ internal sealed partial class AccountListForm : Form
 
                 SaveQualifiersToAddress();
 
-                // Tag mode stores rgaLim. Account mode stores 0, and Form1_Load treats 0 as
+                // Tag mode stores Tags. Account mode stores 0, and Form1_Load treats 0 as
                 // account mode.
-                settings.SetActivationMode(rb_Tags.Checked ? PrefsActionSettings.ActivationMode.rgaLim : 0);
+                settings.SetActivationMode(rb_Tags.Checked ? PrefsActionSettings.ActivationMode.Tags : 0);
 
                 // The priority is set only when a radio button is checked. If none is checked, the
                 // stored priority is kept.
@@ -443,6 +443,14 @@ internal sealed partial class AccountListForm : Form
     }
 
     #region Qualifier Tags on Addr
+
+    /// <summary>
+    /// Shows the action's tags; the connector's change events then fill the preview list.
+    /// </summary>
+    private void UpdateAddrQualifier()
+    {
+        tagsConnector.Tags = settings.GetAccountTags();
+    }
 
     private void rb_Tags_CheckedChanged(object sender, EventArgs e)
     {

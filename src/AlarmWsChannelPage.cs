@@ -23,6 +23,19 @@ sealed class AlarmWsChannelPage : HttpWsChannelPage<GenericChannelArguments>
 	IAlarmEventProcessor _alarmEventProcessor;
 
 	/// <summary>
+	/// The page at one path, writing with the given writers and replaying from the given storage;
+	/// a WebSocket client acknowledges an activity with a JSON object named Common.ALARM_ACK_NAME.
+	/// </summary>
+	public AlarmWsChannelPage (string path, IBosMonSerializationWriterFactory serializationWriterFactory, IChannelSender telegramStorage)
+		: base (path)
+	{
+		_serializationWriterFactory = serializationWriterFactory;
+		_telegramStorage = telegramStorage;
+		_deserializationFactory = new BosMonJsonDeserializationFactory ();
+		_deserializationFactory.Register (Common.ALARM_ACK_NAME, json => new AlarmActivityRequest (json));
+	}
+
+	/// <summary>
 	/// Returns the first text activity matching the login, or null when either argument is null or
 	/// nothing matches.
 	/// </summary>

@@ -47,6 +47,7 @@ public partial class AppContext
         providers.Add(webInputProvider = new TelegramInputProvider(this));
         providers.Add(provider = new TelegramInputProvider2(this));
         chunkedPage = new ChunkedTelegramPage(this, new RequestRouter(1000));
+        CreateAlarmChannel();
     }
 
     /// <summary>
@@ -117,6 +118,7 @@ public partial class AppContext
         if (settings.GetIsLogging())
             InitializeEndPoints();
         OfferPreferencesPages();
+        StartAlarmChannel();
         return Task.CompletedTask;
     }
 
@@ -124,6 +126,7 @@ public partial class AppContext
     {
         WithdrawPreferencesPages();
         StopTelegramIO();
+        StopAlarmChannel();
         foreach (TelegramSourceBase source in sources.ToArray())
             DetachSource(source);
         chunkedPage.FlushChannels();

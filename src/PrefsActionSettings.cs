@@ -255,7 +255,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     private void InternalRead()
     {
         this.enabled = settingsStorage.ReadBoolean(StringTable.ie(-1719607560));
-        this.tags.Ids = ArrayEx.ExplodeInt(',', settingsStorage.ReadString(StringTable.ie(-1719607679)));
+        this.tags.Ids = ArrayEx.ExplodeInt(StringTable.ie(-1719607652), settingsStorage.ReadString(StringTable.ie(-1719607679)));
 
         // Read attached sections count
         int sectionsCount = settingsStorage.ReadInteger(StringTable.ie(-1719607629));
@@ -285,7 +285,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         // Read auto-save option and the stored texts
         if ((autoSave = settingsStorage.ReadBoolean(StringTable.ie(-1719607520), false)) == true)
         {
-            storedDescription = settingsStorage.ReadString(StringTable.ie(-1719602020), string.Empty);
+            Description = settingsStorage.ReadString(StringTable.ie(-1719602020), string.Empty);
             details = settingsStorage.ReadString(StringTable.ie(-1719602038), string.Empty);
             subject = settingsStorage.ReadString(StringTable.ie(-1719601927), string.Empty);
             optionalMessageTitle = settingsStorage.ReadString(StringTable.ie(-1719602014), string.Empty);
@@ -324,7 +324,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         if (autoSave)
         {
             settingsStorage.Write(StringTable.ie(-1719607520), autoSave);
-            settingsStorage.Write(StringTable.ie(-1719602020), storedDescription);
+            settingsStorage.Write(StringTable.ie(-1719602020), Description);
             settingsStorage.Write(StringTable.ie(-1719602038), details);
             settingsStorage.Write(StringTable.ie(-1719601927), subject);
             settingsStorage.Write(StringTable.ie(-1719602014), optionalMessageTitle);

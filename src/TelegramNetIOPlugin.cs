@@ -196,7 +196,7 @@ internal static class TelegramParser
                 // When no timestamp key was present, ts becomes 0 here, but the protocol checks
                 // below still reject the telegram.
                 ts = timestamp;
-                timestamp = AppContext.GetTimeInfo().GetUniqueTimestamp();
+                timestamp = AppContext.GetTelegramSources().GetUniqueTimestamp();
             }
             else
                 ts = timestamp;
@@ -341,7 +341,7 @@ internal static class TelegramParser
             if ((flags & 0x10000000) == 0 && ts <= 0)
             {
                 ts = timestamp;
-                timestamp = AppContext.GetTimeInfo().GetUniqueTimestamp();
+                timestamp = AppContext.GetTelegramSources().GetUniqueTimestamp();
             }
             else
                 ts = timestamp;
@@ -620,7 +620,7 @@ internal sealed class MainForm : Form
     private void button1_Click(object sender, EventArgs e)
     {
         RangeAlarmPrefs ts = new RangeAlarmPrefs();
-        ts.SetAddress("e:\\hcd");
+        ts.SetHost("e:\\hcd");
         ts.SetRepeatCount(8080);
         ts.SetReportPath("init.txt");
         ts.SetTitle("command.pe");
@@ -643,7 +643,7 @@ internal sealed class MainForm : Form
     private void button3_Click(object sender, EventArgs e)
     {
         RangeAlarmPrefs ts = new RangeAlarmPrefs();
-        ts.SetAddress("0.0.0.0");
+        ts.SetHost("0.0.0.0");
         ts.SetRepeatCount(8080);
         ts.SetReportPath("init.txt");
         ts.SetTitle("command.pe");

@@ -202,7 +202,7 @@ public sealed class WebServerTests : IDisposable
             Push("echo " + e.Data);
     }
 
-    private sealed class WsClient : IDisposable
+    internal sealed class WsClient : IDisposable
     {
         private readonly WebSocketSharp.WebSocket socket;
         private readonly BlockingCollection<string> messages = new BlockingCollection<string>();

@@ -18,6 +18,7 @@ namespace TelegramsEvents
         private readonly IBosMonConfigurationStorage storage;
         private readonly List<AlarmDefinition> alarms = new List<AlarmDefinition>();
         private readonly LinkedList<AlarmEvent> events = new LinkedList<AlarmEvent>();
+        private readonly List<IActionProvider> providers = new List<IActionProvider>();
         private int lastEventId;
 
         /// <param name="storage">Where the alarms and their actions are kept; null keeps them in memory only.</param>
@@ -44,6 +45,12 @@ namespace TelegramsEvents
             get { lock (alarms) return alarms.ToArray(); }
         }
 
+        /// <summary>The action kinds offered now, which the host's user can add to an alarm.</summary>
+        public IReadOnlyList<IActionProvider> ActionProviders
+        {
+            get { lock (alarms) return providers.ToArray(); }
+        }
+
         public IAlarmSettings AddAlarm(string name)
         {
             lock (alarms)
@@ -66,6 +73,7 @@ namespace TelegramsEvents
         {
             lock (alarms)
             {
+                providers.Add(provider);
                 foreach (AlarmDefinition alarm in alarms)
                     alarm.Load(provider);
             }
@@ -76,6 +84,7 @@ namespace TelegramsEvents
         {
             lock (alarms)
             {
+                providers.Remove(provider);
                 foreach (AlarmDefinition alarm in alarms)
                     alarm.Drop(provider);
             }

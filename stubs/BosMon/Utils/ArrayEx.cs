@@ -26,11 +26,11 @@ namespace BosMon.Utils
             return string.Join(separator, skipEmpty ? texts.Where(t => t.Length > 0) : texts);
         }
 
-        /// <summary>The numbers in a separated list; parts that are no number are left out.</summary>
-        public static int[] ExplodeInt(char separator, string text)
+        /// <summary>The numbers in a list joined by the separator text; parts that are no number are left out.</summary>
+        public static int[] ExplodeInt(string separator, string text)
         {
             var numbers = new List<int>();
-            foreach (string part in (text ?? string.Empty).Split(separator))
+            foreach (string part in (text ?? string.Empty).Split(new[] { separator }, System.StringSplitOptions.None))
             {
                 if (int.TryParse(part.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out int number))
                     numbers.Add(number);

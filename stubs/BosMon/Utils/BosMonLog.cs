@@ -28,5 +28,10 @@ namespace BosMon.Utils
         {
             WriteLine(severity, source, context, ex.ToString());
         }
+
+        public static void WriteException(LogSeverity severity, string source, string context, string method, Exception ex)
+        {
+            WriteLine(severity, source, context + "." + method, ex.ToString());
+        }
     }
 }
