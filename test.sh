@@ -7,9 +7,11 @@ dotnet build TelegramNetIO.sln -nologo -v q || exit 1
 out=tests/bin/Debug/net48
 run=(mono "$out/xunit.console.exe" "$out/TelegramNetIO.Tests.dll" -parallel none)
 [ -z "$DISPLAY" ] && run=(xvfb-run -a "${run[@]}")
-"${run[@]}" 2>&1 | tee /tmp/telegramnetio-tests.log
+log=$(mktemp)
+"${run[@]}" 2>&1 | tee "$log"
 rc=$?
-summary=$(grep -E "Total: [0-9]+" /tmp/telegramnetio-tests.log | tail -1)
+summary=$(grep -E "Total: [0-9]+" "$log" | tail -1)
+rm -f "$log"
 total=$(sed -E 's/.*Total: ([0-9]+).*/\1/' <<<"$summary")
 failed=$(sed -E 's/.*Failed: ([0-9]+).*/\1/' <<<"$summary")
 errors=$(sed -E 's/.*Errors: ([0-9]+).*/\1/' <<<"$summary")

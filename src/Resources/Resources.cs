@@ -1,8 +1,14 @@
 namespace TelegramNetIO.Resources
 {
-    /// <summary>Resource strings of the web input channel: provider names, request arguments, media types and the 400 messages.</summary>
-    internal static partial class Resources
+    /// <summary>The plug-in's resource strings.</summary>
+    internal static class Resources
     {
+        // The storage keys of the channel settings.
+        public const string strHTTPAPIHostPersistence = "HttpApi.Host";
+        public const string strHTTPAPIPortPersistence = "HttpApi.Port";
+        public const string strHTTPAPIEnabledPersistence = "HttpApi.Enabled";
+
+        // The web input channel: provider names, request arguments, media types and the 400 messages.
         public const string strAPIName = "Web Server";
         public const string strAPICategory = "Network";
 
@@ -35,5 +41,22 @@ namespace TelegramNetIO.Resources
         public const string HttpBadRequestWebSocketNotJsonCanceling = "The message is not a JSON telegram; the connection is closed.";
         public const string HttpBadRequestBosMonNotCompatVersion = "The telegram type is not supported by this version.";
         public const string HttpInternalServerErrorWhileParsing = "Internal error while parsing the request.";
+
+        // The keys of a stored mobile event, the same AlarmEventWrapper writes.
+        public const string strStoredEvent = "me";
+        public const string strStoredEventCode = "1";
+        public const string strStoredEventId = "i";
+        public const string strStoredEventIdCode = "Id";
+        public const string strStoredEventSpeech = "s";
+        public const string strStoredEventSpeechCode = "Speech";
+        public const string strStoredEventRingtone = "n";
+        public const string strStoredEventRingtoneCode = "Ringtone";
+        public const string strStoredEventDescription = "d";
+        public const string strStoredEventDescriptionCode = "Description";
+        public const string strStoredEventFlags = "flags";
+        public const string strStoredEventFlagsCode = "Flags";
+        public const string strStoredEventResponse = "r";
+        public const string strStoredEventResponseCode = "Response";
+        public const string strStoredEventContent = "t";
     }
 }
