@@ -1,7 +1,7 @@
 // Stand-in for the host program itself: its one event processor. It keeps the registered telegram
 // sources, hands out unique timestamps, and for every telegram a source hands over adds the
 // descriptions, writes it with its source to the host's log and raises TelegramEvent (sender: the
-// source). Partial, so that other processor contracts of the host can be added in files of their own.
+// source). It also answers for the alarm plug-in's activities.
 using AddTelegramDescriptions;
 using BosMon.Data;
 using BosMon.Data.Processors;
@@ -9,10 +9,11 @@ using BosMon.Data.Telegrams;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using TelegramsEvents;
 
 namespace BosMon.Host
 {
-    public partial class StandInEventProcessor : ITelegramEventProcessor
+    public class StandInEventProcessor : ITelegramEventProcessor, IAlarmEventProcessor
     {
         private readonly Action<string> log;
         private readonly TelegramSourceCollection sources = new TelegramSourceCollection();
@@ -36,6 +37,11 @@ namespace BosMon.Host
             AddTelegramDescriptionsPlugin.AddDescription(telegram);
             log("telegram from " + source?.SourceName + ": " + telegram);
             TelegramEvent?.Invoke(source, new TelegramEventArgs(telegram));
+        }
+
+        public bool TryGetAlarmActivity<T>(int id, out T activity) where T : AlarmEventActivity
+        {
+            return TelegramsEventsPlugin.GetInstance().TryGetAlarmActivity(id, out activity);
         }
     }
 

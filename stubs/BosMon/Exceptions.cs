@@ -21,4 +21,21 @@ namespace BosMon.Exceptions
         public BosMonInternalException() { }
         public BosMonInternalException(string message) : base(message) { }
     }
+
+    public class BosMonArgumentException : BosMonException
+    {
+        public BosMonArgumentException() { }
+        public BosMonArgumentException(string message) : base(message) { }
+    }
+
+    public class BosMonFormatException : BosMonException
+    {
+        public BosMonFormatException() { }
+    }
+
+    public class BosMonIOException : BosMonException
+    {
+        public BosMonIOException() { }
+        public BosMonIOException(string message) : base(message) { }
+    }
 }

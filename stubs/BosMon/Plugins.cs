@@ -1,8 +1,13 @@
 // Stand-in for the host program's API (plug-in contract): only the members the plug-in calls.
 using BosMon.Data;
 using BosMon.Data.Processors;
+using BosMon.Gui;
 using BosMon.Prefs;
+using BosMon.UserManagement;
 using BosMon.Utils;
+using HttpServer;
+using System;
+using System.Collections.Generic;
 
 namespace BosMon.Plugins
 {
@@ -27,7 +32,7 @@ namespace BosMon.Plugins
         void StopPlugin();
     }
 
-    public partial interface IBosMonHost
+    public interface IBosMonHost
     {
         void AddMessage(MessageType type, string message);
 
@@ -35,5 +40,18 @@ namespace BosMon.Plugins
         IEventProcessor GetEventProcessor(string name);
 
         IMonitoredSourcesManager GetMonitoredSources();
+
+        IBosMonWebServer GetWebServer();
+
+        AccessManager GetAccessManager();
+
+        void RegisterInputProvider(ITelegramInputProvider provider);
+
+        void UnregisterInputProvider(ITelegramInputProvider provider);
+
+        /// <summary>Offers a page; the host creates it each time its preferences dialog opens.</summary>
+        void RegisterPreferencesPage(string title, Func<IPreferencesUserControl> createPage);
+
+        void UnregisterPreferencesPage(string title);
     }
 }

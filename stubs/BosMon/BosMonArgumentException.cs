@@ -1,9 +1,0 @@
-// Stand-in for the host program's API (exceptions): only the members the plug-in calls.
-namespace BosMon.Exceptions
-{
-    public class BosMonArgumentException : BosMonException
-    {
-        public BosMonArgumentException() { }
-        public BosMonArgumentException(string message) : base(message) { }
-    }
-}
