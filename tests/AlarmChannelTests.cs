@@ -9,7 +9,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -37,11 +36,7 @@ public sealed class AlarmChannelTests : IDisposable
 
     public AlarmChannelTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        host.StartWebServer(port);
+        int port = RunningPlugin.StartWebServer(host);
         baseUrl = "http://127.0.0.1:" + port + "/alarmchannel";
         var accounts = host.GetAccessManager();
         red = accounts.GetOrAddTag("red");
@@ -82,15 +77,16 @@ public sealed class AlarmChannelTests : IDisposable
     {
         IAlarmSettings alarm = alarms.AddAlarm("fire");
         IActionSettings action = alarms.AddAction(alarm, alarms.ActionProviders.Single());
-        Assert.Equal(DialogResult.OK, Edit(action,
-            (typeof(AccountListForm), form => Field<Button>(form, "btn_AddScope").PerformClick()),
-            (typeof(AccountEditDialog), form =>
+        Assert.Equal(DialogResult.OK, Edit(action, accounts =>
+        {
+            RunningPlugin.WhenShown<AccountEditDialog>(form =>
             {
                 var list = Field<ListBox>(form, "lst_Accounts");
                 list.SelectedItem = list.Items.Cast<IAccountSettings>().Single(a => a.UserName == "anna");
                 Field<Button>(form, "btn_OK").PerformClick();
-            }),
-            (typeof(AccountListForm), form => Field<Button>(form, "bwOK").PerformClick())));
+            }, Field<Button>(accounts, "btn_AddScope").PerformClick);
+            Field<Button>(accounts, "bwOK").PerformClick();
+        }));
 
         host.WebServerPlugin.IsAuthenticationEnabled = false;
         Assert.Equal(HttpStatusCode.Forbidden, (await client.GetAsync(baseUrl + ".xml")).StatusCode);
@@ -130,22 +126,17 @@ public sealed class AlarmChannelTests : IDisposable
         IAlarmSettings alarm = alarms.AddAlarm("fire");
         var action = (PrefsActionSettings)alarms.AddAction(alarm, alarms.ActionProviders.Single());
         string[] preview = null;
-        Assert.Equal(DialogResult.OK, Edit(action,
-            (typeof(AccountListForm), form =>
+        Assert.Equal(DialogResult.OK, Edit(action, form =>
+        {
+            Field<RadioButton>(form, "rb_Tags").Checked = true;
+            RunningPlugin.WhenShown<EditTagsDlg>(tags =>
             {
-                Field<RadioButton>(form, "rb_Tags").Checked = true;
-                Field<Button>(form, "btn_EditTags").PerformClick();
-            }),
-            (typeof(EditTagsDlg), form =>
-            {
-                ((EditTagsDlg)form).Tags = new[] { red, green };
-                form.AcceptButton.PerformClick();
-            }),
-            (typeof(AccountListForm), form =>
-            {
-                preview = Field<ListView>(form, "lst_TagAccounts").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
-                Field<Button>(form, "bwOK").PerformClick();
-            })));
+                tags.Tags = new[] { red, green };
+                tags.AcceptButton.PerformClick();
+            }, Field<Button>(form, "btn_EditTags").PerformClick);
+            preview = Field<ListView>(form, "lst_TagAccounts").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+            Field<Button>(form, "bwOK").PerformClick();
+        }));
         Assert.Equal(new[] { "anna", "carl", "dora" }, preview);
         action.SetAutoSave(true);
         action.SetDescription("Station 3");
@@ -203,34 +194,17 @@ public sealed class AlarmChannelTests : IDisposable
     }
 
     /// <summary>
-    /// Opens the action's editor; each step runs on the newest open form once it is of the step's
-    /// type and no step of that form is still running (a dialog it opened has closed, but the click
-    /// has not returned yet). The forms leave their synchronization context behind, which no loop
-    /// would run: the test's own is put back.
+    /// Opens the action's editor and drives its account list once it shows. The forms leave their
+    /// synchronization context behind, which no loop would run: the test's own is put back.
     /// </summary>
-    static DialogResult Edit(IActionSettings action, params (Type form, Action<Form> step)[] steps)
+    static DialogResult Edit(IActionSettings action, Action<AccountListForm> drive)
     {
-        int next = 0;
-        var running = new HashSet<Form>();
-        EventHandler drive = null;
-        drive = (sender, e) =>
-        {
-            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-            if (form == null || running.Contains(form) || form.GetType() != steps[next].form)
-                return;
-            Action<Form> step = steps[next++].step;
-            if (next == steps.Length)
-                Application.Idle -= drive;
-            running.Add(form);
-            form.BeginInvoke(new Action(() => { step(form); running.Remove(form); }));
-        };
-        Application.Idle += drive;
         SynchronizationContext context = SynchronizationContext.Current;
         // A step that cannot run (a dialog stays open) ends the editor instead of the test run.
         using (new System.Threading.Timer(_ => Application.OpenForms.Cast<Form>().ToList().ForEach(f => f.BeginInvoke(new Action(f.Close))), null, Wait, Timeout.InfiniteTimeSpan))
         try
         {
-            return action.EditAction();
+            return RunningPlugin.WhenShown(drive, action.EditAction);
         }
         finally
         {

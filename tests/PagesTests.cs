@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -31,11 +30,7 @@ public class PagesTests
 
         public Host(string file)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            StandIn.StartWebServer(port);
+            int port = RunningPlugin.StartWebServer(StandIn);
             baseUrl = "http://127.0.0.1:" + port + "/";
             plugin.PluginHost = StandIn;
             plugin.ConfigurationStorage = new FileConfigurationStorage(file);
@@ -97,30 +92,6 @@ public class PagesTests
         }
     }
 
-    /// <summary>
-    /// Each time the UI is idle, runs the next step once its dialog is open, at its depth of nested
-    /// dialogs (a step that opens a dialog is still running while the nested steps run).
-    /// </summary>
-    static void DriveDialogs(params (int depth, Func<Form> find, Action<Form> act)[] steps)
-    {
-        int next = 0, depth = 0;
-        EventHandler idle = null;
-        idle = (sender, e) =>
-        {
-            Form form = next < steps.Length && depth == steps[next].depth ? steps[next].find() : null;
-            if (form == null)
-                return;
-            var act = steps[next++].act;
-            if (next == steps.Length)
-                Application.Idle -= idle;
-            depth++;
-            try { act(form); } finally { depth--; }
-        };
-        Application.Idle += idle;
-    }
-
-    static Form Open<T>() where T : Form => Application.OpenForms.OfType<T>().FirstOrDefault(form => form.Visible);
-
     /// <summary>Shows the tab that holds the named button and presses it.</summary>
     static void Press(Form form, string name)
     {
@@ -155,18 +126,14 @@ public class PagesTests
                 form.Controls.OfType<TextBox>().Single().Text = label;
                 ((Button)form.AcceptButton).PerformClick();
             };
-            DriveDialogs(
-                (0, Open<PreferencesDialog>, prefs =>
+            using (var dialog = new PreferencesDialog(host.StandIn))
+                Assert.Equal(DialogResult.OK, RunningPlugin.WhenShown<PreferencesDialog, DialogResult>(prefs =>
                 {
                     ((CheckBox)prefs.Controls.Find("checkBox_endpoints", true).Single()).Checked = true;
-                    Press(prefs, "button_add");
-                }),
-                (1, Open<FilterEditForm>, fillEndpoint("east")),
-                (0, Open<PreferencesDialog>, prefs => Press(prefs, "button_add")),
-                (1, Open<FilterEditForm>, fillEndpoint("west")),
-                (0, Open<PreferencesDialog>, prefs => Press(prefs, "ok")));
-            using (var dialog = new PreferencesDialog(host.StandIn))
-                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+                    RunningPlugin.WhenShown<FilterEditForm>(fillEndpoint("east"), () => Press(prefs, "button_add"));
+                    RunningPlugin.WhenShown<FilterEditForm>(fillEndpoint("west"), () => Press(prefs, "button_add"));
+                    Press(prefs, "ok");
+                }, dialog.ShowDialog));
             CheckListing(host);
         }
         using (var host = new Host(file))

@@ -3,7 +3,6 @@ using BosMon.Host;
 using System.IO;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using TelegramNetIO;
 using TelegramsEvents;
 using Xunit;
@@ -24,11 +23,7 @@ public class PluginLifecycleTests
         Assert.Throws<BosMonInternalException>(() => plugin.ConfigurationStorage = new FileConfigurationStorage(file));
         Assert.Throws<BosMonArgumentNullException>(() => plugin.PluginHost = null);
 
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        host.StartWebServer(port);
+        int port = RunningPlugin.StartWebServer(host);
         host.WebServerPlugin.IsAuthenticationEnabled = false;
         var client = new HttpClient();
         HttpStatusCode Get(string path) => client.GetAsync("http://127.0.0.1:" + port + path).Result.StatusCode;

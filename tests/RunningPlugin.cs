@@ -3,6 +3,9 @@ using BosMon.Host;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
 using TelegramNetIO;
 
 /// <summary>
@@ -31,6 +34,40 @@ class RunningPlugin : IDisposable
     public string[] Next(int count) => Enumerable.Range(0, count).Select(i => telegrams.TryTake(out string t, 5000) ? t : "none").ToArray();
 
     public int Waiting => telegrams.Count;
+
+    /// <summary>Starts the host's web server on a free port of 127.0.0.1; the port.</summary>
+    public static int StartWebServer(StandInHost host)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        host.StartWebServer(port);
+        return port;
+    }
+
+    /// <summary>
+    /// Runs <paramref name="open"/>, which shows a <typeparamref name="TForm"/> modally, and
+    /// <paramref name="drive"/> on that form once it shows, when the UI is idle; what open returns.
+    /// A dialog that drive opens is driven by a WhenShown of its own inside drive.
+    /// </summary>
+    public static TResult WhenShown<TForm, TResult>(Action<TForm> drive, Func<TResult> open) where TForm : Form
+    {
+        EventHandler idle = null;
+        idle = (sender, e) =>
+        {
+            TForm form = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+            if (form == null)
+                return;
+            Application.Idle -= idle;
+            drive(form);
+        };
+        Application.Idle += idle;
+        try { return open(); }
+        finally { Application.Idle -= idle; }
+    }
+
+    public static void WhenShown<TForm>(Action<TForm> drive, Action open) where TForm : Form => WhenShown<TForm, bool>(drive, () => { open(); return true; });
 
     public virtual void Dispose()
     {

@@ -56,22 +56,15 @@ public class TcpDecoderTests
     /// <summary>Opens the source's editor through its provider, fills the named controls and presses Apply.</summary>
     static DialogResult EditInDialog(ITelegramSource source, params (string control, object value)[] values)
     {
-        EventHandler fill = null;
-        fill = (sender, e) =>
+        return RunningPlugin.WhenShown<SettingsEditor, DialogResult>(form =>
         {
-            Form form = Application.OpenForms.OfType<SettingsEditor>().FirstOrDefault();
-            if (form == null || !form.Visible)
-                return;
-            Application.Idle -= fill;
             foreach (var (control, value) in values)
             {
                 Control found = form.Controls.Find(control, true).Single();
                 if (found is CheckBox box) box.Checked = (bool)value; else found.Text = (string)value;
             }
             ((Button)form.Controls.Find("m_OkBtn", true).Single()).PerformClick();
-        };
-        Application.Idle += fill;
-        return source.Provider.EditSettings(source);
+        }, () => source.Provider.EditSettings(source));
     }
 
     static string NewFile() => Path.Combine(Path.GetTempPath(), "telegramnetio-" + Guid.NewGuid() + ".xml");

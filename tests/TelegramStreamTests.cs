@@ -35,11 +35,7 @@ public sealed class TelegramStreamTests : IDisposable
 
     public TelegramStreamTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        host.StartWebServer(port);
+        int port = RunningPlugin.StartWebServer(host);
         pageUrl = "http://127.0.0.1:" + port + "/telegramchunked";
         host.GetAccessManager().Accounts.Add("anna", "secret", null, null);
         host.EventProcessor.TelegramEvent += (sender, e) => telegrams.Add(((ITelegramSource)sender).SourceName + ": " + e.Telegram);
@@ -112,18 +108,11 @@ public sealed class TelegramStreamTests : IDisposable
     /// <summary>Opens the source's dialog through its provider, lets <paramref name="fill"/> set its controls and presses OK.</summary>
     static DialogResult EditInDialog(ITelegramSource source, Action<Form> fill)
     {
-        EventHandler idle = null;
-        idle = (sender, e) =>
+        return RunningPlugin.WhenShown<LoadSettingsDialog, DialogResult>(form =>
         {
-            Form form = Application.OpenForms.OfType<LoadSettingsDialog>().FirstOrDefault();
-            if (form == null || !form.Visible)
-                return;
-            Application.Idle -= idle;
             fill(form);
             Field<Button>(form, "okButton").PerformClick();
-        };
-        Application.Idle += idle;
-        return source.Provider.EditSettings(source);
+        }, () => source.Provider.EditSettings(source));
     }
 
     /// <summary>A started source reading the remote stream, with settings set as <paramref name="set"/> says.</summary>

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -25,11 +24,7 @@ public class WebInputTests
 
         public Host(string file) : base(file)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            host.StartWebServer(port);
+            int port = StartWebServer(host);
             host.WebServerPlugin.IsAuthenticationEnabled = false;
             BaseUrl = "http://127.0.0.1:" + port + Common.HTTP_BASEURI;
         }
@@ -56,19 +51,12 @@ public class WebInputTests
     static DialogResult EditInDialog(ITelegramSource source, string name, out string refusal)
     {
         string refused = null;
-        EventHandler fill = null;
-        fill = (sender, e) =>
+        DialogResult result = RunningPlugin.WhenShown<SettingsDialog, DialogResult>(form =>
         {
-            Form form = Application.OpenForms.OfType<SettingsDialog>().FirstOrDefault();
-            if (form == null || !form.Visible)
-                return;
-            Application.Idle -= fill;
             form.Controls.Find("textBoxUri", true).Single().Text = name;
             try { ((Button)form.Controls.Find("buttonOk", true).Single()).PerformClick(); }
             catch (BosMonException ex) { refused = ex.Message; ((Button)form.Controls.Find("buttonCancel", true).Single()).PerformClick(); }
-        };
-        Application.Idle += fill;
-        DialogResult result = source.Provider.EditSettings(source);
+        }, () => source.Provider.EditSettings(source));
         refusal = refused;
         return result;
     }

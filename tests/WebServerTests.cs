@@ -11,7 +11,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -28,11 +27,7 @@ public sealed class WebServerTests : IDisposable
 
     public WebServerTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        host.StartWebServer(port);
+        int port = RunningPlugin.StartWebServer(host);
         baseUrl = "http://127.0.0.1:" + port + "/";
         host.GetAccessManager().Accounts.Add("anna", "secret", null, null);
         host.GetAccessManager().Accounts.Add("ben", "pw", null, new[] { "/other/" });

@@ -38,18 +38,11 @@ public class WebSocketClientTests
     /// <summary>Opens the provider's dialog for the source, lets fill set its controls, then presses OK.</summary>
     static DialogResult EditInDialog(ITelegramSource source, Action<AlarmSettingsForm> fill)
     {
-        EventHandler idle = null;
-        idle = (sender, e) =>
+        return RunningPlugin.WhenShown<AlarmSettingsForm, DialogResult>(form =>
         {
-            AlarmSettingsForm form = Application.OpenForms.OfType<AlarmSettingsForm>().FirstOrDefault();
-            if (form == null) return;
-            Application.Idle -= idle;
             fill(form);
             Field<Button>(form, "mOKButton").PerformClick();
-        };
-        Application.Idle += idle;
-        try { return source.Provider.EditSettings(source); }
-        finally { Application.Idle -= idle; }
+        }, () => source.Provider.EditSettings(source));
     }
 
     static ITelegram Next(BlockingCollection<ITelegram> telegrams, int seconds = 10)
