@@ -14,6 +14,7 @@ static class Program
     static TelegramsEvents.TelegramsEventsPlugin alarms;
     static int? port;
     static string settingsFile = "telegramnetio-settings.xml";
+    static readonly List<TelegramsEvents.AlarmEvent> fired = new List<TelegramsEvents.AlarmEvent>();
 
     static readonly Dictionary<string, (string help, Action<string[]> run)> commands = new Dictionary<string, (string, Action<string[]>)>
     {
@@ -21,7 +22,7 @@ static class Program
         ["settings"] = ("print the stored settings (channels, endpoints) as kept in the settings file", a => Console.WriteLine(plugin.ConfigurationStorage)),
         ["providers"] = ("list the input providers the plug-in registered", a => ListProviders()),
         ["sources"] = ("list the telegram sources", a => ListSources()),
-        ["add"] = ("add N: create a source through provider N and open its dialog", a => { var source = host.InputProviders[int.Parse(a[1])].CreateSettings(); if (source != null) source.Provider.EditSettings(source); }),
+        ["add"] = ("add N: create a source through provider N and open its dialog", a => { var source = host.InputProviders[int.Parse(a[1])].CreateSettings(); if (source != null && source.Provider.EditSettings(source) != System.Windows.Forms.DialogResult.OK) source.Provider.DeleteSettings(source); }),
         ["edit"] = ("edit ID: open the dialog of source ID", a => FindSource(a[1]).Provider.EditSettings(FindSource(a[1]))),
         ["delete"] = ("delete ID: delete source ID through its provider", a => FindSource(a[1]).Provider.DeleteSettings(FindSource(a[1]))),
         ["quit"] = ("stop the plug-in and leave", a => { }),
@@ -31,6 +32,7 @@ static class Program
         ["registration"] = ("registration on|off [prevent|allow] [PASSWORD]: device registration, re-registration of locked accounts, password for accounts without one", Registration),
         ["action"] = ("edit the plug-in's alarm action (the alarm and the action are created in the alarm plug-in if there is none)", a => EditAction()),
         ["fire"] = ("fire TEXT...: fire the alarm; its content is a POCSAG telegram with the text", Fire),
+        ["alarms"] = ("list the alarms fired in this run with each activity's state", a => fired.ForEach(e => Console.WriteLine($"  alarm {e.Id}: {string.Join(", ", e.Activities.Select(x => x.Description + " " + x.State))}"))),
     };
 
     [STAThread]
@@ -42,6 +44,7 @@ static class Program
             else if (args[i] == "--settings") settingsFile = args[i + 1];
             else { Console.Error.WriteLine("usage: ExampleHost [--port N] [--settings FILE]"); return 2; }
         }
+        System.Windows.Forms.Application.ThreadException += (sender, e) => BosMon.Gui.BosMonErrorBox.Show(e.Exception);
         host = new StandInHost();
         host.Message += line => Console.WriteLine("[host] " + line);
         BosMonLog.Written += (severity, line) => Console.WriteLine($"[log {severity}] {line}");
@@ -131,8 +134,9 @@ static class Program
     static void Fire(string[] a)
     {
         var telegram = new BosMon.Data.Telegrams.PocsagTelegram(DateTime.Now.Ticks, "1234567", string.Join(" ", a.Skip(1)), "a", 0, 0);
-        var fired = alarms.Fire(Alarm(), "example", telegram);
-        Console.WriteLine($"alarm {fired.Id} fired: {telegram}; activities: {string.Join(", ", fired.Activities.Select(x => x.Description))}");
+        var alarm = alarms.Fire(Alarm(), "example", telegram);
+        fired.Add(alarm);
+        Console.WriteLine($"alarm {alarm.Id} fired: {telegram}; activities: {string.Join(", ", alarm.Activities.Select(x => x.Description))}");
     }
 
     static void Help()

@@ -38,6 +38,11 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
         return mSettings;
     }
 
+    public override bool GetEnabled()
+    {
+        return mSettings.GetEnabled();
+    }
+
     public override ITelegramInputProvider Provider 
     {
         get 
@@ -96,6 +101,8 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
     /// </summary>
     public override void StartCore()
     {
+        if (!GetEnabled())
+            return;
         /// Create the webserver pages
         mPages = new[]
         {                

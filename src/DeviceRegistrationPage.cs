@@ -71,7 +71,7 @@ internal sealed class DeviceRegistrationPage : HttpPageBase
         await context.RespondAsync(jsonString, "application/json", cancellationToken).ConfigureAwait(false);
         ((IAccountSettings)userAccount).Password = newPassword;
         userAccount.PasswordLocked = true;
-        Host.AddMessage(MessageType.Info, $"Device with IP address '{context.Username}' was successfully issued a password.");
+        Host.AddMessage(MessageType.Info, $"Device with IP address '{IPAddressEx.ToString(context.Request.RemoteEndPoint.Address)}' was successfully issued a password.");
         return HttpStatusCode.OK;
     }
 

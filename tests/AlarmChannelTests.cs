@@ -94,7 +94,7 @@ public sealed class AlarmChannelTests : IDisposable
 
         var annaLive = await OpenAsync("anna:secret", ".xml");
         var benLive = await OpenAsync("ben:pw", ".xml");
-        using (var socket = new WebServerTests.WsClient(baseUrl + ".json", "anna", "secret"))
+        using (var socket = new WsClient(baseUrl + ".json", "anna", "secret"))
         {
             Assert.NotNull(socket.Next());
             AlarmEvent fired = alarms.Fire(alarm, "test", new PocsagTelegram(DateTime.Now.Ticks, "1234567", "Fire at the station", "a", 0, 0));
@@ -210,6 +210,28 @@ public sealed class AlarmChannelTests : IDisposable
         {
             SynchronizationContext.SetSynchronizationContext(context);
         }
+    }
+
+    /// <summary>An account's WebSocket connection: sends texts, takes the messages it gets in order.</summary>
+    sealed class WsClient : IDisposable
+    {
+        readonly WebSocketSharp.WebSocket socket;
+        readonly System.Collections.Concurrent.BlockingCollection<string> messages = new System.Collections.Concurrent.BlockingCollection<string>();
+
+        public WsClient(string url, string user, string password)
+        {
+            socket = new WebSocketSharp.WebSocket(url.Replace("http://", "ws://"));
+            socket.Log.Output = (data, file) => { };
+            socket.SetCredentials(user, password, true);
+            socket.OnMessage += (s, e) => messages.Add(e.Data);
+            socket.Connect();
+        }
+
+        public void Send(string text) => socket.Send(text);
+
+        public string Next() => messages.TryTake(out var message, Wait) ? message : null;
+
+        public void Dispose() => socket.Close();
     }
 
     static T Field<T>(Form form, string name) => (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);

@@ -48,12 +48,13 @@ public class WebInputTests
 
     /// <summary>Opens the source's dialog through its provider, enters the name and presses OK; a
     /// refused OK is recorded and the dialog cancelled.</summary>
-    static DialogResult EditInDialog(ITelegramSource source, string name, out string refusal)
+    static DialogResult EditInDialog(ITelegramSource source, string name, out string refusal, bool enabled = true)
     {
         string refused = null;
         DialogResult result = RunningPlugin.WhenShown<SettingsDialog, DialogResult>(form =>
         {
             form.Controls.Find("textBoxUri", true).Single().Text = name;
+            ((CheckBox)form.Controls.Find("checkBox", true).Single()).Checked = enabled;
             try { ((Button)form.Controls.Find("buttonOk", true).Single()).PerformClick(); }
             catch (BosMonException ex) { refused = ex.Message; ((Button)form.Controls.Find("buttonCancel", true).Single()).PerformClick(); }
         }, () => source.Provider.EditSettings(source));
@@ -107,8 +108,11 @@ public class WebInputTests
             Assert.Equal(DialogResult.Cancel, EditInDialog(second, "ALARM", out string refusal));
             Assert.Equal(Common.LANGUAGE_HANDLER("00026"), refusal);
             host.Provider.DeleteSettings(second);
-            Assert.Equal(DialogResult.OK, EditInDialog(source, "alarm", out refusal));
+            Assert.Equal(DialogResult.OK, EditInDialog(source, "alarm", out refusal, enabled: false));
             Assert.Null(refusal);
+            host.Send("alarm.xml?typ=zvei&target=12345&callerid=0", null, HttpStatusCode.OK);
+            Assert.Equal(0, host.Waiting);
+            Assert.Equal(DialogResult.OK, EditInDialog(source, "alarm", out _));
         }
         using (var host = new Host(file))
         {

@@ -1,4 +1,5 @@
-// Stand-in for the host program's API (error dialog): reports the error to the host's console instead of a window.
+// Stand-in for the host program's API (error dialog): a plain wrapper that shows the error's message
+// in Windows Forms' MessageBox and returns the user's answer.
 using System;
 using System.Windows.Forms;
 
@@ -6,14 +7,9 @@ namespace BosMon.Gui
 {
     public static class BosMonErrorBox
     {
-        /// <summary>The last error shown, for the host to inspect.</summary>
-        public static Exception LastError { get; private set; }
-
         public static DialogResult Show(Exception ex, string caption)
         {
-            LastError = ex;
-            Console.Error.WriteLine(caption + ": " + ex);
-            return DialogResult.OK;
+            return MessageBox.Show(ex.Message, caption, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
         public static DialogResult Show(Exception ex)
@@ -23,9 +19,7 @@ namespace BosMon.Gui
 
         public static DialogResult Show(string message)
         {
-            LastError = new Exception(message);
-            Console.Error.WriteLine(message);
-            return DialogResult.OK;
+            return MessageBox.Show(message, string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
     }
 }
