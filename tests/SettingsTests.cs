@@ -180,10 +180,10 @@ public class SettingsTests
         foreach (var (key, value) in new[] { ("STR_LoadFromVar", "-2"), ("STR_LoadToVar", "-1"), ("STR_LoadModeVar", "hourly"), ("STR_LoadHourVar", "True"), ("STR_SendBufferedKeyInterval", "0"), ("STR_AliveTimeoutVar", "-1") })
             wsSection.Write(RangeAlarmPrefsKey(key), value);
 
-        string error = null;
-        var stream = RunningPlugin.WhenShown<Form, MonitorSettingsTemplate>(box => { error = box.Text; box.Close(); }, () => new MonitorSettingsTemplate(streamSection));
+        bool errorShown = false;
+        var stream = RunningPlugin.WhenShown<Form, MonitorSettingsTemplate>(box => { errorShown = true; box.Close(); }, () => new MonitorSettingsTemplate(streamSection));
         Assert.Equal((0, 0, MonitorSettingsTemplate.LOAD_MODES.ALL, false, 30000, 90000, ""), (stream.GetMinLineCount(), stream.GetHistoryLimit(), stream.GetLoadMode(), stream.GetReloadOnChange(), stream.GetTimeoutMs(), stream.GetIdleTimeoutMs(), stream.GetStoredSecret()));
-        Assert.NotNull(error);
+        Assert.True(errorShown);
         var ws = new RangeAlarmPrefs(wsSection);
         Assert.Equal((0, 0, RangeAlarmPrefs.LOAD_MODES.ALL, false, 30000, 90000), (ws.GetMaxCount(), ws.GetMinCount(), ws.GetLoadMode(), ws.IsStrictLoad(), ws.GetTimeoutMs(), ws.GetRetryIntervalMs()));
         storage = new FileConfigurationStorage(file);
