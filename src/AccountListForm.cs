@@ -154,7 +154,7 @@ internal sealed partial class AccountListForm : Form
     private void btn_AddScope_Click(object sender, EventArgs eArgs)
     {
         var scope = new AccountEntry();
-        AccountEditDialog editScopeForm = new AccountEditDialog(scope, GetUsedIndexes());
+        using AccountEditDialog editScopeForm = new AccountEditDialog(scope, GetUsedIndexes());
 
         // Any result other than Cancel adds the entry. The edit handlers below require exactly OK.
         if (editScopeForm.ShowDialog() != DialogResult.Cancel)
@@ -172,7 +172,7 @@ internal sealed partial class AccountListForm : Form
         // here.
         var item = lst_Scopes.SelectedItems[0];
         var scope = (AccountEntry)item.Tag;
-        AccountEditDialog editScopeForm = new AccountEditDialog(scope, GetUsedIndexes());
+        using AccountEditDialog editScopeForm = new AccountEditDialog(scope, GetUsedIndexes());
 
         if (editScopeForm.ShowDialog() == DialogResult.OK)
         {
@@ -225,7 +225,7 @@ internal sealed partial class AccountListForm : Form
         {
             var item = lst_Scopes.SelectedItems[0];
             var scope = (AccountEntry)item.Tag;
-            AccountEditDialog editScopeForm = new AccountEditDialog(scope, GetUsedIndexes());
+            using AccountEditDialog editScopeForm = new AccountEditDialog(scope, GetUsedIndexes());
 
             if (editScopeForm.ShowDialog() == DialogResult.OK)
             {
@@ -307,7 +307,7 @@ internal sealed partial class AccountListForm : Form
 
     private void changeQualifierButton_Click(object sender, EventArgs e)
     {
-        var tagsProvider = new EditTagsDlg { Tags = tagsConnector.Tags };
+        using var tagsProvider = new EditTagsDlg { Tags = tagsConnector.Tags };
         if (tagsProvider.ShowDialog() == DialogResult.OK)
         {
             tagsConnector.Tags = tagsProvider.Tags;
@@ -347,11 +347,12 @@ internal sealed partial class AccountListForm : Form
                 else if (radioButton3.Checked) settings.SetPriority(PrefsActionSettings.AlarmPriority.level);
                 else if (radioButton1.Checked) settings.SetPriority(PrefsActionSettings.AlarmPriority.short_form_receiving);
 
-                // A non-empty address is parsed again here, outside the try used in
-                // txtbox_Slej_Leave.
+                // A non-empty address is parsed again here; one that throws is stored as no
+                // location, as one that parses to null is (txtbox_Slej_Leave warned of both).
                 if (txtbox_Slej.Text.Length > 0)
                 {
-                    settings.SetLocation(BosMon.Data.Location.Location.FromString(txtbox_Slej.Text));
+                    try { settings.SetLocation(BosMon.Data.Location.Location.FromString(txtbox_Slej.Text)); }
+                    catch (Exception) { settings.SetLocation(null); }
                 }
                 else settings.SetLocation(null);
 

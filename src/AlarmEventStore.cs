@@ -284,17 +284,19 @@ internal sealed class AlarmEventStore : IChannelSender
                 IDbDataParameter[] parameters = CreateTelegramCommandParameters(cmd);
 
                 Finish(cmd, sqlCommand, parameters);
-                // Tlg_Res is written as 0 on insert, while the reads filter Tlg_Res against a
-                // "T…_" string.
-                parameters[0].Value = 0;
                 parameters[1].Value = Misc.ConvertToUnixTimestamp(UtcTime, false);
                 parameters[2].Value = GetEventIndices(activity);
                 parameters[3].Value = SerializeTelegram(tlgorig);
-                try
+                // One row per text activity, its Tlg_Res the "T" + login + "_" that the reads
+                // filter on; a failed insert throws to the caller.
+                foreach (AlarmEventActivity a in activity)
                 {
-                    cmd.ExecuteNonQuery();
+                    if (a is TextAlarmActivity text)
+                    {
+                        parameters[0].Value = "T" + text.GetText() + "_";
+                        cmd.ExecuteNonQuery();
+                    }
                 }
-                catch (Exception) { }
             }
         }
         finally
@@ -340,8 +342,8 @@ internal sealed class AlarmEventStore : IChannelSender
 
     public async Task SendAsync(string name, long timestamp, FetchOptions saveMode, SerializableFilter rowHandler, CancellationToken cancellationToken)
     {
-        // A timestamp of zero or below is passed as 0 so the ">=" query matches every RetryCount;
-        // positive values are converted to a Unix timestamp first.
+        // A timestamp of zero or below is passed as 0 so the ">=" query matches every Tlg_R2;
+        // positive values are converted to a Unix timestamp first, as the insert stores them.
         var i = timestamp <= 0 ? 0 : Misc.ConvertToUnixTimestamp(timestamp, false);
 
         string text;
@@ -350,12 +352,12 @@ internal sealed class AlarmEventStore : IChannelSender
         {
             case FetchOptions.Exact:
                 {
-                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE RetryCount = @p0 AND Tlg_Res = @p1";
+                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE Tlg_R2 = @p0 AND Tlg_Res = @p1";
                     break;
                 }
             default:
                 {
-                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE RetryCount >= @p0 AND Tlg_Res = @p1";
+                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE Tlg_R2 >= @p0 AND Tlg_Res = @p1";
                     break;
                 }
         }
@@ -379,14 +381,14 @@ internal sealed class AlarmEventStore : IChannelSender
         }
         finally
         {
-            // Only Close is called here, whereas CloseConnection also disposes the connection.
-            conn.Close();
+            CloseConnection(conn);
         }
     }
 
     public async Task SendAsync(string name, int recordId, FetchOptions saveMode, SerializableFilter rowHandler, CancellationToken cancellationToken)
     {
-        // Negative record ids are clamped to 0, which with ">=" returns every matching row.
+        // Negative record ids are clamped to 0, which with ">=" returns every matching row; the
+        // record id is the row's Id.
         if (recordId < 0)
             recordId = 0;
 
@@ -396,16 +398,16 @@ internal sealed class AlarmEventStore : IChannelSender
         {
             case FetchOptions.Exact:
                 {
-                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE RetryCount >= @p0 AND Tlg_Res = @p1";
-                    // The Exact branch wraps the same ">=" query as a derived table named Rows, so
-                    // it returns the same rows as the default branch.
+                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE Id = @p0 AND Tlg_Res = @p1";
+                    // The Exact branch wraps the "=" query as a derived table named Rows, so it
+                    // returns only the record with that id.
                     text = "SELECT * FROM (" + text + ") AS Rows";
                     break;
                 }
 
             default:
                 {
-                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE RetryCount >= @p0 AND Tlg_Res = @p1";
+                    text = "SELECT * FROM " + m_TelegramsPrefix + " WHERE Id >= @p0 AND Tlg_Res = @p1";
                     break;
                 }
         }
@@ -427,7 +429,7 @@ internal sealed class AlarmEventStore : IChannelSender
         }
         finally
         {
-            conn.Close();
+            CloseConnection(conn);
         }
     }
 }

@@ -26,12 +26,13 @@ sealed class MobileEvent : IMobileEvent, IBosMonSerializable
     private IVariablesCollection _variables;
 
     /// <summary>
-    /// This constructor keeps only the id and telegram; speech and variables are not stored, so
-    /// Speech and Variables stay null.
+    /// This constructor keeps the id, speech, variables and telegram; the other fields stay unset.
     /// </summary>
     public MobileEvent(int id, string speech, IVariablesCollection variables, ITelegram telegram)
     {
         this._id = id;
+        this._speech = speech;
+        this._variables = variables;
         this._telegram = telegram;
     }
 

@@ -236,7 +236,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     public void SetAutoSave(bool value)
     {
         this.autoSave = value;
-        if (autoSave) settingsStorage.WriteIfNotNull(StringTable.ie(-1719607520), value);
+        settingsStorage.WriteIfNotNull(StringTable.ie(-1719607520), value);
     }
 
     #endregion
@@ -389,6 +389,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     {
         PrefsActionSettings @new = (PrefsActionSettings)MemberwiseClone();
         @new.settingsStorage = null;
+        @new.tags = new LazyAccountTagsArray { Ids = tags.Ids };
         return @new;
     }
 }

@@ -143,12 +143,23 @@ public sealed class AlarmChannelTests : IDisposable
 
         Restart();
         action = (PrefsActionSettings)alarms.AlarmSettings.Single().ActionSettings.Single();
+        ((PrefsActionSettings)action.Clone()).SetAccountTags(new[] { blue });
         Assert.Equal(new[] { red, green }, action.GetAccountTags());
         Assert.Equal("Station 3", action.Description);
         Func<string[]> fire = () => alarms.Fire(alarms.AlarmSettings.Single(), "test", new PocsagTelegram(DateTime.Now.Ticks, "1", "x", "a", 0, 0)).Activities.Select(a => a.Description).ToArray();
         Assert.Equal(new[] { "telegramm:anna", "telegramm:carl", "telegramm:dora" }, fire());
         action.Enabled = false;
         Assert.Empty(fire());
+        action.SetAutoSave(false);
+        Restart();
+        Assert.False(((PrefsActionSettings)alarms.AlarmSettings.Single().ActionSettings.Single()).GetAutoSave());
+    }
+
+    [Fact]
+    public void AMobileEventWritesItsSpeech()
+    {
+        var ev = new MobileEvent(7, "Fire at the station", null, new PocsagTelegram(DateTime.Now.Ticks, "1", "x", "a", 0, 0));
+        Assert.Contains("\"" + TelegramNetIO.Resources.Resources.strStoredEventSpeech + "\":\"Fire at the station\"", new BosMonJsonSerializationWriterFactory(false).CreateInstance().Serialize(ev, ev.GetSerializedObjectName(null), null));
     }
 
     [Fact]
