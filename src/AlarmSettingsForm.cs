@@ -110,8 +110,9 @@ sealed partial class AlarmSettingsForm : Form
         this.mFilter = filter;
 
         // Work on a clone so the range-alarm dialog can change settings without touching the prefs
-        // object that was passed in. Edits reach a saved result only through GetDialogValues.
-        this.mAlarmConfig =
+        // object that was passed in (a fresh configuration without one). Edits reach a saved result
+        // only through GetDialogValues.
+        this.mAlarmConfig = this.mFilter == null ? new RangeAlarmConfiguration() :
             (RangeAlarmConfiguration)this.mFilter.GetRangeAlarmConfiguration().Clone();
 
         // Every edit sets mCheckForChanged. Several controls also have the same flag set by
@@ -325,7 +326,8 @@ sealed partial class AlarmSettingsForm : Form
 
     /// <summary>
     /// Builds a fresh prefs object instead of editing mFilter in place. LastSeen and UniqueId are
-    /// carried over so the result still identifies the same entry.
+    /// carried over so the result still identifies the same entry, and the values the dialog does
+    /// not show (enabled-by-default and the timeouts) so they stay as they are.
     /// </summary>
     private bool GetDialogValues()
     {
@@ -335,6 +337,9 @@ sealed partial class AlarmSettingsForm : Form
         {
             filter.SetLastSeen(this.mFilter.GetLastSeen());
             filter.SetUniqueId(this.mFilter.GetUniqueId());
+            filter.SetEnabledByDefault(this.mFilter.IsEnabledByDefault());
+            filter.SetTimeoutMs(this.mFilter.GetTimeoutMs());
+            filter.SetRetryIntervalMs(this.mFilter.GetRetryIntervalMs());
         }
 
         // copy alarm settings from rangeAlarmConfiguration dailog
@@ -575,7 +580,7 @@ sealed partial class AlarmSettingsForm : Form
         try
         {
             //	Validity checks
-            if (!(this.CheckHourSettingsValues() && this.CheckLabelSettingsValues() && CheckLoginSettingsValues()))
+            if (!(this.Validate() && this.CheckHourSettingsValues() && this.CheckLabelSettingsValues() && CheckLoginSettingsValues()))
             {
                 return;
             }

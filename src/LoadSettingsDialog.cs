@@ -223,13 +223,16 @@ internal sealed class LoadSettingsDialog : Form
     private bool SaveSettings()
     {
         // Build a fresh template instead of editing the original, so that a failed or cancelled
-        // save leaves the caller's settings intact. Only the id and key are carried over from the
-        // original.
+        // save leaves the caller's settings intact. Only the id, key and the values the dialog does
+        // not show (auto-reload and the timeouts) are carried over from the original.
         MonitorSettingsTemplate target = new MonitorSettingsTemplate();
         if (settings != null)
         {
             target.SetUniqueId(settings.GetUniqueId());
             target.SetLastSeen(settings.GetLastSeen());
+            target.SetAutoReload(settings.GetAutoReload());
+            target.SetTimeoutMs(settings.GetTimeoutMs());
+            target.SetIdleTimeoutMs(settings.GetIdleTimeoutMs());
         }
         if (rangeAlarmConfiguration != null)
         {

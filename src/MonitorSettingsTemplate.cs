@@ -283,6 +283,9 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		soundEnabled = a.GetSoundEnabled();
 		alarmEnabled = a.GetAlarmEnabled();
 		sourceName = a.GetSourceName();
+		autoReload = a.GetAutoReload();
+		timeoutMs = a.GetTimeoutMs();
+		idleTimeoutMs = a.GetIdleTimeoutMs();
 		SetKind(a.GetKind());
 		// Imports into the existing range configuration object rather than replacing the
 		// reference.

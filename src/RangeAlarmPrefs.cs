@@ -327,14 +327,16 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         _AlarmEnabled = aConf.IsAlarmEnabled();
         _Title = aConf.GetTitle();
         _Flagged = aConf.IsFlagged();
+        _EnabledByDefault = aConf.IsEnabledByDefault();
+        _TimeoutMs = aConf.GetTimeoutMs();
+        _RetryIntervalMs = aConf.GetRetryIntervalMs();
         // Goes through the base setter, so the mode is taken over without the NETWORKIO/FILEIO
         // check of SetMode.
         SetKind(aConf.GetKind());
         _rangeAlarmConfiguration.Import(aConf._rangeAlarmConfiguration);
 
         // The fields above were assigned directly without writing to storage, so everything is
-        // persisted here in one go; _EnabledByDefault, _TimeoutMs and _RetryIntervalMs are not
-        // copied and keep this instance's values.
+        // persisted here in one go.
         SaveSettings ();
     }
 

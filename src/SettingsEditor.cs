@@ -78,6 +78,9 @@ sealed class SettingsEditor : Form
 
         mqttPasswordTextBox.TextChanged += OnSettingChanged;
 
+        // Closing the window other than through Apply undoes the live edits as Cancel does.
+        FormClosed += (sender, e) => { if (DialogResult != DialogResult.OK) { rangeAlarmConfiguration.Enabled = rangeAlarmWasEnabled; groupingConfiguration.Enabled = groupingWasEnabled; } };
+
     }
 
 
@@ -441,7 +444,7 @@ sealed class SettingsEditor : Form
         try
         {
 
-            TelegramGroupingDlg telegramGroupingDlg = new TelegramGroupingDlg(groupingConfiguration);
+            using TelegramGroupingDlg telegramGroupingDlg = new TelegramGroupingDlg(groupingConfiguration);
 
             if (telegramGroupingDlg.ShowDialog() == DialogResult.OK)
             {
@@ -466,7 +469,7 @@ sealed class SettingsEditor : Form
         try
         {
 
-            RangeAlarmDlg rangeAlarmDlg = new RangeAlarmDlg(rangeAlarmConfiguration);
+            using RangeAlarmDlg rangeAlarmDlg = new RangeAlarmDlg(rangeAlarmConfiguration);
 
             if (rangeAlarmDlg.ShowDialog() == DialogResult.OK)
             {

@@ -49,7 +49,7 @@ sealed class SettingsProvider : ITelegramInputProvider
         SettingsData set = (SettingsData) descriptor.GetSettings();
 
         // Open dialog
-        SettingsEditor dialog = new SettingsEditor(set);
+        using SettingsEditor dialog = new SettingsEditor(set);
         // Cancel and Ignore leave the stored settings and the registered descriptor unchanged; only OK
         // writes back.
         DialogResult result = dialog.ShowDialog(); 

@@ -71,11 +71,11 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
 
     /// <summary>
     /// A message that is not a recognised JSON telegram throws BadRequestException and raises no
-    /// event. Track 0 is used here instead of the channel track.
+    /// event.
     /// </summary>
     protected override async Task HandleWsMessageAsync(IBosMonHttpListenerContext context, IWsChannelContext channelContext, MessageEventArgs e, CancellationToken ct)
     {
-        if (!JsonTelegramFactory.TryFromJson(e.Data, 0, out ITelegram telegram, showUnknowns: true))
+        if (!JsonTelegramFactory.TryFromJson(e.Data, GetChannel().GetUniqueId(), out ITelegram telegram, showUnknowns: true))
         {
             throw new BadRequestException(Resources.HttpBadRequestWebSocketNotJsonCanceling);
         }

@@ -71,7 +71,7 @@ sealed class TelegramInputProvider4 : ITelegramInputProvider
 
         RangeAlarmPrefs teleNetIOSettings = ((WebSocketInChannel)itelegramsource).GetConfig();
 
-        AlarmSettingsForm dlgTelegramNetIO = new AlarmSettingsForm(teleNetIOSettings);
+        using AlarmSettingsForm dlgTelegramNetIO = new AlarmSettingsForm(teleNetIOSettings);
 
         DialogResult r = dlgTelegramNetIO.ShowDialog();
 

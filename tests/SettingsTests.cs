@@ -191,4 +191,30 @@ public class SettingsTests
         Assert.Equal((30000, 90000), (storage.GetSection("ws").ReadInteger(RangeAlarmPrefsKey("STR_SendBufferedKeyInterval")), storage.GetSection("ws").ReadInteger(RangeAlarmPrefsKey("STR_AliveTimeoutVar"))));
         File.Delete(file);
     }
+
+    [Fact]
+    public void CopyFromTakesOverTheTimeoutsAndFlagsItsDialogDoesNotShow()
+    {
+        string file = NewFile();
+        var storage = new FileConfigurationStorage(file);
+        var stream = new MonitorSettingsTemplate();
+        var ws = new RangeAlarmPrefs();
+        stream.SetStorage(storage.AddSection("stream"));
+        ws.SetStorage(storage.AddSection("ws"));
+        var streamEdit = new MonitorSettingsTemplate();
+        var wsEdit = new RangeAlarmPrefs();
+        streamEdit.SetAutoReload(false);
+        streamEdit.SetTimeoutMs(1000);
+        streamEdit.SetIdleTimeoutMs(2000);
+        wsEdit.SetEnabledByDefault(false);
+        wsEdit.SetTimeoutMs(3000);
+        wsEdit.SetRetryIntervalMs(4000);
+        stream.CopyFrom(streamEdit);
+        ws.CopyFrom(wsEdit);
+        storage = new FileConfigurationStorage(file);
+        stream = new MonitorSettingsTemplate(storage.GetSection("stream"));
+        ws = new RangeAlarmPrefs(storage.GetSection("ws"));
+        Assert.Equal((false, 1000, 2000, false, 3000, 4000), (stream.GetAutoReload(), stream.GetTimeoutMs(), stream.GetIdleTimeoutMs(), ws.IsEnabledByDefault(), ws.GetTimeoutMs(), ws.GetRetryIntervalMs()));
+        File.Delete(file);
+    }
 }

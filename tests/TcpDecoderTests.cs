@@ -139,4 +139,21 @@ public class TcpDecoderTests
             listener.Stop();
         }
     }
+
+    [Fact]
+    public void ClosingTheEditorWindowUndoesItsProcessingSwitches()
+    {
+        using (var host = new Host(NewFile()))
+        {
+            ITelegramSource source = host.Provider.CreateSettings();
+            var settings = (SettingsData)((TelegramSocketChannel)source).GetSettings();
+            DialogResult result = RunningPlugin.WhenShown<SettingsEditor, DialogResult>(form =>
+            {
+                ((CheckBox)form.Controls.Find("m_bosTelegram", true).Single()).Checked = true;
+                ((CheckBox)form.Controls.Find("m_rangeAlarm", true).Single()).Checked = true;
+                form.Close();
+            }, () => source.Provider.EditSettings(source));
+            Assert.Equal((DialogResult.Cancel, false, false), (result, settings.GetTelegramGrouping().Enabled, settings.GetRangeAlarm().Enabled));
+        }
+    }
 }

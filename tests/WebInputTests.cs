@@ -1,11 +1,13 @@
 using BosMon.Data;
 using BosMon.Exceptions;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -30,6 +32,8 @@ public class WebInputTests
         }
 
         public ITelegramInputProvider Provider => InputProvider<TelegramInputProvider>();
+
+        public BosMon.Host.StandInHost StandIn => host;
 
         public string Send(string path, HttpContent content, HttpStatusCode expected)
         {
@@ -160,6 +164,27 @@ public class WebInputTests
             }
             Assert.Equal("1007 " + Resources.HttpBadRequestWebSocketNotJsonCanceling, closed.Task.Result);
             Assert.Equal(0, host.Waiting);
+        }
+    }
+
+    [Fact]
+    public void WebSocketTelegramsCarryTheTrackOfTheirChannel()
+    {
+        using (var host = new Host(NewFile()))
+        {
+            var source = (ChannelSource)host.Provider.CreateSettings();
+            var channel = (ConfigTemplate)source.GetSettings();
+            channel.SetLabel("track");
+            source.SourceStart();
+            var tracks = new BlockingCollection<int>();
+            PropertyInfo track = typeof(BosMon.Data.Telegrams.Telegram).GetProperty("Channel", BindingFlags.NonPublic | BindingFlags.Instance);
+            host.StandIn.EventProcessor.TelegramEvent += (sender, e) => tracks.Add((int)track.GetValue(e.Telegram));
+            var closed = new TaskCompletionSource<string>();
+            using (var socket = Connect(host.BaseUrl + "track.json", closed))
+                socket.Send("{\"timestamp\":0,\"sender\":\"23456\",\"protocol\":1,\"flags\":0}");
+            host.Send("track.xml?typ=zvei&target=12345&callerid=0", null, HttpStatusCode.OK);
+            Assert.NotEqual(0, channel.GetUniqueId());
+            Assert.Equal(new[] { channel.GetUniqueId(), channel.GetUniqueId() }, Enumerable.Range(0, 2).Select(i => tracks.TryTake(out int t, 5000) ? t : -1));
         }
     }
 }

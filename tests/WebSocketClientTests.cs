@@ -135,6 +135,39 @@ public class WebSocketClientTests
         }
         File.Delete(file);
     }
+
+    [Fact]
+    public void TheDialogOpensWithoutPrefsAndRefusesAnEmptyName()
+    {
+        using (var form = new AlarmSettingsForm(null))
+        {
+            string refusal = null;
+            DialogResult result = RunningPlugin.WhenShown<AlarmSettingsForm, DialogResult>(_ =>
+            {
+                Field<TextBox>(form, "mCfgNameText").Text = "";
+                Field<TextBox>(form, "mStartingTimeText").Text = "127.0.0.1";
+                Field<TextBox>(form, "mEndingTimeText").Text = "8080";
+                Field<ComboBox>(form, "mLabelText").Text = "alarms";
+                EventHandler idle = null;
+                idle = (sender, e) =>
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f != form);
+                    if (box == null)
+                        return;
+                    Application.Idle -= idle;
+                    refusal = box.Text;
+                    box.Close();
+                };
+                Application.Idle += idle;
+                Field<Button>(form, "mOKButton").PerformClick();
+                Application.Idle -= idle;
+                Field<TextBox>(form, "mCfgNameText").Text = "alarms";
+                Field<Button>(form, "mOKButton").PerformClick();
+            }, () => form.ShowDialog());
+            Assert.Equal(("Fehlende Angaben", DialogResult.OK), (refusal, result));
+            Assert.Equal(("alarms", "127.0.0.1", 8080), (form.GetCurrentSettings().GetLabel(), form.GetCurrentSettings().GetHost(), form.GetCurrentSettings().GetRepeatCount()));
+        }
+    }
 }
 
 /// <summary>
