@@ -693,7 +693,7 @@ sealed partial class AlarmSettingsForm : Form
         {
             // The dialog edits mAlarmConfig in place. On OK the checkbox is resynced, because the
             // dialog may have changed Enabled.
-            RangeAlarmDlg dlg = new RangeAlarmDlg(this.mAlarmConfig);
+            using RangeAlarmDlg dlg = new RangeAlarmDlg(this.mAlarmConfig);
             if (dlg.ShowDialog() == DialogResult.OK)
             {
                 this.cb_range_alarm.Checked = this.mAlarmConfig.Enabled;
