@@ -235,13 +235,14 @@ sealed class AppConfiguration : IBosMonConfigurationTemplate
             {
                 try
                 {
-                    // A source section that fails to load is skipped silently, while channel
-                    // failures below are logged.
+                    // A source section that fails to load is logged and skipped, like a channel
+                    // below.
                     SourceConfiguration source = new SourceConfiguration(storage.GetSection(StringTable.Get(-1719608871) + i.ToString()));
                     loadedSources.Add(source);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    BosMonLog.WriteLine(LogSeverity.Warning, StringTable.Get(-1719601845), StringTable.Get(-1719607791), StringTable.Get(-1719599766) + ex.Message);
                 }
             }
         }
@@ -268,11 +269,14 @@ sealed class AppConfiguration : IBosMonConfigurationTemplate
         serverName = storage.ReadString(StringTable.Get(-1719608860));
         timeoutMs = storage.ReadInteger(StringTable.Get(-1719608958));
         mode = ValidateMode(ConfigurationMode.LCP, storage.ReadInteger(StringTable.Get(-1719608940)));
-        // If any section was missing or failed to load, the counts are rewritten to the loaded
-        // lengths and the template is re-applied. Entries load in order, so for example 3 sources
-        // with index 1 failing become a count of 2.
+        // If any section was missing or failed to load, the loaded entries are stored again under
+        // consecutive indexes, the counts are rewritten to the loaded lengths and the template is
+        // re-applied. Entries load in order, so for example 3 sources with index 1 failing become
+        // a count of 2, the third stored as index 1.
         if (sources.Length != sourceCount || channels.Length != channelCount)
         {
+            SetSources(sources);
+            SetChannels(channels);
             Save();
             storage.ApplyTemplate(this);
         }

@@ -142,14 +142,14 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
     /// Serialize a telegram with the extensions selected by the description mode.
     /// </summary>
     /// <param name="tm">The telegram.</param>
-    /// <param name="descriptionMode">Which descriptions to leave out.</param>
+    /// <param name="descriptionMode">Which description the serialized telegram carries.</param>
     /// <param name="useTimeStampTags">Whether numeric tags are used.</param>
     private string SerializeTelegram(ITelegram tm, Telegram.XML_DESCRIPTION descriptionMode, bool useTimeStampTags)
     {
         int[] idxs = null;
-        if (descriptionMode == Telegram.XML_DESCRIPTION.LONG)
+        if (descriptionMode == Telegram.XML_DESCRIPTION.NONE)
             idxs = GetAllExtensionIndexesExcept(AddTelegramDescriptionsPlugin.TelegramDescriptionIndex, AddTelegramDescriptionsPlugin.TelegramShortDescriptionIndex);
-        else if (descriptionMode == Telegram.XML_DESCRIPTION.NONE)
+        else if (descriptionMode == Telegram.XML_DESCRIPTION.SHORT)
             idxs = HttpTelegramPageBase.GetExtensionIdxsWithout(AddTelegramDescriptionsPlugin.TelegramDescriptionIndex);
         else
             idxs = HttpTelegramPageBase.GetExtensionIdxsWithout(AddTelegramDescriptionsPlugin.TelegramShortDescriptionIndex);
@@ -248,6 +248,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
                                 if (lastXml == null || lastNumericTags != v.GetNumericTags() || !Compare(v.GetArguments().Extensions, lastIdx))
                                 {
                                     lastNumericTags = v.GetNumericTags();
+                                    lastIdx = v.GetArguments().Extensions?.ToArray();
                                     lastXml = SerializeTelegram(me, v.GetArguments().Extensions, v.GetNumericTags());
                                 }
                                 v.SetLastTelegram(tm);
@@ -300,6 +301,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
                                 if (convertedXmlData == null || numTags != v.GetNumericTags() || !Compare(v.GetArguments().Extensions, start))
                                 {
                                     numTags = v.GetNumericTags();
+                                    start = v.GetArguments().Extensions?.ToArray();
                                     convertedXmlData = SerializeTelegram(tm, (IList<int>)v.GetArguments().Extensions, v.GetNumericTags());
                                 }
                                 v.SetLastTelegram(tm);

@@ -28,9 +28,9 @@ internal sealed class ListingApiPage : ApiPage, IBosMonSerializable
 		string content_type;
 		IBosMonSerializationWriter sw;
 		
-		// The suffix of the requested URL picks the format. Any other suffix yields 500 before
+		// The suffix of the requested path picks the format. Any other suffix yields 500 before
 		// anything is written to the response.
-		if(request.Url.ToString().EndsWith(".api", StringComparison.InvariantCulture))
+		if(request.Url.AbsolutePath.EndsWith(".api", StringComparison.InvariantCulture))
 		{
 			content_type = "text/xml";                
 			sw = new BosMonXmlSerializationWriter(BosMonXmlSerializationWriter.EMPTY_ELEMENT_OPTIONS.CLOSE_IN_TAG);
@@ -38,7 +38,7 @@ internal sealed class ListingApiPage : ApiPage, IBosMonSerializable
 			// appends the root element.
 			strbld.AppendLine("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
 		}
-		else if(request.Url.ToString().EndsWith(".json", StringComparison.InvariantCulture))
+		else if(request.Url.AbsolutePath.EndsWith(".json", StringComparison.InvariantCulture))
 		{
 			content_type = "application/json";
 			sw = new BosMonJsonSerializationWriter(false, 0);

@@ -58,9 +58,8 @@ internal sealed class TelegramListPage : HttpXmlTelegramPage
                             continue;
 
                     xmlBuilder.AppendLine("<DescriptionEntry>");
-                    // The label is appended unescaped, so a label containing XML markup characters
-                    // would break the document.
-                    xmlBuilder.AppendLine("<DescriptionUri>" + descriptor.GetLabel() + "</DescriptionUri>");
+                    // The label is escaped, so XML markup characters in it keep the document well-formed.
+                    xmlBuilder.AppendLine("<DescriptionUri>" + System.Security.SecurityElement.Escape(descriptor.GetLabel()) + "</DescriptionUri>");
                     xmlBuilder.AppendLine("</DescriptionEntry>");
                 }
             }

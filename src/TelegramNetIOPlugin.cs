@@ -115,9 +115,10 @@ internal static class TelegramParser
 
             foreach (KeyValuePair<string, object> pair in json)
             {
-                // ToString is called on every value, including unknown keys, so a null value
-                // throws NullReferenceException. The catch below handles only XmlException, so
-                // that exception reaches the caller.
+                // A null value, even under an unknown key, rejects the whole telegram, as a
+                // numeric field that fails to parse does.
+                if (pair.Value == null)
+                    return false;
                 string value = pair.Value.ToString();
 
                 switch (pair.Key)
@@ -627,7 +628,8 @@ internal sealed class MainForm : Form
         ts.SetFileName("command.pe");
         ts.SetAutoStart(true);
 
-        // Starting again replaces m_listener without stopping the previous one.
+        // Starting again stops the previous listener first.
+        button2_Click(sender, e);
         m_listener = new WebSocketInChannel(m_plugin, ts);
         m_listener.RegisterSource();
         m_listener.StartCore();
@@ -635,9 +637,12 @@ internal sealed class MainForm : Form
 
     private void button2_Click(object sender, EventArgs e)
     {
-        // Throws NullReferenceException if Stop is pressed before either Start button.
+        // Nothing to stop before either Start button, or after a Stop.
+        if (m_listener == null)
+            return;
         m_listener.UnregisterSource();
         m_listener.StopCore();
+        m_listener = null;
     }
 
     private void button3_Click(object sender, EventArgs e)
@@ -650,6 +655,7 @@ internal sealed class MainForm : Form
         ts.SetFileName("command.pe");
         ts.SetAutoStart(true);
 
+        button2_Click(sender, e);
         m_listener = new WebSocketInChannel(m_plugin, ts);
         m_listener.RegisterSource();
         m_listener.StartCore();

@@ -19,7 +19,7 @@ internal sealed class TimedCallbackScheduler
 	
 	private Timer m_Timer;
 	private int m_Interval;
-	private bool m_Processing;
+	private int m_Processing;
 	
 	private Dictionary<StateChangedCallback, CallbackEntry> m_Nodes = new Dictionary<StateChangedCallback, CallbackEntry>();
 	private object m_SyncRoot = new object();
@@ -91,10 +91,9 @@ internal sealed class TimedCallbackScheduler
 	{
 		// A tick that arrives while callbacks are still running is skipped instead of overlapping
 		// them.
-		if(m_Processing)
+		if(Interlocked.CompareExchange(ref m_Processing, 1, 0) != 0)
 			return;
 		
-		m_Processing = true;
 		try
 		{
 			Dictionary<StateChangedCallback, CallbackEntry> nodesCopy;
@@ -110,7 +109,7 @@ internal sealed class TimedCallbackScheduler
 		}
 		finally
 		{
-			m_Processing = false;
+			m_Processing = 0;
 		}
 	}
 	

@@ -124,9 +124,8 @@ abstract class TelegramSourceBase : ITelegramSource, IObservableItem, IMonitored
         ITelegramEventProcessor processor = context.GetPluginHost().GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor;
         if (processor != null)
             processor.Sources.Remove(this);
-        // Here Sources is read straight from GetMonitoredSources(), so a null manager throws,
-        // whereas RegisterSource checks for it.
-        IMonitoredSourceCollection monitoredSources = context.GetPluginHost().GetMonitoredSources().Sources;
+        // A host without a monitored-sources manager is passed over, as in RegisterSource.
+        IMonitoredSourceCollection monitoredSources = context.GetPluginHost().GetMonitoredSources()?.Sources;
         if (monitoredSources != null)
             monitoredSources.Remove(this);
     }

@@ -120,6 +120,25 @@ public class SettingsTests
     }
 
     [Fact]
+    public void EntriesAfterADroppedOneAreStoredUnderTheFreedIndexes()
+    {
+        string file = NewFile();
+        var storage = new FileConfigurationStorage(file);
+        var settings = new AppConfiguration(storage);
+        settings.SetChannels(new[] { "a", "b", "c" }.Select(label => { var channel = new ConfigTemplate(); channel.SetLabel(label); return (ChannelBase)channel; }).ToArray());
+        settings.SetSources(new[] { "x", "y", "z" }.Select(label => { var source = new SourceConfiguration(); source.SetLabel(label); return source; }).ToArray());
+        storage.GetSection(StringTable.Get(-1719608781) + "1").Write(StringTable.Get(-1719609093), 9);
+        storage.RemoveSection(StringTable.Get(-1719608871) + "1");
+        for (int load = 0; load < 2; load++)
+        {
+            settings = new AppConfiguration(new FileConfigurationStorage(file));
+            Assert.Equal(new[] { "a", "c" }, settings.GetChannels().Select(channel => channel.GetLabel()));
+            Assert.Equal(new[] { "x", "z" }, settings.GetSources().Select(source => source.GetLabel()));
+        }
+        File.Delete(file);
+    }
+
+    [Fact]
     public void EndpointLoadDropsZeroAndRepeatedChannelIds()
     {
         string file = NewFile();

@@ -5,6 +5,7 @@ using BosMon.Utils;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -224,6 +225,36 @@ public sealed class TelegramStreamTests : IDisposable
             // The plug-in's stop ends the open streams.
             plugin.StopPlugin();
             Assert.Empty(await ReadUntilAsync(reader, "never"));
+        }
+    }
+
+    [Fact]
+    public async Task EachOpenStreamGetsALiveTelegramInItsOwnFormatAndThenWaitsIdle()
+    {
+        StartSource(s => { });
+        remote.Accept();
+        async Task<StreamReader> Open(string query)
+        {
+            var reader = new StreamReader(await (await GetAsync(query, "anna:secret")).Content.ReadAsStreamAsync());
+            Assert.Empty(await ReadUntilAsync(reader, "<timestamp xmlns"));
+            return reader;
+        }
+        async Task<string> NextTelegram(StreamReader reader)
+        {
+            string text = "";
+            for (string line; (line = await reader.ReadLineAsync().TimeoutAfter()) != null && line != "</t>";)
+                text += line;
+            return text;
+        }
+        using (StreamReader withText = await Open("?format=textl"), plain = await Open(""))
+        {
+            remote.Send(Telegram("44444", 4));
+            Assert.Contains("<shortdescription>ZVEI 44444</shortdescription>", await NextTelegram(withText));
+            Assert.DoesNotContain("description>", await NextTelegram(plain));
+            // Both streams then wait for the next telegram without taking processor time.
+            TimeSpan used = Process.GetCurrentProcess().TotalProcessorTime;
+            await Task.Delay(1000);
+            Assert.InRange(Process.GetCurrentProcess().TotalProcessorTime - used, TimeSpan.Zero, TimeSpan.FromMilliseconds(500));
         }
     }
 

@@ -161,11 +161,10 @@ namespace TelegramNetIO
         {
             if (!_isPluginInitialized)
                 throw new BosMonInternalException(Plugins.Manager.TelegramNetIOPlugin.TelegramNetIOPlugin_Exception_NotInitialized);
-            // The returned task is not awaited, so only exceptions thrown before its first await
-            // reach this handler.
+            // The start is waited for, so a failure at any step of it reaches this handler.
             try
             {
-                manager.startPluginAsync();
+                manager.startPluginAsync().GetAwaiter().GetResult();
             }
 
             catch (Exception ex)
@@ -185,7 +184,7 @@ namespace TelegramNetIO
                 throw new BosMonInternalException(Plugins.Manager.TelegramNetIOPlugin.TelegramNetIOPlugin_Exception_NotInitialized);
             try
             {
-                manager.stopPluginAsync();
+                manager.stopPluginAsync().GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
