@@ -158,7 +158,11 @@ internal abstract class TcpChannel : TelegramSourceBase
 			// Each Read delivers at most 256 bytes to OnData, so callers must handle messages
 			// split across calls.
 			byte[] array = new byte[256];
-			BosMonLog.WriteLine(LogSeverity.EXCEPTION, "InChannelMoxa", "InChannel", "Undefined moxa nport configuration pass to this channel");
+			if (settings == null)
+			{
+				BosMonLog.WriteLine(LogSeverity.EXCEPTION, "InChannelMoxa", "InChannel", "Undefined moxa nport configuration pass to this channel");
+				return;
+			}
 			OnRetryWait();
 			while (!stopRequested)
 			{
@@ -227,10 +231,10 @@ internal abstract class TcpChannel : TelegramSourceBase
 								}
 								catch (Exception ex)
 								{
-									// After a read error the loop reads again. It only ends once
-									// stopRequested is set, CanRead turns false, or Read returns
-									// 0.
+									// A read error ends the connection like a closed one: the
+									// loop breaks and OnDisconnected is raised.
 									OnError(ex);
+									break;
 								}
 							}
 						}

@@ -32,6 +32,10 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		public ZveiTelegram LastZveiTelegram = null;
 		public PocsagTelegram LastPocsagTelegram = null;
 		public Stream Stream = null;
+		/// <summary>
+		/// The text after the last CR or LF of the reads so far: the start of a line still to come.
+		/// </summary>
+		public string LineTail = String.Empty;
 		public bool IsInitializing = true;
 		/// <summary>
 		/// Lets SignalStop wake a reconnect back-off sleep at once.
@@ -99,6 +103,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 						GetStream().Write( data, 0, data.Length );
 					} catch ( Exception ex ) {
 						BosMonLog.WriteLine( LogSeverity.Error, "NetIO", "NetIO-TimeOut", "Connection closed by network error: " + ex.Message );
+						stream.Close();
 					}
 				}
 			}
@@ -115,7 +120,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 	protected override void OnData( byte[] data, int bytesRead ) {
 
 		// Code page 28591 maps each byte to one char, so any byte value decodes with no loss.
-		string text=Encoding.GetEncoding( 28591 ).GetString( data, 0, bytesRead );
+		string text=session.LineTail+Encoding.GetEncoding( 28591 ).GetString( data, 0, bytesRead );
 		if ( text.Length>0 ) {
 			uint telegramFlags=0;
 
@@ -136,7 +141,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			}
 
 			// Only text up to the last CR or LF is parsed; a line without a terminator at the end
-			// of a read is dropped.
+			// of a read is kept and completed by the next read.
 			while ( lastPos>=0 ) {
 				string[] toks;
 				ITelegram buffer=null;
@@ -226,6 +231,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 				lastPos=text.IndexOfAny( new char[]{ '\r', '\n' }, curPos );
 			}
+			session.LineTail=text.Substring( curPos );
 		}
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -135,9 +136,9 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 						string line;
 						if (this.bufferDataSize > 0)
 						{
-							// Decoding the carry and the new bytes separately can split a
-							// multi-byte UTF-8 character that straddles two chunks.
-							line = Encoding.UTF8.GetString(this.buffer, 0, this.bufferDataSize) + Encoding.UTF8.GetString(data, lastPos, copySize);
+							// The carry and the new bytes are decoded together, so a multi-byte
+							// UTF-8 character that straddles two chunks stays whole.
+							line = Encoding.UTF8.GetString(this.buffer.Take(this.bufferDataSize).Concat(data.Skip(lastPos).Take(copySize)).ToArray());
 							this.bufferDataSize = 0;
 						}
 						else

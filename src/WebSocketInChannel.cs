@@ -425,8 +425,8 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
         if (mConfig.IsAlarmEnabled())
         {
             IWebProxy solving_proxy = WebRequest.GetSystemWebProxy();
-            System.Net.NetworkCredential proxyCredentials = solving_proxy.Credentials.GetCredential(new Uri(sb.ToString()), string.Empty);
-            ws.SetProxy(solving_proxy.GetProxy(new Uri(sb.ToString())).ToString(), proxyCredentials.UserName, proxyCredentials.Password);
+            System.Net.NetworkCredential proxyCredentials = solving_proxy.Credentials?.GetCredential(new Uri(sb.ToString()), string.Empty);
+            ws.SetProxy(solving_proxy.GetProxy(new Uri(sb.ToString())).ToString(), proxyCredentials?.UserName, proxyCredentials?.Password);
         }
 
         // When set, credentials are always sent with the connection request (preAuth true).

@@ -107,7 +107,7 @@ public class TcpDecoderTests
     }
 
     [Fact]
-    public void InvalidLinesAndAPartialLastLineGiveNoTelegram()
+    public void InvalidLinesGiveNoTelegramAndALineOverTwoReadsGivesItsOwn()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -123,14 +123,15 @@ public class TcpDecoderTests
                 TcpClient decoder = host.Accept(listener);
                 // Each write ends with a valid line, whose telegrams are awaited before the next write
                 // (a read takes at most 256 bytes): a telegram of an invalid line would come before them.
-                string[] received = new[]
+                // The third write ends with the first part of a line that the fourth completes.
+                var received = new[]
                 {
                     "FMS\t12345678\t0\t0\t0\t0\t3\t0\t1\t0\t0\t1\t0\tFire\r\nPOC\t1234\t2\tHello\r\nZVE\t12345\r\nZVE\r\nZVE\t00001\t0\r\n",
                     "FMS\t1234567G\t0\t0\t0\t0\t3\t0\t1\t0\t0\t1\t0\tFire\t0\r\nPOC\t2097152\t2\tHello\t0\r\nZVE\t1234a\t0\r\nZVE\t123456\t0\r\nZVE\t00002\t0\r\n",
                     "POC\t1234\t0\tHello\t0\r\nPOC\t1234\t5\tHello\t0\r\nPOC\t1234\t\tHello\t0\r\nZVE\t00003\t0\r\nZVE\t00004",
                     "\t0\r\nZVE\t00005\t0\n",
-                }.SelectMany(lines => { Send(decoder, lines); return host.Next(2); }).ToArray();
-                Assert.Equal(new[] { "00001", "00002", "00003", "00005" }.SelectMany(a => new[] { "ZVEI " + a + " flags 0", "ZVEI-DTMF " + a + " flags 0" }),
+                }.SelectMany(lines => { Send(decoder, lines); return host.Next(2); }).ToArray().Concat(host.Next(2));
+                Assert.Equal(new[] { "00001", "00002", "00003", "00004", "00005" }.SelectMany(a => new[] { "ZVEI " + a + " flags 0", "ZVEI-DTMF " + a + " flags 0" }),
                     received.Select(t => t.Replace(source.SourceName + ": ", "")));
             }
         }

@@ -80,11 +80,9 @@ public sealed class TelegramStreamTests : IDisposable
             return target;
         }
 
-        public void Send(string text)
-        {
-            byte[] data = Encoding.UTF8.GetBytes(text);
-            connection.GetStream().Write(data, 0, data.Length);
-        }
+        public void Send(string text) => Send(Encoding.UTF8.GetBytes(text));
+
+        public void Send(byte[] data) => connection.GetStream().Write(data, 0, data.Length);
 
         public void Drop() => connection.Close();
 
@@ -150,8 +148,13 @@ public sealed class TelegramStreamTests : IDisposable
         Assert.Equal(new[] { "remote link: ZVEI 12345", "remote link: ZVEI 54321" }, Next(2));
         remote.Drop();
         Assert.Equal("/stream?via=/connect:raw&since=" + (Base + 2 * 60000 + 1), remote.Accept());
-        remote.Send(Telegram("11111", 3));
+        // A character's bytes split over two reads.
+        byte[] pocsag = Encoding.UTF8.GetBytes(Telegram("1234567", 4).Replace("<flags>", "<receivers>a</receivers>\n<message>Grüße</message>\n<flags>").Replace("<protocol>1", "<protocol>3"));
+        int cut = Array.IndexOf(pocsag, (byte)0xBC);
+        remote.Send(Encoding.UTF8.GetBytes(Telegram("11111", 3)).Concat(pocsag.Take(cut)).ToArray());
         Assert.Equal(new[] { "remote link: ZVEI 11111" }, Next(1));
+        remote.Send(pocsag.Skip(cut).ToArray());
+        Assert.Equal(new[] { "remote link: POCSAG 1234567 Grüße a" }, Next(1));
     }
 
     [Fact]

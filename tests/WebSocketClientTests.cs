@@ -69,6 +69,7 @@ public class WebSocketClientTests
                 Field<TextBox>(form, "mEndingTimeText").Text = server.Port.ToString();
                 Field<ComboBox>(form, "mLabelText").Text = "alarms";
                 Field<ComboBox>(form, "cb_choose_label").SelectedIndex = 0;
+                Field<CheckBox>(form, "chkb_answer_only_pei").Checked = true; // the system's proxy, without credentials
             });
             Assert.Equal(DialogResult.OK, result);
             Assert.Equal("/parlgw/v1/alarms/plain?id=", server.NextRequest());
