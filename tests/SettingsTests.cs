@@ -42,7 +42,7 @@ public class SettingsTests
         stream.GetRangeAlarmConfiguration().Enabled = true;
         var tcp = new SettingsData();
         tcp.SetLabel("tcp");
-        tcp.SetHost("localhost");
+        tcp.SetHost("127.0.0.1");
         tcp.SetRepeatCount(9000);
         tcp.SetUseSsl(true);
         tcp.SetMqttPassword("tcp-secret");
@@ -75,7 +75,7 @@ public class SettingsTests
         Assert.Equal(("127.0.0.1", 8081, "stream-secret", MonitorSettingsTemplate.LOAD_MODES.LINES, 25, ChannelBase.AlarmState.W3C_WEBSOCKET, true),
             (stream2.GetHost(), stream2.GetRepeatCount(), stream2.GetStoredSecret(), stream2.GetLoadMode(), stream2.GetHistoryLimit(), stream2.GetMode(), stream2.GetRangeAlarmConfiguration().Enabled));
         var tcp2 = (SettingsData)channels[1];
-        Assert.Equal(("localhost", 9000, true, "tcp-secret", true), (tcp2.GetHost(), tcp2.GetRepeatCount(), tcp2.GetUseSsl(), tcp2.GetMqttPassword(), tcp2.GetTelegramGrouping().Enabled));
+        Assert.Equal(("127.0.0.1", 9000, true, "tcp-secret", true), (tcp2.GetHost(), tcp2.GetRepeatCount(), tcp2.GetUseSsl(), tcp2.GetMqttPassword(), tcp2.GetTelegramGrouping().Enabled));
         Assert.Equal(new[] { 4, 5 }, tcp2.GetChannelIds());
         Assert.Equal(new[] { "tcp-rule" }, tcp2.GetFilter());
         Assert.Equal(ChannelBase.AlarmState.WEBSERVER, Assert.IsType<ConfigTemplate>(channels[2]).GetKind());

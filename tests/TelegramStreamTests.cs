@@ -203,6 +203,7 @@ public sealed class TelegramStreamTests : IDisposable
         remote.Accept();
         remote.Send(Telegram("11111", 1) + Telegram("22222", 2) + Telegram("33333", 3));
         Assert.Equal(3, Next(3).Count(t => t.StartsWith("remote link")));
+        await Task.Delay(500); // the chunked page stores each telegram just after the host has it
 
         using (var response = await GetAsync("?num=2", "anna:secret"))
         using (var reader = new StreamReader(await response.Content.ReadAsStreamAsync()))
