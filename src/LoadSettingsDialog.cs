@@ -776,7 +776,7 @@ internal sealed class LoadSettingsDialog : Form
         {
             // The dialog edits the clone in place. Its changes persist here even if this dialog is
             // later confirmed without further edits elsewhere.
-            RangeAlarmDlg rangeAlarmDlg = new RangeAlarmDlg(rangeAlarmConfiguration);
+            using RangeAlarmDlg rangeAlarmDlg = new RangeAlarmDlg(rangeAlarmConfiguration);
             if (rangeAlarmDlg.ShowDialog() == DialogResult.OK)
             {
                 // Sync the checkbox with whatever RangeAlarmDlg set. This raises

@@ -30,7 +30,7 @@ sealed class TelegramInputProvider : ITelegramInputProvider
     {
         ChannelSource win32 = (ChannelSource)input;
         ConfigTemplate prefs = (ConfigTemplate)win32.GetSettings();
-        SettingsDialog settings = new SettingsDialog(this._prot, prefs);
+        using SettingsDialog settings = new SettingsDialog(this._prot, prefs);
         DialogResult ret = settings.ShowDialog();
         if (ret == DialogResult.OK)
         {

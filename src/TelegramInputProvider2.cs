@@ -60,7 +60,7 @@ internal sealed class TelegramInputProvider2 : ITelegramInputProvider
         TelegramStreamChannel Src = (TelegramStreamChannel)aSource;
         MonitorSettingsTemplate Settings = Src.GetConfig();
         //Der Settingseditor für den Source
-        LoadSettingsDialog Editor = new LoadSettingsDialog(Settings);
+        using LoadSettingsDialog Editor = new LoadSettingsDialog(Settings);
         DialogResult Result = Editor.ShowDialog();
         if(Result == DialogResult.OK)
         {
