@@ -224,13 +224,13 @@ sealed class AlarmWsChannelPage : HttpWsChannelPage<GenericChannelArguments>
 					var request = data as AlarmActivityRequest;
 					if (request != null) {
 						// The activity key is the client-supplied id plus a value derived from the
-						// signed-in user name; the activity found must also be the login's own, as
-						// another id can give another login's key.
+						// signed-in user name; the activity found must also be one FindActivityByLogin
+						// gives this login, as another id can give another login's key.
 						int alarm = request.ActivityId + Misc.CreateUID (context.Username);
 						TextAlarmActivity alarmActivity;
 						// An unknown id, a missing activity or another login's activity is ignored
 						// silently; a match is marked as acted upon.
-						if (TryFindAlarmActivity (alarm, out alarmActivity) && alarmActivity != null && alarmActivity.GetText ().Equals (context.Username, StringComparison.OrdinalIgnoreCase))
+						if (TryFindAlarmActivity (alarm, out alarmActivity) && FindActivityByLogin (context.Username, new AlarmEventActivity [] { alarmActivity }) != null)
 							alarmActivity.SetState (AlarmEventActivity.STATES.ACTED_UPON);
 					}
 				}
