@@ -23,11 +23,11 @@ public partial class AppContext
 
     private readonly SettingsProvider inputProvider;
 
-    private readonly TelegramInputProvider4 avIoProvider;
+    private readonly WebSocketInputProvider webSocketProvider;
 
     private readonly TelegramInputProvider webInputProvider;
 
-    private readonly TelegramInputProvider2 provider;
+    private readonly TelegramStreamProvider streamProvider;
 
     /// <summary>
     /// Streams every telegram to the accounts that ask; its router keeps the last 1000 for replay.
@@ -43,9 +43,9 @@ public partial class AppContext
     {
         this.plugin = plugin;
         providers.Add(inputProvider = new SettingsProvider(this));
-        providers.Add(avIoProvider = new TelegramInputProvider4(this));
+        providers.Add(webSocketProvider = new WebSocketInputProvider(this));
         providers.Add(webInputProvider = new TelegramInputProvider(this));
-        providers.Add(provider = new TelegramInputProvider2(this));
+        providers.Add(streamProvider = new TelegramStreamProvider(this));
         chunkedPage = new ChunkedTelegramPage(this, new RequestRouter(1000));
         CreateAlarmChannel();
     }
@@ -58,9 +58,9 @@ public partial class AppContext
         return TelegramNetIOPlugin.GetInstance().PluginHost.GetEventProcessor(StringTable.Get(-1719609801)) as ITelegramEventProcessor;
     }
 
-    internal TelegramInputProvider2 GetProvider()
+    internal TelegramStreamProvider GetStreamProvider()
     {
-        return provider;
+        return streamProvider;
     }
 
     internal SettingsProvider GetInputProvider()
@@ -81,9 +81,9 @@ public partial class AppContext
     /// <summary>
     /// The provider of the WebSocket client sources.
     /// </summary>
-    internal TelegramInputProvider4 AvIoProvider()
+    internal WebSocketInputProvider GetWebSocketProvider()
     {
-        return avIoProvider;
+        return webSocketProvider;
     }
 
     /// <summary>

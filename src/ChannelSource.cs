@@ -125,7 +125,7 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
     /// <summary>
     /// Helper to forward events
     /// </summary>
-    private void State_HttpRequestEvent(object a, TelegramEventArgs2 args)
+    private void State_HttpRequestEvent(object a, TelegramReceivedEventArgs args)
     {
         // Copied into a local so a subscriber leaving between the null check and the call cannot
         // cause a NullReferenceException.

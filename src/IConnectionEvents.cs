@@ -10,9 +10,9 @@ internal interface IConnectionEvents
 
     void StopCore();
 
-    void AddTelegramReceivedHandler(EventHandler<TelegramEventArgs2> handler);
+    void AddTelegramReceivedHandler(EventHandler<TelegramReceivedEventArgs> handler);
 
-    void RemoveTelegramReceivedHandler(EventHandler<TelegramEventArgs2> handler);
+    void RemoveTelegramReceivedHandler(EventHandler<TelegramReceivedEventArgs> handler);
 
     void AddStateChangedHandler(EventHandler<InChannelStateEventArgs> handler);
 

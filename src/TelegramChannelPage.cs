@@ -23,7 +23,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
 
     private ConfigTemplate channel;
 
-    public EventHandler<TelegramEventArgs2> TelegramReceived;
+    public EventHandler<TelegramReceivedEventArgs> TelegramReceived;
 
     /// <summary>
     /// The channel is stored before the provider is checked, so a null provider still throws but
@@ -80,7 +80,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
             throw new BadRequestException(Resources.HttpBadRequestWebSocketNotJsonCanceling);
         }
 
-        TelegramReceived?.Invoke(this, new TelegramEventArgs2(telegram));
+        TelegramReceived?.Invoke(this, new TelegramReceivedEventArgs(telegram));
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
     protected override async Task HandleHttpGetRequestAsync(IBosMonHttpListenerContext context, IHttpChannelContext channelContext, CancellationToken ct)
     {
         QueryTelegramBuilder argumentsParser = new QueryTelegramBuilder(context, GetChannel().GetUniqueId());
-        this.TelegramReceived?.Invoke(this, new TelegramEventArgs2(argumentsParser.GetTelegram()));
+        this.TelegramReceived?.Invoke(this, new TelegramReceivedEventArgs(argumentsParser.GetTelegram()));
     }
 
     /// <summary>
@@ -123,7 +123,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
             // parser returned them.
             foreach (ITelegram telegram in telegrams)
             {
-                TelegramReceived?.Invoke(this, new TelegramEventArgs2(telegram));
+                TelegramReceived?.Invoke(this, new TelegramReceivedEventArgs(telegram));
             }
         }
         else if (context.RequestContentType.MediaType == Resources.HttpConstMimeJson)
@@ -145,7 +145,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
 
             foreach (ITelegram telegram in telegrams)
             {
-                TelegramReceived?.Invoke(this, new TelegramEventArgs2(telegram));
+                TelegramReceived?.Invoke(this, new TelegramReceivedEventArgs(telegram));
             }
         }
         else if (context.RequestContentType.MediaType == Resources.HttpConstMimeUrlFormEncoded)
@@ -155,7 +155,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
             // matters if CreateTelegram ever returns null.
             if (!(argumentsParser.GetTelegram() is null))
             {
-                this.TelegramReceived?.Invoke(this, new TelegramEventArgs2(argumentsParser.GetTelegram()));
+                this.TelegramReceived?.Invoke(this, new TelegramReceivedEventArgs(argumentsParser.GetTelegram()));
             }
         }
         else

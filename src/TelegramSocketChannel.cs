@@ -58,7 +58,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 	private void pocsagHandler_TelegramEvent( object sender, TelegramEventArgs e ) {
 		try {
-			telegramReceived.Invoke( this, new TelegramEventArgs2( e.Telegram ) );
+			telegramReceived.Invoke( this, new TelegramReceivedEventArgs( e.Telegram ) );
 		} catch ( Exception ex ) {
 			BosMonLog.WriteException( LogSeverity.Error, "NetIO", "NetIO-Controller", ex );
 		}
@@ -170,7 +170,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 						if ( toks[12].Length==1 && FmsTelegram.IsAddressValid( toks[1] ) && Byte.TryParse( toks[6], out status ) ) {
 							buffer=new FmsTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], status, direction, telegramFlags, GetSettings().GetUniqueId(), incident, null );
-							telegramReceived.Invoke( this, new TelegramEventArgs2( buffer ) );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
 						}
 					} else if ( toks[0].Equals( "POC", StringComparison.OrdinalIgnoreCase ) && toks.Length>=5 ) {
 						char pocsagSpeed;
@@ -188,7 +188,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 							if ( pocsagRepeatitionHandler!=null ) {
 								pocsagRepeatitionHandler.AddTelegram( (BosMon.Data.Telegrams.PocsagTelegram)buffer );
 							} else {
-								telegramReceived.Invoke( this, new TelegramEventArgs2( buffer ) );
+								telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
 							}
 						}
 					} else if ( toks[0].Equals( "ZVE", StringComparison.OrdinalIgnoreCase ) && toks.Length>=3 ) {
@@ -214,10 +214,10 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 							}
 							session.LastZveiTelegram=(ZveiTelegram)buffer;
 
-							telegramReceived.Invoke( this, new TelegramEventArgs2( buffer ) );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
 
 							buffer=new ZveiDtmfTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], null, telegramFlags, GetSettings().GetUniqueId(), null );
-							telegramReceived.Invoke( this, new TelegramEventArgs2( buffer ) );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
 						}
 					}
 				}

@@ -26,7 +26,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 	/// </summary>
 	private sealed class LineStreamParser
 	{
-		public EventHandler<TelegramEventArgs2> TelegramReceived;
+		public EventHandler<TelegramReceivedEventArgs> TelegramReceived;
 		private StringBuilder telegramXmlBuffer;
 		private byte[] buffer;
 		private int bufferDataSize;
@@ -71,7 +71,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 						// The last receive time is updated only for telegrams that parse, before
 						// handlers run.
 						this.config.SetLastSeen(t.Timestamp);
-						TelegramReceived(this, new TelegramEventArgs2(t));
+						TelegramReceived(this, new TelegramReceivedEventArgs(t));
 					}
 
 					telegramXmlBuffer = null;
@@ -200,12 +200,12 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 	protected void SetConfig(MonitorSettingsTemplate cfg) { this.config = cfg; }
 	ChannelBase IConnectionEvents.GetSettings() { return GetConfig(); }
 #region overriden public members
-	public override void AddTelegramReceivedHandler(EventHandler<TelegramEventArgs2> handler)
+	public override void AddTelegramReceivedHandler(EventHandler<TelegramReceivedEventArgs> handler)
 	{
 		telegramReader.TelegramReceived += handler;
 	}
 
-	public override void RemoveTelegramReceivedHandler(EventHandler<TelegramEventArgs2> handler)
+	public override void RemoveTelegramReceivedHandler(EventHandler<TelegramReceivedEventArgs> handler)
 	{
 		telegramReader.TelegramReceived -= handler;
 	}
@@ -237,7 +237,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 
 		public override ITelegramInputProvider Provider
 		{
-			get { return base.GetHost().GetProvider(); }
+			get { return base.GetHost().GetStreamProvider(); }
 		}
 
 		public override string MonitoredSourceGroupName { get { return "Demodulator"; } }

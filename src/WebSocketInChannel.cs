@@ -93,7 +93,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
     {
         get
         {
-            return GetHost().AvIoProvider();
+            return GetHost().GetWebSocketProvider();
         }
     }
 
@@ -335,7 +335,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
                     {
                         if (JsonTelegramFactory.TryFromJson(obj, this.Id, out ITelegram msg))
                         {
-                            if (telegramReceived != null) telegramReceived(this, new TelegramEventArgs2(msg));
+                            if (telegramReceived != null) telegramReceived(this, new TelegramReceivedEventArgs(msg));
                         }
                     }
                 }

@@ -8,13 +8,13 @@ using BosMon.Exceptions;
 /// <summary>
 /// Der Publish/Subscribe-Telegrammprovider für Netzwerk-Sources
 /// </summary>
-internal sealed class TelegramInputProvider2 : ITelegramInputProvider
+internal sealed class TelegramStreamProvider : ITelegramInputProvider
 {
     private AppContext _Context;
     /// <summary>
     /// Konstruktor
     /// </summary>
-    public TelegramInputProvider2 (AppContext aContext)
+    public TelegramStreamProvider (AppContext aContext)
     {
         _Context = aContext;
     }

@@ -41,15 +41,15 @@ abstract class TelegramSourceBase : ITelegramSource, IObservableItem, IMonitored
         return context;
     }
 
-    protected EventHandler<TelegramEventArgs2> telegramReceived;
+    protected EventHandler<TelegramReceivedEventArgs> telegramReceived;
     protected EventHandler<InChannelStateEventArgs> stateChanged;
 
-    public virtual void AddTelegramReceivedHandler(EventHandler<TelegramEventArgs2> handler)
+    public virtual void AddTelegramReceivedHandler(EventHandler<TelegramReceivedEventArgs> handler)
     {
         telegramReceived += handler;
     }
 
-    public virtual void RemoveTelegramReceivedHandler(EventHandler<TelegramEventArgs2> handler)
+    public virtual void RemoveTelegramReceivedHandler(EventHandler<TelegramReceivedEventArgs> handler)
     {
         telegramReceived -= handler;
     }
@@ -170,10 +170,10 @@ abstract class TelegramSourceBase : ITelegramSource, IObservableItem, IMonitored
     #endregion
 }
 
-internal sealed class TelegramEventArgs2 : EventArgs
+internal sealed class TelegramReceivedEventArgs : EventArgs
 {
     public readonly ITelegram Telegram;
-    public TelegramEventArgs2(ITelegram telegram)
+    public TelegramReceivedEventArgs(ITelegram telegram)
     {
         this.Telegram = telegram;
     }

@@ -9,13 +9,13 @@ using System.Runtime.CompilerServices;
 /// Plug-in entry that names the legacy telegram source and opens its settings dialog; the app
 /// context is held to announce the sources it builds, edits and deletes.
 /// </summary>
-sealed class TelegramInputProvider4 : ITelegramInputProvider
+sealed class WebSocketInputProvider : ITelegramInputProvider
 {
 
     AppContext context;
 
 
-    public TelegramInputProvider4(AppContext p)
+    public WebSocketInputProvider(AppContext p)
     {
 
         context = p;
