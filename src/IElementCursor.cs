@@ -1,8 +1,7 @@
 /// <summary>
 /// Typed cursor that must be released after use.
 /// </summary>
-internal interface IElementCursor<T0> : IEnumeratorBase, IReleasable
+internal interface IElementCursor<T> : IEnumeratorBase, IReleasable
 {
-    [System.Runtime.CompilerServices.SpecialName]
-    T0 Current();
+    T Current();
 }

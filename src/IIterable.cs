@@ -1,7 +1,7 @@
 /// <summary>
 /// Source that hands out typed cursors for its elements.
 /// </summary>
-internal interface IIterable<T0> : IEnumeratorSource
+internal interface IIterable<T> : IEnumeratorSource
 {
-    IElementCursor<T0> GetEnumerator();
+    IElementCursor<T> GetEnumerator();
 }

@@ -171,7 +171,7 @@ namespace TelegramNetIO
             {
                 // Errors are shown to the user rather than thrown, so the host keeps running when
                 // the service fails to start.
-                DialogResult result = BosMonErrorBox.Show(ex, Plugins.Manager.TelegramNetIOPlugin.TelegramNetIOPlugin_Exception_PluginFatalError);
+                BosMonErrorBox.Show(ex, Plugins.Manager.TelegramNetIOPlugin.TelegramNetIOPlugin_Exception_PluginFatalError);
 
             }
 
@@ -188,7 +188,7 @@ namespace TelegramNetIO
             }
             catch (Exception ex)
             {
-                DialogResult result = BosMonErrorBox.Show(ex, Plugins.Manager.TelegramNetIOPlugin.TelegramNetIOPlugin_Exception_PluginFatalError);
+                BosMonErrorBox.Show(ex, Plugins.Manager.TelegramNetIOPlugin.TelegramNetIOPlugin_Exception_PluginFatalError);
             }
 
             return;
