@@ -7,11 +7,11 @@ using TelegramNetIO;
 /// </summary>
 sealed class SettingsProvider : ITelegramInputProvider
 {
-    private readonly AppContext mPlugin;
+    private readonly AppContext mContext;
 
-    public SettingsProvider(AppContext plugin)
+    public SettingsProvider(AppContext context)
     {
-        mPlugin = plugin;
+        mContext = context;
     }
 
     public System.Drawing.Image Image
@@ -57,7 +57,7 @@ sealed class SettingsProvider : ITelegramInputProvider
         {
             set.CopyFrom(dialog.GetSettings());
             // Re-registers the descriptor so the host picks up the new settings.
-            mPlugin.DoCallAllSourcesSourceUpdated(descriptor);
+            mContext.DoCallAllSourcesSourceUpdated(descriptor);
         }
         return result;
     }
@@ -65,17 +65,17 @@ sealed class SettingsProvider : ITelegramInputProvider
     public ITelegramSource CreateSettings()
     {
         SettingsData set = new SettingsData();
-        TelegramSocketChannel descriptor = new TelegramSocketChannel(mPlugin, set);
+        TelegramSocketChannel descriptor = new TelegramSocketChannel(mContext, set);
         // The new descriptor is registered at once with false, before any settings have been
         // entered.
-        mPlugin.DoCallAllSourcesSourceAdded(descriptor, false);
+        mContext.DoCallAllSourcesSourceAdded(descriptor, false);
         return descriptor;
     }
 
-    public void DeleteSettings(ITelegramSource a)
+    public void DeleteSettings(ITelegramSource source)
     {
-        TelegramSocketChannel descriptor = (TelegramSocketChannel) a;
+        TelegramSocketChannel descriptor = (TelegramSocketChannel) source;
 
-        mPlugin.DoCallAllSourcesSourceRemoved(descriptor);
+        mContext.DoCallAllSourcesSourceRemoved(descriptor);
     }
 }

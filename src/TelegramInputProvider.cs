@@ -7,11 +7,11 @@ using Resources = TelegramNetIO.Resources.Resources;
 
 sealed class TelegramInputProvider : ITelegramInputProvider
 {
-    private AppContext _prot;
+    private AppContext _context;
 
-    public TelegramInputProvider(AppContext prot)
+    public TelegramInputProvider(AppContext context)
     {
-        this._prot = prot;
+        this._context = context;
     }
 
     public System.Drawing.Image Image { get { return IconResources.bag(); } }
@@ -28,14 +28,14 @@ sealed class TelegramInputProvider : ITelegramInputProvider
     /// </summary>
     public DialogResult EditSettings(ITelegramSource input)
     {
-        ChannelSource win32 = (ChannelSource)input;
-        ConfigTemplate prefs = (ConfigTemplate)win32.GetSettings();
-        using SettingsDialog settings = new SettingsDialog(this._prot, prefs);
+        ChannelSource channel = (ChannelSource)input;
+        ConfigTemplate prefs = (ConfigTemplate)channel.GetSettings();
+        using SettingsDialog settings = new SettingsDialog(this._context, prefs);
         DialogResult ret = settings.ShowDialog();
         if (ret == DialogResult.OK)
         {
             prefs.CopyFrom(settings.GetSource());
-            this._prot.DoCallAllSourcesSourceUpdated(win32);
+            this._context.DoCallAllSourcesSourceUpdated(channel);
         }
         return ret;
     }
@@ -45,14 +45,14 @@ sealed class TelegramInputProvider : ITelegramInputProvider
         // The new channel starts from default settings and is passed to the context together with
         // this provider.
         ConfigTemplate prefs = new ConfigTemplate();
-        ChannelSource win32 = new ChannelSource(this._prot, prefs, this);
-        this._prot.DoCallAllSourcesSourceAdded(win32, false);
-        return win32;
+        ChannelSource channel = new ChannelSource(this._context, prefs, this);
+        this._context.DoCallAllSourcesSourceAdded(channel, false);
+        return channel;
     }
 
     public void DeleteSettings(ITelegramSource input)
     {
-        ChannelSource win32 = (ChannelSource)input;
-        this._prot.DoCallAllSourcesSourceRemoved(win32);
+        ChannelSource channel = (ChannelSource)input;
+        this._context.DoCallAllSourcesSourceRemoved(channel);
     }
 }

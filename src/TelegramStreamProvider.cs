@@ -57,8 +57,8 @@ internal sealed class TelegramStreamProvider : ITelegramInputProvider
     {
         // Only channels created by this provider are expected; any other ITelegramSource makes the
         // cast throw InvalidCastException.
-        TelegramStreamChannel Src = (TelegramStreamChannel)aSource;
-        MonitorSettingsTemplate Settings = Src.GetConfig();
+        TelegramStreamChannel Channel = (TelegramStreamChannel)aSource;
+        MonitorSettingsTemplate Settings = Channel.GetConfig();
         //Der Settingseditor für den Source
         using LoadSettingsDialog Editor = new LoadSettingsDialog(Settings);
         DialogResult Result = Editor.ShowDialog();
@@ -67,7 +67,7 @@ internal sealed class TelegramStreamProvider : ITelegramInputProvider
             // The edited copy is only taken over on OK, and only then are other sources told about
             // the update; on cancel the settings stay untouched.
             Settings.CopyFrom(Editor.GetSettings());
-            _Context.DoCallAllSourcesSourceUpdated(Src);
+            _Context.DoCallAllSourcesSourceUpdated(Channel);
         }
         return Result;
     }
@@ -78,12 +78,12 @@ internal sealed class TelegramStreamProvider : ITelegramInputProvider
     /// <returns></returns>
     public ITelegramSource CreateSettings()
     {
-        MonitorSettingsTemplate S = new MonitorSettingsTemplate();
+        MonitorSettingsTemplate Settings = new MonitorSettingsTemplate();
         //Neuer Source
-        TelegramStreamChannel Src = new TelegramStreamChannel(_Context, S);
+        TelegramStreamChannel Channel = new TelegramStreamChannel(_Context, Settings);
         // The new source starts from default settings and is announced with the flag set to false.
-        _Context.DoCallAllSourcesSourceAdded(Src, false);
-        return Src;
+        _Context.DoCallAllSourcesSourceAdded(Channel, false);
+        return Channel;
     }
 
     /// <summary>
@@ -92,8 +92,8 @@ internal sealed class TelegramStreamProvider : ITelegramInputProvider
     /// <param name="aSource"></param>
     public void DeleteSettings(ITelegramSource aSource)
     {
-        TelegramStreamChannel Src = (TelegramStreamChannel)aSource;
+        TelegramStreamChannel Channel = (TelegramStreamChannel)aSource;
         // Removal is only announced through the context; no settings are deleted here.
-        _Context.DoCallAllSourcesSourceRemoved(Src);
+        _Context.DoCallAllSourcesSourceRemoved(Channel);
     }
 }

@@ -96,11 +96,11 @@ sealed class WebSocketInputProvider : ITelegramInputProvider
 
         RangeAlarmPrefs teleNetIOSettings = new RangeAlarmPrefs();
 
-        WebSocketInChannel teleNetIOTelegramProvider = new WebSocketInChannel(context, teleNetIOSettings);
+        WebSocketInChannel channel = new WebSocketInChannel(context, teleNetIOSettings);
 
-        context.DoCallAllSourcesSourceAdded(teleNetIOTelegramProvider, false);
+        context.DoCallAllSourcesSourceAdded(channel, false);
 
-        return teleNetIOTelegramProvider;
+        return channel;
 
     }
 
@@ -109,9 +109,9 @@ sealed class WebSocketInputProvider : ITelegramInputProvider
     public void DeleteSettings(ITelegramSource itelegramsource)
     {
 
-        WebSocketInChannel teleNetIOTelegramProvider = (WebSocketInChannel)itelegramsource;
+        WebSocketInChannel channel = (WebSocketInChannel)itelegramsource;
 
-        context.DoCallAllSourcesSourceRemoved(teleNetIOTelegramProvider);
+        context.DoCallAllSourcesSourceRemoved(channel);
 
     }
 
