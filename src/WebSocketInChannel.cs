@@ -462,14 +462,14 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
     {
         // This path does not stop the range alarm handler or unsubscribe the socket; StopCore does
         // both.
-        Dispose3(true);
+        Dispose(true);
         GC.SuppressFinalize(this);
     }
 
     /// <summary>
     /// IDisposable implementáció
     /// </summary>
-    protected void Dispose3(bool disposing)
+    protected void Dispose(bool disposing)
     {
         if (!bDisposedValue)
         {
