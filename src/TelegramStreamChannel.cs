@@ -322,8 +322,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 		//
 		// Proxy
 		//
-		IWebProxy  proxy = !this.config.GetAlarmEnabled() ? new WebProxy() : WebRequest.GetSystemWebProxy();
-		ret.Proxy = proxy;
+		ret.Proxy = !this.config.GetAlarmEnabled() ? new WebProxy() : WebRequest.GetSystemWebProxy();
 
 		//
 		// Basic Auth
@@ -525,7 +524,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 					//try to resolve host name to check DNS first
 					try
 					{
-						IPHostEntry e = Dns.GetHostEntry(this.config.GetHost());
+						Dns.GetHostEntry(this.config.GetHost());
 					}
 					catch (SocketException se)
 					{

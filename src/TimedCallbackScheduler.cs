@@ -30,11 +30,9 @@ internal sealed class TimedCallbackScheduler
 
 	private int GetMinInterval()
 	{
-		CallbackEntry node;
 		int min_interval = Int32.MaxValue;
-		foreach(CallbackEntry cur_node in m_Nodes.Values)
+		foreach(CallbackEntry node in m_Nodes.Values)
 		{
-			node = cur_node;
 			if(min_interval > node.Interval)
 				min_interval = node.Interval;
 		}

@@ -36,7 +36,7 @@ abstract class WebSocketClient
 		// Lock-free registration: read the current delegate, build the combined one, and swap it
 		// in only if the field is still unchanged. If another thread changed it in between, the
 		// loop retries with the newer value, so no handler is lost.
-		EventHandler temp = _stateChanged as EventHandler;
+		EventHandler temp = _stateChanged;
 		EventHandler comparand;
 
 		do
@@ -56,7 +56,7 @@ abstract class WebSocketClient
 	{
 		// Works the same way as registration. Delegate.Remove returns null when the last handler
 		// goes, and leaves the list unchanged if the handler was never added.
-		EventHandler temp = _stateChanged as EventHandler;
+		EventHandler temp = _stateChanged;
 		EventHandler comparand;
 
 		do
