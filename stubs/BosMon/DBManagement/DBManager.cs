@@ -20,7 +20,7 @@ namespace BosMon.DBManagement
 
         public static void VerifyTableStructure(IBosMonDbConnection connection, string table, string[] columns, VerifyTableMode mode)
         {
-            DataTable schema = ((DbConnection)(object)connection).GetSchema("Columns");
+            DataTable schema = ((DbConnection)connection).GetSchema("Columns");
             var present = schema.Rows.Cast<DataRow>()
                 .Where(row => string.Equals(row["TABLE_NAME"] as string, table, StringComparison.OrdinalIgnoreCase))
                 .Select(row => row["COLUMN_NAME"] as string)

@@ -97,8 +97,7 @@ namespace BosMon.Data.Serialization
 
         private void Close(char bracket)
         {
-            bool empty = isEmpty.Pop();
-            if (!empty)
+            if (!isEmpty.Pop())
                 NewLine();
             output.Append(bracket);
         }
