@@ -4,6 +4,7 @@ using System;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
+using WebSocketSharp;
 
 namespace HttpServer
 {
@@ -32,10 +33,10 @@ namespace HttpServer
         public static ushort CloseCodeOf(Exception exception)
         {
             if (exception is BadRequestException)
-                return 1007;
+                return (ushort)CloseStatusCode.InvalidData;
             if (exception is ForbiddenException)
-                return 1008;
-            return 1011;
+                return (ushort)CloseStatusCode.PolicyViolation;
+            return (ushort)CloseStatusCode.ServerError;
         }
     }
 }
