@@ -11,7 +11,7 @@ using System.Xml.Linq;
 
 namespace BosMon.Host
 {
-    public partial class FileConfigurationStorage : IBosMonConfigurationStorage
+    public class FileConfigurationStorage : IBosMonConfigurationStorage
     {
         public readonly string Path;
 
