@@ -31,14 +31,14 @@ using TelegramsEvents.Speech;
 /// </summary>
 internal sealed class ActivityDispatcher : IAlarmEventSink
 {
-    private readonly AlarmWsChannelPage[] m_rgs;
-    private readonly IChannelSender m_md;
+    private readonly AlarmWsChannelPage[] m_pages;
+    private readonly IChannelSender m_sender;
 
-    public ActivityDispatcher(AlarmWsChannelPage[] rgs, IChannelSender md)
+    public ActivityDispatcher(AlarmWsChannelPage[] pages, IChannelSender sender)
     {
         // The pages are required, while the sender may be null.
-        this.m_rgs = rgs ?? throw new BosMonArgumentNullException();
-        this.m_md = md;
+        this.m_pages = pages ?? throw new BosMonArgumentNullException();
+        this.m_sender = sender;
     }
 
 
@@ -47,18 +47,18 @@ internal sealed class ActivityDispatcher : IAlarmEventSink
         return true;
     }
 
-    public void Notify(int progId, long timestamp, IEnumerable<AlarmEventActivity> actionSettings, IBosMonSerializable sc)
+    public void Notify(int id, long timestamp, IEnumerable<AlarmEventActivity> activities, IBosMonSerializable content)
     {
         // A null activity list is ignored, but an empty list is still broadcast.
-        if (actionSettings == null)
+        if (activities == null)
             return;
 
-        foreach (AlarmWsChannelPage st in m_rgs)
+        foreach (AlarmWsChannelPage page in m_pages)
         {
-            st.BroadcastToChannels(timestamp, actionSettings, sc);
+            page.BroadcastToChannels(timestamp, activities, content);
         }
 
-        if (m_md != null)
-            Task.Run(async () => await m_md.SendEventAsync(timestamp, actionSettings, sc, CancellationToken.None).ConfigureAwait(false));
+        if (m_sender != null)
+            Task.Run(async () => await m_sender.SendEventAsync(timestamp, activities, content, CancellationToken.None).ConfigureAwait(false));
     }
 }
