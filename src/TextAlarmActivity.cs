@@ -6,21 +6,21 @@ using TelegramsEvents;
 
 internal sealed class TextAlarmActivity : AlarmEventActivity
 {
-    private string m_TelegramAsString;
+    private string m_text;
 
-    public TextAlarmActivity (int programId, AlarmEvent ev, string msg)
-        : base (programId, 8, ev, "telegramm:" + msg)
+    public TextAlarmActivity (int id, AlarmEvent ev, string text)
+        : base (id, 8, ev, "telegramm:" + text)
     {
-        SetTelegramAsString(msg);
+        SetText(text);
     }
 
     public string GetText ()
     {
-        return m_TelegramAsString;
+        return m_text;
     }
 
-    private void SetTelegramAsString (string value)
+    private void SetText (string value)
     {
-        m_TelegramAsString = value;
+        m_text = value;
     }
 }
