@@ -19,15 +19,15 @@ internal sealed class AlarmEventWrapper : TelegramNetIO.IMobileEvent, IBosMonSer
     private readonly int m_id;
     private ILocation m_location;
 
-    public AlarmEventWrapper(int id, PrefsActionSettings aea, IVariablesCollection variables, IBosMonSerializable content)
+    public AlarmEventWrapper(int id, PrefsActionSettings action, IVariablesCollection variables, IBosMonSerializable content)
     {
-        if (aea == null)
+        if (action == null)
             throw new BosMonArgumentNullException();
 
         if (content == null)
             throw new BosMonArgumentNullException();
 
-        this.m_action = aea;
+        this.m_action = action;
         this.m_variables = variables;
         this.m_content = content;
         this.m_id = id;
@@ -165,7 +165,7 @@ internal sealed class AlarmEventWrapper : TelegramNetIO.IMobileEvent, IBosMonSer
         // The action id is written only when OptionOne is set on TelegramExtraInfo. Without it the
         // output cannot be read back by the constructor that takes JsonObject, because "a" is
         // required there.
-        bool xml = a is TelegramExtraInfo && ((TelegramExtraInfo)a).OptionOne;
+        bool withActionId = a is TelegramExtraInfo && ((TelegramExtraInfo)a).OptionOne;
         // Extended fields are written by default and left out only when a TelegramExtraInfo with
         // OptionTwo false is passed.
         bool withExtended = !(a is TelegramExtraInfo) || ((TelegramExtraInfo)a).OptionTwo;
@@ -179,7 +179,7 @@ internal sealed class AlarmEventWrapper : TelegramNetIO.IMobileEvent, IBosMonSer
 
         // serialize action ID
 
-        if (xml)
+        if (withActionId)
             sw.Write(numeric ? "ActionId" : "a", m_action.Id);
 
         if (withExtended)
