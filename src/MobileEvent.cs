@@ -45,8 +45,7 @@ sealed class MobileEvent : IMobileEvent, IBosMonSerializable
         this._variables = variables;
         foreach (var kvp in json)
         {
-            string key;
-            switch (key = kvp.Key)
+            switch (kvp.Key)
             {
                 case Resources.Resources.strStoredEventId:
                     this._id = int.Parse(kvp.Value.ToString());
@@ -173,8 +172,7 @@ sealed class MobileEvent : IMobileEvent, IBosMonSerializable
         writer.Begin();
         if (this.Id != 0)
         {
-            int id;
-            writer.Write(numberic ? Resources.Resources.strStoredEventIdCode : Resources.Resources.strStoredEventId, (id = this.Id).ToString(CultureInfo.InvariantCulture));
+            writer.Write(numberic ? Resources.Resources.strStoredEventIdCode : Resources.Resources.strStoredEventId, this.Id.ToString(CultureInfo.InvariantCulture));
         }
         if (!string.IsNullOrEmpty(this.Response))
         {
