@@ -28,14 +28,14 @@ internal sealed class AlarmEventStore : IChannelSender
         public readonly int IdOrdinal;
         public readonly int TimestampOrdinal;
         public readonly int TypeOrdinal;
-        public readonly int NameOrdinal;
+        public readonly int TelegramOrdinal;
 
-        public ColumnOrdinals(int idOrdinal, int timestampOrdinal, int typeOrdinal, int nameOrdinal)
+        public ColumnOrdinals(int idOrdinal, int timestampOrdinal, int typeOrdinal, int telegramOrdinal)
         {
             this.IdOrdinal = idOrdinal;
             this.TimestampOrdinal = timestampOrdinal;
             this.TypeOrdinal = typeOrdinal;
-            this.NameOrdinal = nameOrdinal;
+            this.TelegramOrdinal = telegramOrdinal;
         }
 
         public ColumnOrdinals(IDataReader r)
@@ -43,7 +43,7 @@ internal sealed class AlarmEventStore : IChannelSender
             IdOrdinal = r.GetOrdinal("Id");
             TimestampOrdinal = r.GetOrdinal("Tlg_R2");
             TypeOrdinal = r.GetOrdinal("Tlg_Res");
-            NameOrdinal = r.GetOrdinal("Text2");
+            TelegramOrdinal = r.GetOrdinal("Text2");
         }
     }
 
@@ -270,7 +270,7 @@ internal sealed class AlarmEventStore : IChannelSender
             DBManager.VerifyTableStructure(conn, tablename, TelegramsTableStructure, DBManager.VerifyTableMode.Ignore);
     }
 
-    public async Task SendEventAsync(long UtcTime, IEnumerable<AlarmEventActivity> activity, IBosMonSerializable tlgorig, CancellationToken token)
+    public async Task SendEventAsync(long UtcTime, IEnumerable<AlarmEventActivity> activity, IBosMonSerializable content, CancellationToken token)
     {
         IBosMonDbConnection conn = await OpenConnection(token).ConfigureAwait(false);
 
@@ -286,7 +286,7 @@ internal sealed class AlarmEventStore : IChannelSender
                 Finish(cmd, sqlCommand, parameters);
                 parameters[1].Value = Misc.ConvertToUnixTimestamp(UtcTime, false);
                 parameters[2].Value = GetEventIndices(activity);
-                parameters[3].Value = SerializeTelegram(tlgorig);
+                parameters[3].Value = SerializeTelegram(content);
                 // One row per text activity, its Tlg_Res the "T" + login + "_" that the reads
                 // filter on; a failed insert throws to the caller.
                 foreach (AlarmEventActivity a in activity)
@@ -325,7 +325,7 @@ internal sealed class AlarmEventStore : IChannelSender
 
                     // A non-string Text2 value becomes null through "as"; rows that fail to load
                     // are skipped without calling the handler.
-                    if (TelegramJsonLoader.TryLoadTelegram(r.GetValue(columnIndices.NameOrdinal) as string, null, out alarm))
+                    if (TelegramJsonLoader.TryLoadTelegram(r.GetValue(columnIndices.TelegramOrdinal) as string, null, out alarm))
                         await readAlarmFromReader(alarm, token).ConfigureAwait(false);
                 }
                 catch (Exception e)
@@ -340,15 +340,15 @@ internal sealed class AlarmEventStore : IChannelSender
         }
     }
 
-    public async Task SendAsync(string name, long timestamp, FetchOptions saveMode, SerializableFilter rowHandler, CancellationToken cancellationToken)
+    public async Task SendAsync(string name, long timestamp, FetchOptions options, SerializableFilter rowHandler, CancellationToken cancellationToken)
     {
         // A timestamp of zero or below is passed as 0 so the ">=" query matches every Tlg_R2;
         // positive values are converted to a Unix timestamp first, as the insert stores them.
-        var i = timestamp <= 0 ? 0 : Misc.ConvertToUnixTimestamp(timestamp, false);
+        var unixTime = timestamp <= 0 ? 0 : Misc.ConvertToUnixTimestamp(timestamp, false);
 
         string text;
 
-        switch (saveMode)
+        switch (options)
         {
             case FetchOptions.Exact:
                 {
@@ -371,7 +371,7 @@ internal sealed class AlarmEventStore : IChannelSender
                 IDbDataParameter[] parameters = CreateEventCommandParameters(cmd);
                 Finish(cmd, text, parameters);
 
-                parameters[0].Value = i;
+                parameters[0].Value = unixTime;
                 // Rows are matched by Tlg_Res built as "T" + name + "_"; for name "42" the filter
                 // value is "T42_".
                 parameters[1].Value = "T" + name + "_";
@@ -385,7 +385,7 @@ internal sealed class AlarmEventStore : IChannelSender
         }
     }
 
-    public async Task SendAsync(string name, int recordId, FetchOptions saveMode, SerializableFilter rowHandler, CancellationToken cancellationToken)
+    public async Task SendAsync(string name, int recordId, FetchOptions options, SerializableFilter rowHandler, CancellationToken cancellationToken)
     {
         // Negative record ids are clamped to 0, which with ">=" returns every matching row; the
         // record id is the row's Id.
@@ -394,7 +394,7 @@ internal sealed class AlarmEventStore : IChannelSender
 
         string text;
 
-        switch (saveMode)
+        switch (options)
         {
             case FetchOptions.Exact:
                 {
