@@ -90,7 +90,7 @@ internal sealed class FilterEditForm : Form {
 	/// Rejects a label that is not a valid URL part and puts focus back in the box so the dialog
 	/// stays open.
 	/// </summary>
-	private bool TransferToPrefs() {
+	private bool ValidateLabel() {
 
 		if ( !HttpPages.Misc.IsUrlPartValid( textBox1.Text ) ) {
 			BosMonMessageBox.Show( "EditNetIOAddresses_UrlFilterInvalid" );
@@ -121,13 +121,13 @@ internal sealed class FilterEditForm : Form {
 
 		newConfiguration.SetLabel( textBox1.Text );
 
-		int[] addrList=new int[checkedListBox1.CheckedItems.Count];
+		int[] channelIds=new int[checkedListBox1.CheckedItems.Count];
 		int index=0;
 		foreach ( SourceListItem item in checkedListBox1.CheckedItems ) {
-			addrList[index++]=( (ITelegramSource)item.Property ).Id;
+			channelIds[index++]=( (ITelegramSource)item.Property ).Id;
 		}
 
-		newConfiguration.SetChannelIds( addrList );
+		newConfiguration.SetChannelIds( channelIds );
 		// Filters are appended to the empty list of the new configuration, so the result holds
 		// exactly the edited list.
 		newConfiguration.GetFilters().AddRange( editFilterListControl1.FilterList );
@@ -155,7 +155,7 @@ internal sealed class FilterEditForm : Form {
 			// With no change to an existing configuration the result is None, which tells the
 			// caller there is nothing to save.
 			if ( modified || configuration==null ) {
-				if (!TransferToPrefs()) return;
+				if (!ValidateLabel()) return;
 
 				if (!CheckFilters()) {
 					return;
