@@ -19,17 +19,17 @@ internal sealed class MainForm : Form
 
     private void button1_Click(object sender, EventArgs e)
     {
-        RangeAlarmPrefs ts = new RangeAlarmPrefs();
-        ts.SetHost("e:\\hcd");
-        ts.SetRepeatCount(8080);
-        ts.SetReportPath("init.txt");
-        ts.SetTitle("command.pe");
-        ts.SetFileName("command.pe");
-        ts.SetAutoStart(true);
+        RangeAlarmPrefs prefs = new RangeAlarmPrefs();
+        prefs.SetHost("e:\\hcd");
+        prefs.SetRepeatCount(8080);
+        prefs.SetReportPath("init.txt");
+        prefs.SetTitle("command.pe");
+        prefs.SetFileName("command.pe");
+        prefs.SetAutoStart(true);
 
         // Starting again stops the previous listener first.
         button2_Click(sender, e);
-        m_listener = new WebSocketInChannel(m_plugin, ts);
+        m_listener = new WebSocketInChannel(m_plugin, prefs);
         m_listener.RegisterSource();
         m_listener.StartCore();
     }
@@ -46,16 +46,16 @@ internal sealed class MainForm : Form
 
     private void button3_Click(object sender, EventArgs e)
     {
-        RangeAlarmPrefs ts = new RangeAlarmPrefs();
-        ts.SetHost("0.0.0.0");
-        ts.SetRepeatCount(8080);
-        ts.SetReportPath("init.txt");
-        ts.SetTitle("command.pe");
-        ts.SetFileName("command.pe");
-        ts.SetAutoStart(true);
+        RangeAlarmPrefs prefs = new RangeAlarmPrefs();
+        prefs.SetHost("0.0.0.0");
+        prefs.SetRepeatCount(8080);
+        prefs.SetReportPath("init.txt");
+        prefs.SetTitle("command.pe");
+        prefs.SetFileName("command.pe");
+        prefs.SetAutoStart(true);
 
         button2_Click(sender, e);
-        m_listener = new WebSocketInChannel(m_plugin, ts);
+        m_listener = new WebSocketInChannel(m_plugin, prefs);
         m_listener.RegisterSource();
         m_listener.StartCore();
     }
