@@ -58,8 +58,8 @@ internal static class TelegramParser
             string receivers = null;
             string message = null;
             string code = null;
-            byte func = 0;
-            byte num = 0;
+            byte subFunction = 0;
+            byte supplement = 0;
 
             foreach (KeyValuePair<string, object> pair in json)
             {
@@ -118,13 +118,13 @@ internal static class TelegramParser
                         break;
 
                     case "subfunction":
-                        if (!byte.TryParse(value, out func))
+                        if (!byte.TryParse(value, out subFunction))
                             return false;
                         commState |= CommState.SubFunction;
                         break;
 
                     case "supplement":
-                        if (!byte.TryParse(value, out num))
+                        if (!byte.TryParse(value, out supplement))
                             return false;
                         commState |= CommState.Supplement;
                         break;
@@ -174,7 +174,7 @@ internal static class TelegramParser
                     if ((commState & CommState.Mask2) != CommState.Mask2)
                         return false;
 
-                    telegram = new FmsTelegram(timestamp, sender, func, num, flags, channel, receivers, null);
+                    telegram = new FmsTelegram(timestamp, sender, subFunction, supplement, flags, channel, receivers, null);
                     return true;
 
                 case 3:
@@ -213,8 +213,8 @@ internal static class TelegramParser
             string receivers = null;
             string message = null;
             string code = null;
-            byte func = 0;
-            byte num = 0;
+            byte subFunction = 0;
+            byte supplement = 0;
 
             // A malformed document is expected to surface as XmlException, which is logged and
             // turned into a false result.
@@ -267,13 +267,13 @@ internal static class TelegramParser
                         break;
 
                     case "subfunction":
-                        if (!byte.TryParse(node.Value, out func))
+                        if (!byte.TryParse(node.Value, out subFunction))
                             return false;
                         commState |= CommState.SubFunction;
                         break;
 
                     case "supplement":
-                        if (!byte.TryParse(node.Value, out num))
+                        if (!byte.TryParse(node.Value, out supplement))
                             return false;
                         commState |= CommState.Supplement;
                         break;
@@ -315,7 +315,7 @@ internal static class TelegramParser
                     if ((commState & CommState.Mask2) != CommState.Mask2)
                         return false;
 
-                    telegram = new FmsTelegram(timestamp, sender, func, num, flags, channel, receivers, null);
+                    telegram = new FmsTelegram(timestamp, sender, subFunction, supplement, flags, channel, receivers, null);
                     return true;
 
                 case 3:
