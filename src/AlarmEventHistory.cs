@@ -130,12 +130,12 @@ sealed class AlarmEventHistory : IChannelSender
             return false;
         foreach (AlarmEventActivity activity in activities)
         {
-            TextAlarmActivity addr = activity as TextAlarmActivity;
-            if (addr == null)
+            TextAlarmActivity text = activity as TextAlarmActivity;
+            if (text == null)
                 continue;
-            if (addr.GetText().Equals(address, System.StringComparison.OrdinalIgnoreCase))
+            if (text.GetText().Equals(address, System.StringComparison.OrdinalIgnoreCase))
                 return true;
-            if (address.Length == 0 && addr.GetText().Equals("*", System.StringComparison.OrdinalIgnoreCase))
+            if (address.Length == 0 && text.GetText().Equals("*", System.StringComparison.OrdinalIgnoreCase))
                 return true;
         }
         return false;
