@@ -24,7 +24,7 @@ internal static class IconResources
     }
 
     /// <summary>The web server provider's image.</summary>
-    public static Image bag()
+    public static Image GetWebServerImage()
     {
         return new Bitmap(16, 16);
     }

@@ -14,7 +14,7 @@ sealed class TelegramInputProvider : ITelegramInputProvider
         this._context = context;
     }
 
-    public System.Drawing.Image Image { get { return IconResources.bag(); } }
+    public System.Drawing.Image Image { get { return IconResources.GetWebServerImage(); } }
 
     public string Name { get { return Resources.strAPIName; } }
 
