@@ -114,7 +114,7 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
         {
             // Subscribing before registering means no request can arrive at a page whose event is
             // not yet wired.
-            walk.TelegramReceived += State_HttpRequestEvent;
+            walk.TelegramReceived += Page_TelegramReceived;
             walk.RegisterHttpHandler(GetHost().GetWebServer());
         }
 
@@ -125,7 +125,7 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
     /// <summary>
     /// Helper to forward events
     /// </summary>
-    private void State_HttpRequestEvent(object a, TelegramReceivedEventArgs args)
+    private void Page_TelegramReceived(object sender, TelegramReceivedEventArgs args)
     {
         // Copied into a local so a subscriber leaving between the null check and the call cannot
         // cause a NullReferenceException.
@@ -148,7 +148,7 @@ sealed class ChannelSource : TelegramSourceBase, IConnectionEvents
             foreach (var walk in mPages)
             {
                 walk.UnregisterHttpHandler();
-                walk.TelegramReceived -= this.State_HttpRequestEvent;
+                walk.TelegramReceived -= this.Page_TelegramReceived;
             }
         }
 
