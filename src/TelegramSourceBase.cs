@@ -147,7 +147,7 @@ abstract class TelegramSourceBase : ITelegramSource, IObservableItem, IMonitored
             TelegramNetIO.InChannel.InChannelState state = channelState;
             // States with values 0 to 2 map to Stopped, Connected maps to Running, and any other
             // state maps to Waiting. This depends on the enum's numeric order.
-            if ((int)state >= 0 && (int)state <= 2)
+            if (state >= TelegramNetIO.InChannel.InChannelState.Waiting && state <= TelegramNetIO.InChannel.InChannelState.Reconnecting)
                 return BosMon.Data.SourceState.Stopped;
             if (state == TelegramNetIO.InChannel.InChannelState.Connected)
                 return BosMon.Data.SourceState.Running;
