@@ -86,7 +86,7 @@ internal abstract class TcpChannel : TelegramSourceBase
 		ChangeState(this, InChannelState.Disconnected);
 	}
 
-	protected virtual void OnRetryWait()
+	protected virtual void OnStarting()
 	{
 	}
 
@@ -163,7 +163,7 @@ internal abstract class TcpChannel : TelegramSourceBase
 				BosMonLog.WriteLine(LogSeverity.EXCEPTION, "InChannelMoxa", "InChannel", "Undefined moxa nport configuration pass to this channel");
 				return;
 			}
-			OnRetryWait();
+			OnStarting();
 			while (!stopRequested)
 			{
 				// The shown loop retries with no delay after a failed connect. Any pause between

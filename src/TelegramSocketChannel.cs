@@ -283,7 +283,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 	protected override void OnConnecting() {
 		base.OnConnecting();
 		GetSocket().SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.DontLinger, true );
-		// Counts attempts for the back-off; OnRetryWait resets it.
+		// Counts attempts for the back-off; OnStarting resets it.
 		connectionTryCount++;
 		session.Stream=GetStream();
 	}
@@ -293,8 +293,8 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		base.SignalStop();
 	}
 
-	protected override void OnRetryWait() {
-		base.OnRetryWait();
+	protected override void OnStarting() {
+		base.OnStarting();
 		pocsagRepeatitionHandler=PocsagRepeatitionmManager.CreateHandler();
 		pocsagRepeatitionHandler.TelegramEvent+=new TelegramEventHandler( pocsagHandler_TelegramEvent );
 
@@ -303,7 +303,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 	protected override void OnClosed() {
 		base.OnClosed();
-		// Assumes OnRetryWait ran first and created the handler.
+		// Assumes OnStarting ran first and created the handler.
 		pocsagRepeatitionHandler.TelegramEvent-=new TelegramEventHandler( pocsagHandler_TelegramEvent );
 		pocsagRepeatitionHandler=null;
 	}
