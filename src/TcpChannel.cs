@@ -28,8 +28,8 @@ internal abstract class TcpChannel : TelegramSourceBase
 
     private ManualResetEvent stopEvent = new ManualResetEvent(initialState: false);
 
-    public TcpChannel(AppContext a)
-        : base(a)
+    public TcpChannel(AppContext context)
+        : base(context)
     {
 	}
 
@@ -38,9 +38,9 @@ internal abstract class TcpChannel : TelegramSourceBase
 		return settings;
 	}
 
-	protected virtual void SetSettings(AlarmSettings a)
+	protected virtual void SetSettings(AlarmSettings configuration)
 	{
-		settings = a;
+		settings = configuration;
 	}
 
     protected Stream? GetStream()
@@ -58,12 +58,12 @@ internal abstract class TcpChannel : TelegramSourceBase
 		return receiveThread?.IsAlive ?? false;
 	}
 
-	protected virtual void OnError(Exception a)
+	protected virtual void OnError(Exception ex)
 	{
-		ChangeState(this, InChannelState.Disconnected, a.Message);
+		ChangeState(this, InChannelState.Disconnected, ex.Message);
 	}
 
-	protected virtual void OnData(byte[] a, int b)
+	protected virtual void OnData(byte[] data, int bytesRead)
 	{
 	}
 
@@ -157,7 +157,7 @@ internal abstract class TcpChannel : TelegramSourceBase
 		{
 			// Each Read delivers at most 256 bytes to OnData, so callers must handle messages
 			// split across calls.
-			byte[] array = new byte[256];
+			byte[] buffer = new byte[256];
 			if (settings == null)
 			{
 				BosMonLog.WriteLine(LogSeverity.EXCEPTION, "InChannelMoxa", "InChannel", "Undefined moxa nport configuration pass to this channel");
@@ -186,8 +186,7 @@ internal abstract class TcpChannel : TelegramSourceBase
 							{
 								// Index 0 is stopEvent: a stop wins over a pending connect and
 								// ends it as an error.
-								int num = WaitHandle.WaitAny(new WaitHandle[2] { stopEvent, asyncResult.AsyncWaitHandle });
-								if (num == 0)
+								if (WaitHandle.WaitAny(new WaitHandle[2] { stopEvent, asyncResult.AsyncWaitHandle }) == 0)
 								{
 									client.Close();
 									throw new Exception("Сброс подключения");
@@ -195,9 +194,9 @@ internal abstract class TcpChannel : TelegramSourceBase
 								client.EndConnect(asyncResult);
 							}
 						}
-						catch (Exception a)
+						catch (Exception ex)
 						{
-							OnError(a);
+							OnError(ex);
 							// After a failed connect, the loop goes straight to the next attempt
 							// and skips OnDisconnected.
 							continue;
@@ -212,7 +211,7 @@ internal abstract class TcpChannel : TelegramSourceBase
 							OnConnected();
 							while (!stopRequested)
 							{
-								int num = 0;
+								int bytesRead = 0;
 								try
 								{
 									if (!stream.CanRead)
@@ -221,10 +220,10 @@ internal abstract class TcpChannel : TelegramSourceBase
 									}
 									// Read returning 0 means the peer closed the connection. The
 									// loop breaks and OnDisconnected is raised.
-									num = stream.Read(array, 0, array.Length);
-									if (num > 0)
+									bytesRead = stream.Read(buffer, 0, buffer.Length);
+									if (bytesRead > 0)
 									{
-										OnData(array, num);
+										OnData(buffer, bytesRead);
 										continue;
 									}
 									break;
