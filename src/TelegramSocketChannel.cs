@@ -68,8 +68,8 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		session.SleepEvent.WaitOne( ms, false );
 	}
 
-	private void CheckKeepAlive( object dummy ) {
-		ChannelSession state=(ChannelSession)dummy;
+	private void CheckKeepAlive( object timerState ) {
+		ChannelSession state=(ChannelSession)timerState;
 		Stream stream=state.Stream;
 
 		if ( stream!=null ) {
@@ -144,7 +144,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			// of a read is kept and completed by the next read.
 			while ( lastPos>=0 ) {
 				string[] toks;
-				ITelegram buffer=null;
+				ITelegram telegram=null;
 				toks=text.Substring( curPos, lastPos-curPos ).Split( new char[]{ '\t' } );
 				if ( toks.Length>1 ) {
 					// FMS needs at least 15 fields; field 8 starting with '1' sets the direction
@@ -169,8 +169,8 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 						}
 
 						if ( toks[12].Length==1 && FmsTelegram.IsAddressValid( toks[1] ) && Byte.TryParse( toks[6], out status ) ) {
-							buffer=new FmsTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], status, direction, telegramFlags, GetSettings().GetUniqueId(), incident, null );
-							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+							telegram=new FmsTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], status, direction, telegramFlags, GetSettings().GetUniqueId(), incident, null );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 						}
 					} else if ( toks[0].Equals( "POC", StringComparison.OrdinalIgnoreCase ) && toks.Length>=5 ) {
 						char pocsagSpeed;
@@ -181,14 +181,14 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 						pocsagSpeed=toks[2].Length>0 ? toks[2][0] : '\0';
 						if ( PocsagTelegram.IsAddressValid( toks[1] ) && pocsagSpeed>='1' && pocsagSpeed<='4' ) {
 							// Speed digit '1'..'4' maps to the letters "a".."d".
-							buffer=new PocsagTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], toks[3], ((char)( 'a'+( pocsagSpeed-'1' ) )).ToString(), 0, GetSettings().GetUniqueId(), null );
+							telegram=new PocsagTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], toks[3], ((char)( 'a'+( pocsagSpeed-'1' ) )).ToString(), 0, GetSettings().GetUniqueId(), null );
 
 							// With a repetition handler set, the telegram goes out through
 							// pocsagHandler_TelegramEvent instead of being raised here.
 							if ( pocsagRepeatitionHandler!=null ) {
-								pocsagRepeatitionHandler.AddTelegram( (BosMon.Data.Telegrams.PocsagTelegram)buffer );
+								pocsagRepeatitionHandler.AddTelegram( (BosMon.Data.Telegrams.PocsagTelegram)telegram );
 							} else {
-								telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+								telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 							}
 						}
 					} else if ( toks[0].Equals( "ZVE", StringComparison.OrdinalIgnoreCase ) && toks.Length>=3 ) {
@@ -201,23 +201,23 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 						if ( ZveiTelegram.IsAddressValid( toks[1] ) ) {
 
-							buffer=new ZveiTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], telegramFlags, GetSettings().GetUniqueId(), null );
+							telegram=new ZveiTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], telegramFlags, GetSettings().GetUniqueId(), null );
 
 							// The same address again within the read-timeout window sets flag 1 on
 							// both the ZVEI and the DTMF telegram.
 							differentialZvei=session.LastZveiTelegram!=null &&
-							session.LastZveiTelegram.Address==buffer.Address &&
-							session.LastZveiTelegram.Timestamp+((SettingsData)GetSettings()).GetReadTimeout()*10000L>=buffer.Timestamp;
+							session.LastZveiTelegram.Address==telegram.Address &&
+							session.LastZveiTelegram.Timestamp+((SettingsData)GetSettings()).GetReadTimeout()*10000L>=telegram.Timestamp;
 							if ( differentialZvei ) {
 								telegramFlags|=1;
-								buffer.Flags=telegramFlags;
+								telegram.Flags=telegramFlags;
 							}
-							session.LastZveiTelegram=(ZveiTelegram)buffer;
+							session.LastZveiTelegram=(ZveiTelegram)telegram;
 
-							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 
-							buffer=new ZveiDtmfTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], null, telegramFlags, GetSettings().GetUniqueId(), null );
-							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+							telegram=new ZveiDtmfTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], null, telegramFlags, GetSettings().GetUniqueId(), null );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 						}
 					}
 				}
