@@ -78,12 +78,9 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			// is closed.
 			if ( state.IsInitializing && settings.GetRetryDelay()>0 ) {
 				long lastOutTicks=state.LastActivityTicks;
-				DateTime lastOutTime;
-
-				lastOutTime=DateTime.Now;
 
 				// Milliseconds times 10000 gives ticks, so 5000 ms becomes 50,000,000 ticks.
-				if ( lastOutTicks<lastOutTime.Ticks-settings.GetRetryDelay()*10000L ) {
+				if ( lastOutTicks<DateTime.Now.Ticks-settings.GetRetryDelay()*TimeSpan.TicksPerMillisecond ) {
 					BosMonLog.WriteLine( LogSeverity.Info, "NetIO", "NetIO-TimeOut", "Connection closed by keep alive timeout" );
 					ChangeState( this, TelegramNetIO.InChannel.InChannelState.Disconnected, "NetIOStatus_Disconnected" );
 					stream.Close();
@@ -95,7 +92,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			// idle for the cache duration, to keep it alive.
 			if ( !state.IsInitializing && settings.GetCacheDuration()>0 ) {
 				long lastOutTicks=state.LastActivityTicks;
-				if ( lastOutTicks<DateTime.Now.Ticks-settings.GetCacheDuration()*10000L ) {
+				if ( lastOutTicks<DateTime.Now.Ticks-settings.GetCacheDuration()*TimeSpan.TicksPerMillisecond ) {
 					string keepAlive="\n";
 					state.LastActivityTicks=DateTime.Now.Ticks;
 					byte[] data=Encoding.GetEncoding( 28591 ).GetBytes( keepAlive );
@@ -207,7 +204,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 							// both the ZVEI and the DTMF telegram.
 							differentialZvei=session.LastZveiTelegram!=null &&
 							session.LastZveiTelegram.Address==telegram.Address &&
-							session.LastZveiTelegram.Timestamp+((SettingsData)GetSettings()).GetReadTimeout()*10000L>=telegram.Timestamp;
+							session.LastZveiTelegram.Timestamp+((SettingsData)GetSettings()).GetReadTimeout()*TimeSpan.TicksPerMillisecond>=telegram.Timestamp;
 							if ( differentialZvei ) {
 								telegramFlags|=1;
 								telegram.Flags=telegramFlags;
