@@ -68,8 +68,8 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		session.SleepEvent.WaitOne( ms, false );
 	}
 
-	private void CheckKeepAlive( object dummy ) {
-		ChannelSession state=(ChannelSession)dummy;
+	private void CheckKeepAlive( object timerState ) {
+		ChannelSession state=(ChannelSession)timerState;
 		Stream stream=state.Stream;
 
 		if ( stream!=null ) {
@@ -78,12 +78,9 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			// is closed.
 			if ( state.IsInitializing && settings.GetRetryDelay()>0 ) {
 				long lastOutTicks=state.LastActivityTicks;
-				DateTime lastOutTime;
-
-				lastOutTime=DateTime.Now;
 
 				// Milliseconds times 10000 gives ticks, so 5000 ms becomes 50,000,000 ticks.
-				if ( lastOutTicks<lastOutTime.Ticks-settings.GetRetryDelay()*10000L ) {
+				if ( lastOutTicks<DateTime.Now.Ticks-settings.GetRetryDelay()*TimeSpan.TicksPerMillisecond ) {
 					BosMonLog.WriteLine( LogSeverity.Info, "NetIO", "NetIO-TimeOut", "Connection closed by keep alive timeout" );
 					ChangeState( this, TelegramNetIO.InChannel.InChannelState.Disconnected, "NetIOStatus_Disconnected" );
 					stream.Close();
@@ -95,7 +92,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			// idle for the cache duration, to keep it alive.
 			if ( !state.IsInitializing && settings.GetCacheDuration()>0 ) {
 				long lastOutTicks=state.LastActivityTicks;
-				if ( lastOutTicks<DateTime.Now.Ticks-settings.GetCacheDuration()*10000L ) {
+				if ( lastOutTicks<DateTime.Now.Ticks-settings.GetCacheDuration()*TimeSpan.TicksPerMillisecond ) {
 					string keepAlive="\n";
 					state.LastActivityTicks=DateTime.Now.Ticks;
 					byte[] data=Encoding.GetEncoding( 28591 ).GetBytes( keepAlive );
@@ -144,7 +141,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 			// of a read is kept and completed by the next read.
 			while ( lastPos>=0 ) {
 				string[] toks;
-				ITelegram buffer=null;
+				ITelegram telegram=null;
 				toks=text.Substring( curPos, lastPos-curPos ).Split( new char[]{ '\t' } );
 				if ( toks.Length>1 ) {
 					// FMS needs at least 15 fields; field 8 starting with '1' sets the direction
@@ -169,8 +166,8 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 						}
 
 						if ( toks[12].Length==1 && FmsTelegram.IsAddressValid( toks[1] ) && Byte.TryParse( toks[6], out status ) ) {
-							buffer=new FmsTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], status, direction, telegramFlags, GetSettings().GetUniqueId(), incident, null );
-							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+							telegram=new FmsTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], status, direction, telegramFlags, GetSettings().GetUniqueId(), incident, null );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 						}
 					} else if ( toks[0].Equals( "POC", StringComparison.OrdinalIgnoreCase ) && toks.Length>=5 ) {
 						char pocsagSpeed;
@@ -181,14 +178,14 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 						pocsagSpeed=toks[2].Length>0 ? toks[2][0] : '\0';
 						if ( PocsagTelegram.IsAddressValid( toks[1] ) && pocsagSpeed>='1' && pocsagSpeed<='4' ) {
 							// Speed digit '1'..'4' maps to the letters "a".."d".
-							buffer=new PocsagTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], toks[3], ((char)( 'a'+( pocsagSpeed-'1' ) )).ToString(), 0, GetSettings().GetUniqueId(), null );
+							telegram=new PocsagTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], toks[3], ((char)( 'a'+( pocsagSpeed-'1' ) )).ToString(), 0, GetSettings().GetUniqueId(), null );
 
 							// With a repetition handler set, the telegram goes out through
 							// pocsagHandler_TelegramEvent instead of being raised here.
 							if ( pocsagRepeatitionHandler!=null ) {
-								pocsagRepeatitionHandler.AddTelegram( (BosMon.Data.Telegrams.PocsagTelegram)buffer );
+								pocsagRepeatitionHandler.AddTelegram( (BosMon.Data.Telegrams.PocsagTelegram)telegram );
 							} else {
-								telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+								telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 							}
 						}
 					} else if ( toks[0].Equals( "ZVE", StringComparison.OrdinalIgnoreCase ) && toks.Length>=3 ) {
@@ -201,23 +198,23 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 						if ( ZveiTelegram.IsAddressValid( toks[1] ) ) {
 
-							buffer=new ZveiTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], telegramFlags, GetSettings().GetUniqueId(), null );
+							telegram=new ZveiTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], telegramFlags, GetSettings().GetUniqueId(), null );
 
 							// The same address again within the read-timeout window sets flag 1 on
 							// both the ZVEI and the DTMF telegram.
 							differentialZvei=session.LastZveiTelegram!=null &&
-							session.LastZveiTelegram.Address==buffer.Address &&
-							session.LastZveiTelegram.Timestamp+((SettingsData)GetSettings()).GetReadTimeout()*10000L>=buffer.Timestamp;
+							session.LastZveiTelegram.Address==telegram.Address &&
+							session.LastZveiTelegram.Timestamp+((SettingsData)GetSettings()).GetReadTimeout()*TimeSpan.TicksPerMillisecond>=telegram.Timestamp;
 							if ( differentialZvei ) {
 								telegramFlags|=1;
-								buffer.Flags=telegramFlags;
+								telegram.Flags=telegramFlags;
 							}
-							session.LastZveiTelegram=(ZveiTelegram)buffer;
+							session.LastZveiTelegram=(ZveiTelegram)telegram;
 
-							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 
-							buffer=new ZveiDtmfTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], null, telegramFlags, GetSettings().GetUniqueId(), null );
-							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( buffer ) );
+							telegram=new ZveiDtmfTelegram( AppContext.GetTelegramSources().GetUniqueTimestamp(), toks[1], null, telegramFlags, GetSettings().GetUniqueId(), null );
+							telegramReceived.Invoke( this, new TelegramReceivedEventArgs( telegram ) );
 						}
 					}
 				}
@@ -283,7 +280,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 	protected override void OnConnecting() {
 		base.OnConnecting();
 		GetSocket().SetSocketOption( SocketOptionLevel.Socket, SocketOptionName.DontLinger, true );
-		// Counts attempts for the back-off; OnRetryWait resets it.
+		// Counts attempts for the back-off; OnStarting resets it.
 		connectionTryCount++;
 		session.Stream=GetStream();
 	}
@@ -293,8 +290,8 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 		base.SignalStop();
 	}
 
-	protected override void OnRetryWait() {
-		base.OnRetryWait();
+	protected override void OnStarting() {
+		base.OnStarting();
 		pocsagRepeatitionHandler=PocsagRepeatitionmManager.CreateHandler();
 		pocsagRepeatitionHandler.TelegramEvent+=new TelegramEventHandler( pocsagHandler_TelegramEvent );
 
@@ -303,7 +300,7 @@ internal sealed class TelegramSocketChannel:TcpChannel,IConnectionEvents {
 
 	protected override void OnClosed() {
 		base.OnClosed();
-		// Assumes OnRetryWait ran first and created the handler.
+		// Assumes OnStarting ran first and created the handler.
 		pocsagRepeatitionHandler.TelegramEvent-=new TelegramEventHandler( pocsagHandler_TelegramEvent );
 		pocsagRepeatitionHandler=null;
 	}
