@@ -31,7 +31,7 @@ sealed class RequestRouter : IRequestRouter
     /// <summary>
     /// The number of telegrams held.
     /// </summary>
-    public int GetRetryCount()
+    public int GetCount()
     {
         lock (list)
             return list.Count;
@@ -40,22 +40,22 @@ sealed class RequestRouter : IRequestRouter
     /// <summary>
     /// The user's telegrams stamped at or after the given time (in ticks).
     /// </summary>
-    public Task SendAsync(string path, long id, FetchOptions options, AsyncFilter filter, CancellationToken cancellationToken)
+    public Task SendAsync(string userName, long since, FetchOptions options, AsyncFilter filter, CancellationToken cancellationToken)
     {
         ChunkedTelegramPage.TelegramMessage[] matches;
         lock (list)
-            matches = list.Where(m => m.Timestamp >= id && ChunkedTelegramPage.UserMatchesUsersOrUsergroups(m.Users, path)).ToArray();
+            matches = list.Where(m => m.Timestamp >= since && ChunkedTelegramPage.UserMatchesUsersOrUsergroups(m.Users, userName)).ToArray();
         return DispatchAsync(matches, options, filter, cancellationToken);
     }
 
     /// <summary>
     /// The user's newest telegrams, at most the given count.
     /// </summary>
-    public Task SendAsync(string path, int id, FetchOptions options, AsyncFilter filter, CancellationToken cancellationToken)
+    public Task SendAsync(string userName, int count, FetchOptions options, AsyncFilter filter, CancellationToken cancellationToken)
     {
         ChunkedTelegramPage.TelegramMessage[] matches;
         lock (list)
-            matches = list.Where(m => ChunkedTelegramPage.UserMatchesUsersOrUsergroups(m.Users, path)).Take(id).ToArray();
+            matches = list.Where(m => ChunkedTelegramPage.UserMatchesUsersOrUsergroups(m.Users, userName)).Take(count).ToArray();
         return DispatchAsync(matches, options, filter, cancellationToken);
     }
 

@@ -270,7 +270,7 @@ public sealed class TelegramStreamTests : IDisposable
         var users = new[] { new[] { anna }, new[] { ben }, new[] { anna, ben }, new[] { all }, new[] { anna } };
         for (int i = 0; i < users.Length; i++)
             router.Process(new ChunkedTelegramPage.TelegramMessage(i, users[i], "m" + i, null));
-        Assert.Equal(4, router.GetRetryCount());
+        Assert.Equal(4, router.GetCount());
 
         async Task<string> Send(string login, object sinceOrCount, FetchOptions options, int stopAfter = 9)
         {
