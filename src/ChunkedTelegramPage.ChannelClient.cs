@@ -15,14 +15,14 @@ sealed partial class ChunkedTelegramPage
         /// </summary>
         public ChannelClient(IBosMonHttpListenerContext context, string userName, HttpTelegramPageBase.ChannelArguments args)
         {
-            withAccess = context;
+            this.context = context;
             this.userName = userName;
             channelArgs = args;
             sendQueue = new LockFreeQueue<string>();
             sb = new StringBuilder();
             CompletionSource = new TaskCompletionSource<bool>();
             numDirectSends = args.Num;
-            TimestampSoFar = DateTime.Now.Ticks;
+            lastSentTicks = DateTime.Now.Ticks;
         }
 
         /// <summary>

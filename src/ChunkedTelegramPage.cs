@@ -46,9 +46,9 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
     private List<ChannelClient> activeConnections = new List<ChannelClient>();
 
     /// <summary>
-    /// Stored channel IDs to send, or null to send all channel ids.
+    /// Extension indexes added when a request names no extensions, or null to add none.
     /// </summary>
-    private int[] channelsToSendIds;
+    private int[] defaultExtensions;
 
     public ChunkedTelegramPage(AppContext context, IRequestRouter router) : base(global::Loc.Instance.LOCALIZE("HTTP_TELEGRAMCHUNKED_OUT_PAGE"))
     {
@@ -56,8 +56,8 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         AbsoulutePaths = new string[] { global::Loc.Instance.TXT("HTTP_TELEGRAMCHUNKED_OUT_URL") };
         loggingHost = BosMonClasses.Host;
         eventSink = router;
-        // A null id list lets argument parsing accept every channel id.
-        ResetChannels();
+        // A null list adds no default extensions to a request's arguments.
+        ResetDefaultExtensions();
     }
 
     /// <summary>
@@ -71,10 +71,10 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
     /// <summary>
     /// Set the router that this service publishes to.
     /// </summary>
-    /// <param name="t">The new router.</param>
-    public void SetEventSink(IRequestRouter t)
+    /// <param name="router">The new router.</param>
+    public void SetEventSink(IRequestRouter router)
     {
-        eventSink = t;
+        eventSink = router;
     }
 
     /// <summary>
@@ -86,11 +86,11 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
     }
 
     /// <summary>
-    /// Reset the list of channels that this chunked service is handling, so that all channels are sent.
+    /// Clear the default extension indexes, so that a request gets only the extensions it names.
     /// </summary>
-    private void ResetChannels()
+    private void ResetDefaultExtensions()
     {
-        channelsToSendIds = null;
+        defaultExtensions = null;
     }
 
     /// <summary>
@@ -154,27 +154,21 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         else
             idxs = HttpTelegramPageBase.GetExtensionIdxsWithout(AddTelegramDescriptionsPlugin.TelegramShortDescriptionIndex);
 
-        return SerializeTelegram(tm, (IList<int>)idxs, useTimeStampTags);
+        return SerializeTelegram(tm, idxs, useTimeStampTags);
     }
 
     private string SerializeTelegram(ITelegram tm, IList<int> idxs, bool useTimeStampTags)
     {
-        TelegramSerializationAdditionalInfo brd2;
         BosMonXmlSerializationWriter bxs = new BosMonXmlSerializationWriter(BosMonXmlSerializationWriter.EMPTY_ELEMENT_OPTIONS.FULL_END_TAG);
         TelegramSerializationAdditionalInfo info = new TelegramSerializationAdditionalInfo(useTimeStampTags, idxs);
-        brd2 = info;
-        string Ret = bxs.Serialize(tm, tm.GetSerializedObjectName(brd2), brd2);
-        return Ret;
+        return bxs.Serialize(tm, tm.GetSerializedObjectName(info), info);
     }
 
     private string SerializeTelegram(IBosMonSerializable tm, IList<int> idxs, bool useTimeStampTags)
     {
-        TelegramSerializationAdditionalInfo brd2;
         TelegramSerializationAdditionalInfo info = new TelegramSerializationAdditionalInfo(useTimeStampTags, idxs);
-        brd2 = info;
         BosMonXmlSerializationWriter bxs = new BosMonXmlSerializationWriter(BosMonXmlSerializationWriter.EMPTY_ELEMENT_OPTIONS.FULL_END_TAG);
-        string Ret = bxs.Serialize(tm, tm.GetSerializedObjectName(brd2), brd2);
-        return Ret;
+        return bxs.Serialize(tm, tm.GetSerializedObjectName(info), info);
     }
 
     /// <summary>
@@ -281,7 +275,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         // An unregistered page neither pushes nor passes the telegram on for storage.
         if (!IsRegistered) return; // Ignore events from unregistered pages.
         // Save off generated xml for each different set of extension numbers that is registered to telegrams.
-        int[] start = null;
+        int[] lastIdx = null;
         string convertedXmlData = null;
         bool numTags = false;
         IRequestRouter sink = eventSink;
@@ -298,11 +292,11 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
                         {
                             if (HttpTelegramPageBase.ShouldISendTelegram(tm, v.GetFilterList()))
                             {
-                                if (convertedXmlData == null || numTags != v.GetNumericTags() || !Compare(v.GetArguments().Extensions, start))
+                                if (convertedXmlData == null || numTags != v.GetNumericTags() || !Compare(v.GetArguments().Extensions, lastIdx))
                                 {
                                     numTags = v.GetNumericTags();
-                                    start = v.GetArguments().Extensions?.ToArray();
-                                    convertedXmlData = SerializeTelegram(tm, (IList<int>)v.GetArguments().Extensions, v.GetNumericTags());
+                                    lastIdx = v.GetArguments().Extensions?.ToArray();
+                                    convertedXmlData = SerializeTelegram(tm, v.GetArguments().Extensions, v.GetNumericTags());
                                 }
                                 v.SetLastTelegram(tm);
                                 v.GetMessageQueue().Enqueue(convertedXmlData);
@@ -325,8 +319,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
     public void FlushChannels()
     {
         // Every channel is completed under the list lock, which wakes each waiting request loop.
-        var tmp = activeConnections;
-        lock (tmp)
+        lock (activeConnections)
         {
             foreach (var v in activeConnections)
             {
@@ -364,7 +357,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         }
     }
 
-    private bool SerializeTimestamp(TelegramMessage telegram, ChannelClient ch, StringBuilder sb)
+    private bool PrependStoredTelegram(TelegramMessage telegram, ChannelClient ch, StringBuilder sb)
     {
         ITelegram tm = telegram.Telegram;
         if (tm == null)
@@ -384,7 +377,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         if (telegram.MobileEvent != null) 
             sb.Insert(0, SerializeTelegram(telegram.MobileEvent, ch.GetArguments().Extensions, ch.GetNumericTags()));
         else if (telegram.Telegram != null)
-            sb.Insert(0, SerializeTelegram(telegram.Telegram, (IList<int>)ch.GetArguments().Extensions, ch.GetNumericTags()));
+            sb.Insert(0, SerializeTelegram(telegram.Telegram, ch.GetArguments().Extensions, ch.GetNumericTags()));
         
         ch.SetLastTelegram(tm);
         
@@ -410,7 +403,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         if (telegram.MobileEvent != null)
             sb.Append(SerializeTelegram(telegram.MobileEvent, ch.GetArguments().Extensions, ch.GetNumericTags()));
         else if (telegram.Telegram != null)
-            sb.Append(SerializeTelegram(telegram.Telegram, (IList<int>)ch.GetArguments().Extensions, ch.GetNumericTags()));
+            sb.Append(SerializeTelegram(telegram.Telegram, ch.GetArguments().Extensions, ch.GetNumericTags()));
 
         ch.SetLastTelegram(tm);
         // A forward fetch is never cut short; every telegram since the requested time is
@@ -451,7 +444,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
                 await sink.SendAsync(ch.GetUserName(), ch.GetPendingCount(), FetchOptions.BACKWARD, new AsyncFilter(async (x2, tok2) =>
                 {
                     await SendKeepAliveIfDueAsync(ch, ct).ConfigureAwait(false);
-                    return SerializeTimestamp(x2, ch, sb);
+                    return PrependStoredTelegram(x2, ch, sb);
                 }), ct).ConfigureAwait(false);
             }
         }
@@ -475,7 +468,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         {
             HttpTelegramPageBase.ChannelArguments cargs = new HttpTelegramPageBase.ChannelArguments();
 
-            if (!HttpTelegramPageBase.TryParseChannelArguments(httpResponse, cargs, channelsToSendIds))
+            if (!HttpTelegramPageBase.TryParseChannelArguments(httpResponse, cargs, defaultExtensions))
                 return HttpStatusCode.BadRequest; 
 
             ChannelClient ch = new ChannelClient(httpResponse, httpResponse.Username, cargs);
@@ -614,12 +607,12 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
         /// <summary>
         /// Saved http reply object.
         /// </summary>
-        IBosMonHttpListenerContext withAccess;
+        IBosMonHttpListenerContext context;
 
         /// <summary>
         /// Ticks at which the last keep-alive was sent.
         /// </summary>
-        long TimestampSoFar;
+        long lastSentTicks;
 
         /// <summary>
         /// Saved channel arguments
@@ -689,12 +682,12 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
 
         public long GetLastSentTicks()
         {
-            return TimestampSoFar;
+            return lastSentTicks;
         }
 
         public void SetLastSentTicks(long value)
         {
-            TimestampSoFar = value;
+            lastSentTicks = value;
         }
 
         public int GetTimeout()
@@ -704,7 +697,7 @@ sealed partial class ChunkedTelegramPage : HttpXmlTelegramPage
 
         public IBosMonHttpListenerContext GetListenerContext()
         {
-            return withAccess;
+            return context;
         }
 
         /// <summary>
