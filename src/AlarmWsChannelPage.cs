@@ -39,9 +39,9 @@ sealed class AlarmWsChannelPage : HttpWsChannelPage<GenericChannelArguments>
 	/// Returns the first text activity matching the login, or null when either argument is null or
 	/// nothing matches.
 	/// </summary>
-	protected TextAlarmActivity FindActivityByLogin (string cellName, IEnumerable<AlarmEventActivity> alarmActivities)
+	protected TextAlarmActivity FindActivityByLogin (string login, IEnumerable<AlarmEventActivity> alarmActivities)
 	{
-		if (alarmActivities == null || cellName == null)
+		if (alarmActivities == null || login == null)
 			return null;
 
 		TextAlarmActivity alarmActivity = null;
@@ -50,9 +50,9 @@ sealed class AlarmWsChannelPage : HttpWsChannelPage<GenericChannelArguments>
 			if ((alarmActivity = activity as TextAlarmActivity) != null) {
 				// Login comparison ignores case. An empty login falls back to one fixed activity
 				// text, so it matches only that activity.
-				if (alarmActivity.GetText ().Equals (cellName, StringComparison.OrdinalIgnoreCase))
+				if (alarmActivity.GetText ().Equals (login, StringComparison.OrdinalIgnoreCase))
 					return alarmActivity;
-				else if (cellName.Length == 0 && alarmActivity.GetText ().Equals (StringTable.ie (-1719603036), StringComparison.OrdinalIgnoreCase))
+				else if (login.Length == 0 && alarmActivity.GetText ().Equals (StringTable.ie (-1719603036), StringComparison.OrdinalIgnoreCase))
 					return alarmActivity;
 			}
 		}

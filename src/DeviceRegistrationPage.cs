@@ -80,19 +80,19 @@ internal sealed class DeviceRegistrationPage : HttpPageBase
         public string Password;
         public string Status;
 
-        public RegistrationResponse(string p, string d)
+        public RegistrationResponse(string password, string status)
         {
-            this.Password = p;
-            this.Status = d;
+            this.Password = password;
+            this.Status = status;
         }
-        public void GetSerializedData(IBosMonSerializationWriter info, IBosMonSerializationAdditionalInfo context)
+        public void GetSerializedData(IBosMonSerializationWriter writer, IBosMonSerializationAdditionalInfo additionalInfo)
         {
-            info.Begin();
-            info.Write(nameof(Password), Password);
-            info.Write("Dummy", Status);
-            info.End();
+            writer.Begin();
+            writer.Write(nameof(Password), Password);
+            writer.Write("Dummy", Status);
+            writer.End();
         }
-        public string GetSerializedObjectName(IBosMonSerializationAdditionalInfo context) => StringTable.ie(-1719614439);
+        public string GetSerializedObjectName(IBosMonSerializationAdditionalInfo additionalInfo) => StringTable.ie(-1719614439);
     }
     private sealed class RegistrationRequest
     {

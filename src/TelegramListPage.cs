@@ -34,7 +34,7 @@ internal sealed class TelegramListPage : HttpXmlTelegramPage
     /// Builds the channel list as XML. With no descriptors the result is still a well-formed
     /// document with an empty Providers element.
     /// </summary>
-    private async Task<HttpStatusCode> HttpGetReq(IBosMonHttpListenerContext a, System.Threading.CancellationToken b)
+    private async Task<HttpStatusCode> HttpGetReq(IBosMonHttpListenerContext context, System.Threading.CancellationToken ct)
     {
         var channelDescriptors = mPlugin.GetSettings().GetChannels();
 
@@ -54,7 +54,7 @@ internal sealed class TelegramListPage : HttpXmlTelegramPage
                 {
                     /// Get allowed instances
                     if (HttpServerPlugin.GetInstance().IsAuthenticationEnabled == true)
-                        if (AccessManager.GetInstance().CheckPath(a.Username, Common.HTTP_BASEURI + descriptor.GetLabel() + Common.HTTP_MODELXML_URI) != AccessResult.Success)
+                        if (AccessManager.GetInstance().CheckPath(context.Username, Common.HTTP_BASEURI + descriptor.GetLabel() + Common.HTTP_MODELXML_URI) != AccessResult.Success)
                             continue;
 
                     xmlBuilder.AppendLine("<DescriptionEntry>");
@@ -67,7 +67,7 @@ internal sealed class TelegramListPage : HttpXmlTelegramPage
 
         xmlBuilder.AppendLine("</Providers>" + System.Environment.NewLine + "</ListenersConfig>");
 
-        await a.RespondAsync(xmlBuilder.ToString(), "application/xml; charset=UTF-8", b).ConfigureAwait(false);
+        await context.RespondAsync(xmlBuilder.ToString(), "application/xml; charset=UTF-8", ct).ConfigureAwait(false);
         
         return HttpStatusCode.OK;
     }
@@ -75,21 +75,21 @@ internal sealed class TelegramListPage : HttpXmlTelegramPage
     /// <summary>
     /// Any request not ending in ".xml" is refused with Forbidden rather than redirected.
     /// </summary>
-    private Task<HttpStatusCode> HttpRedirectReq(IBosMonHttpListenerContext a, System.Threading.CancellationToken b)
+    private Task<HttpStatusCode> HttpRedirectReq(IBosMonHttpListenerContext context, System.Threading.CancellationToken ct)
     {
         return Task.FromResult(HttpStatusCode.Forbidden);
     }
 
-    public override async Task<HttpStatusCode?> HttpRequestEventHandlerAsync(IBosMonHttpListenerContext a, System.Threading.CancellationToken b)
+    public override async Task<HttpStatusCode?> HttpRequestEventHandlerAsync(IBosMonHttpListenerContext context, System.Threading.CancellationToken ct)
     {
         // The comparison is culture-sensitive and case-sensitive, so ".XML" falls through to
         // Forbidden.
-        if (a.RequestPath.EndsWith(".xml"))
+        if (context.RequestPath.EndsWith(".xml"))
         {
-            return await this.HttpGetReq(a, b).ConfigureAwait(false);
+            return await this.HttpGetReq(context, ct).ConfigureAwait(false);
         }
 
-        return await this.HttpRedirectReq(a, b).ConfigureAwait(false);
+        return await this.HttpRedirectReq(context, ct).ConfigureAwait(false);
     }
 
     public void RegisterPaths()
