@@ -122,7 +122,7 @@ internal sealed class ListingApiPage : ApiPage, IBosMonSerializable
 		ItemCollectionInfo dataBundle = _serializationInfo as ItemCollectionInfo;
         
 		_serializationWriter.Begin();
-		_serializationWriter.Write("FilesystemSources", (IEnumerable<IBosMonSerializable>)dataBundle.GetItems(), _serializationInfo);
+		_serializationWriter.Write("FilesystemSources", dataBundle.GetItems(), _serializationInfo);
 		_serializationWriter.End();
 	}
 	

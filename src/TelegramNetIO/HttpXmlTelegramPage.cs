@@ -54,9 +54,7 @@ namespace TelegramNetIO
             BosMonXmlSerializationWriter xmlWriter = new BosMonXmlSerializationWriter(BosMonXmlSerializationWriter.EMPTY_ELEMENT_OPTIONS.SHOULD_ALWAYS_SKIP);
             TelegramSerializationAdditionalInfo info = new TelegramSerializationAdditionalInfo(numericTags, extensionIds);
 
-            string s = xmlWriter.Serialize(telegram, telegram.GetSerializedObjectName(info), info);
-
-            return s;
+            return xmlWriter.Serialize(telegram, telegram.GetSerializedObjectName(info), info);
         }
 
         /// <summary>
