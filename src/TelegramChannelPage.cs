@@ -385,8 +385,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
 
             SetAddress(target);
 
-            int typ = ParseTelegramType(context.RequestFormDataValue(Resources.HttpConstCommandQsArgTyp));
-            SetTelegramType(typ);
+            SetTelegramType(ParseTelegramType(context.RequestFormDataValue(Resources.HttpConstCommandQsArgTyp)));
 
             switch (GetTelegramType())
             {
@@ -400,8 +399,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
                     {
                         // The DTMF code may be null here. ZveiDtmfTelegram.IsAddressValid decides
                         // whether that is accepted.
-                        var funcData = context.RequestFormDataValue(Resources.HttpConstCommandQsArgFuncData);
-                        SetDtmfCode(funcData);
+                        SetDtmfCode(context.RequestFormDataValue(Resources.HttpConstCommandQsArgFuncData));
                         if (!ZveiDtmfTelegram.IsAddressValid(GetAddress(), GetDtmfCode()))
                         {
                             throw new BadRequestException(Resources.HttpBadRequestArgumentTargetInvalid2);
@@ -430,8 +428,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
                     break;
                 case TypPocsag:
                     {
-                        var funcData = context.RequestFormDataValue(Resources.HttpConstCommandQsArgCapcode);
-                        SetCapcode(funcData);
+                        SetCapcode(context.RequestFormDataValue(Resources.HttpConstCommandQsArgCapcode));
 
                         if (!PocsagTelegram.IsAddressValid(GetAddress(), GetCapcode()))
                         {
@@ -480,8 +477,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
 
             SetAddress(target);
 
-            int typ = ParseTelegramType(context.Request.QueryString[Resources.HttpConstCommandQsArgTyp]);
-            SetTelegramType(typ);
+            SetTelegramType(ParseTelegramType(context.Request.QueryString[Resources.HttpConstCommandQsArgTyp]));
 
             // A missing or non-numeric caller-ID argument fails here, before the type-specific
             // checks.
@@ -497,8 +493,7 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
                     break;
                 case TypZveiDtmf:
                     {
-                        var funcData = context.Request.QueryString[Resources.HttpConstCommandQsArgFuncData];
-                        SetDtmfCode(funcData);
+                        SetDtmfCode(context.Request.QueryString[Resources.HttpConstCommandQsArgFuncData]);
                         if (!ZveiDtmfTelegram.IsAddressValid(GetAddress(), GetDtmfCode()))
                         {
                             throw new BadRequestException(Resources.HttpBadRequestArgumentTargetInvalid2);
@@ -521,23 +516,18 @@ internal sealed class TelegramChannelPage : HttpWsInChannelPage
                         SetFlags(GetFlags() | SpeedChangeFlag);
                     }
 
-                    var message = context.Request.QueryString[Resources.HttpConstCommandQsArgMessage];
-                    SetMessage(message);
+                    SetMessage(context.Request.QueryString[Resources.HttpConstCommandQsArgMessage]);
                     break;
                 case TypPocsag:
                     {
-                        var funcData = context.Request.QueryString[Resources.HttpConstCommandQsArgCapcode];
-                        SetCapcode(funcData);
+                        SetCapcode(context.Request.QueryString[Resources.HttpConstCommandQsArgCapcode]);
 
                         if (!PocsagTelegram.IsAddressValid(GetAddress(), GetCapcode()))
                         {
                             throw new BadRequestException(Resources.HttpBadRequestArgumentTargetInvalid);
                         }
 
-                        // Reuses the 'message' local declared in the FMS case. Case sections share
-                        // one scope, and here it is assigned before it is read.
-                        message = context.Request.QueryString[Resources.HttpConstCommandQsArgMessage];
-                        SetMessage(message);
+                        SetMessage(context.Request.QueryString[Resources.HttpConstCommandQsArgMessage]);
                         break;
                     }
                 default:
