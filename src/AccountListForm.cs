@@ -16,8 +16,8 @@ internal sealed partial class AccountListForm : Form
     private bool isChanged = false;
     /// <summary>
     /// This flag is static, so once the key combination sets it, it stays set for every later
-    /// instance of this dialog in the process. Form1_Load then opens those dialogs expanded, and
-    /// bwOK_Click writes the flag through SetAutoSave.
+    /// instance of this dialog in the process. AccountListForm_Load then opens those dialogs
+    /// expanded, and bwOK_Click writes the flag through SetAutoSave.
     /// </summary>
     private static bool hiddenModeEnabled = false;    
     private TagsControlConnector tagsConnector;
@@ -91,14 +91,14 @@ internal sealed partial class AccountListForm : Form
 
             if (settings.GetActions() != null)
             {
-                foreach (AccountEntry rgaScope in settings.GetActions())
+                foreach (AccountEntry scope in settings.GetActions())
                 {
-                    var accSettings = rgaScope.GetAccountSettings();
+                    var accSettings = scope.GetAccountSettings();
 
                     if (accSettings != null)
                     {
                         ListViewItem item = new ListViewItem(new[] { accSettings.UserName });
-                        item.Tag = rgaScope;
+                        item.Tag = scope;
                         lst_Scopes.Items.Add(item);
                     }
                 }
@@ -213,7 +213,7 @@ internal sealed partial class AccountListForm : Form
         }
     }
 
-    private void button3_Click(object sender, EventArgs e)
+    private void btn_Cancel_Click(object sender, EventArgs e)
     {
         DialogResult = DialogResult.Cancel;
         Close();
@@ -307,10 +307,10 @@ internal sealed partial class AccountListForm : Form
 
     private void changeQualifierButton_Click(object sender, EventArgs e)
     {
-        using var tagsProvider = new EditTagsDlg { Tags = tagsConnector.Tags };
-        if (tagsProvider.ShowDialog() == DialogResult.OK)
+        using var editTagsDlg = new EditTagsDlg { Tags = tagsConnector.Tags };
+        if (editTagsDlg.ShowDialog() == DialogResult.OK)
         {
-            tagsConnector.Tags = tagsProvider.Tags;
+            tagsConnector.Tags = editTagsDlg.Tags;
             isChanged = true;
         }
     }
@@ -337,9 +337,9 @@ internal sealed partial class AccountListForm : Form
 
                 SaveQualifiersToAddress();
 
-                // Tag mode stores Tags. Account mode stores 0, and Form1_Load treats 0 as
-                // account mode.
-                settings.SetActivationMode(rb_Tags.Checked ? PrefsActionSettings.ActivationMode.Tags : 0);
+                // Tag mode stores Tags. Account mode stores Manual, and AccountListForm_Load treats
+                // Manual as account mode.
+                settings.SetActivationMode(rb_Tags.Checked ? PrefsActionSettings.ActivationMode.Tags : PrefsActionSettings.ActivationMode.Manual);
 
                 // The priority is set only when a radio button is checked. If none is checked, the
                 // stored priority is kept.
@@ -385,7 +385,7 @@ internal sealed partial class AccountListForm : Form
     /// The order here matters. Setting the controls fires their change handlers, which set
     /// isChanged, so it is reset to false at the end.
     /// </summary>
-    private void Form1_Load(object sender, EventArgs e)
+    private void AccountListForm_Load(object sender, EventArgs e)
     {
         UpdateUiInfo();
         UpdateAddrQualifier();
@@ -419,7 +419,7 @@ internal sealed partial class AccountListForm : Form
         }
         // Checking one mode radio fires its handler and shows the matching panel. Both panels
         // start hidden in the designer.
-        if (settings.GetActivationMode() == 0)
+        if (settings.GetActivationMode() == PrefsActionSettings.ActivationMode.Manual)
         {
             rb_Accounts.Checked = true;
         }
@@ -434,7 +434,7 @@ internal sealed partial class AccountListForm : Form
     /// <summary>
     /// KeyPreview is on, so this handler sees Ctrl+Alt+E even while a child control has focus.
     /// </summary>
-    private void Form1_KeyDown(object sender, KeyEventArgs e)
+    private void AccountListForm_KeyDown(object sender, KeyEventArgs e)
     {
         if (e.Control && e.Alt && e.KeyCode == Keys.E)
         {
@@ -573,7 +573,7 @@ internal sealed partial class AccountListForm : Form
         btn_Cancel.TabIndex = 14;
         btn_Cancel.Text = StringTable.ie(-1719600530);
         btn_Cancel.UseVisualStyleBackColor = true;
-        btn_Cancel.Click += button3_Click;
+        btn_Cancel.Click += btn_Cancel_Click;
         // 
         // grp_Access
         // 
@@ -969,8 +969,8 @@ internal sealed partial class AccountListForm : Form
         ShowInTaskbar = false;
         StartPosition = FormStartPosition.CenterParent;
         Text = StringTable.ie(-1719605461);
-        Load += Form1_Load;
-        KeyDown += Form1_KeyDown;
+        Load += AccountListForm_Load;
+        KeyDown += AccountListForm_KeyDown;
         grp_Access.ResumeLayout(false);
         grp_Access.PerformLayout();
         pnl_Tags.ResumeLayout(false);

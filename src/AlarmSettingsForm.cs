@@ -15,7 +15,7 @@ sealed partial class AlarmSettingsForm : Form
 
     private RangeAlarmPrefs mFilter;
 
-    private bool mFirstLabel;
+    private bool mInitialRangeAlarmEnabled;
 
     private RangeAlarmConfiguration mAlarmConfig;
 
@@ -298,7 +298,7 @@ sealed partial class AlarmSettingsForm : Form
         // Remember the initial range-alarm state so Cancel can restore it on the shared config.
         // Checking the box fires OnRangeAlarmEnabledChanged, which syncs the button's enabled
         // state.
-        this.mFirstLabel = this.cb_range_alarm.Checked = this.mAlarmConfig.Enabled;
+        this.mInitialRangeAlarmEnabled = this.cb_range_alarm.Checked = this.mAlarmConfig.Enabled;
     }
 
     /// <summary>
@@ -614,7 +614,7 @@ sealed partial class AlarmSettingsForm : Form
         {
             // mAlarmConfig is a clone, so only its Enabled flag is put back. Changes made in the
             // range-alarm dialog stay on the clone, but nothing saves them after Cancel.
-            this.mAlarmConfig.Enabled = this.mFirstLabel;
+            this.mAlarmConfig.Enabled = this.mInitialRangeAlarmEnabled;
             this.DialogResult = DialogResult.Cancel;
             this.Close();
         }

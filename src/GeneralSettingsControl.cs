@@ -11,18 +11,18 @@ using BosMon.Gui;
 /// </summary>
 internal sealed class GeneralSettingsControl : UserControl, IPreferencesUserControl
 {
-	private AppContext channelsCtrl;
+	private AppContext appContext;
 	private System.ComponentModel.IContainer components;
 
-	public GeneralSettingsControl(AppContext channelsCtrl)
+	public GeneralSettingsControl(AppContext appContext)
 	{
 		//
 		// The InitializeComponent() call is required for Windows Forms designer support.
 		//
-		if (channelsCtrl == null)
+		if (appContext == null)
 			throw new BosMonArgumentNullException();
 
-		this.channelsCtrl = channelsCtrl;
+		this.appContext = appContext;
 		this.InitializeComponent();
 	}
 
