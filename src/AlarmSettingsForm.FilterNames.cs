@@ -15,11 +15,11 @@ sealed partial class AlarmSettingsForm
     {
         // Cleared first, so stale names go even when the address is not valid and nothing is sent.
         this.mLabelText.Items.Clear();
-        if (!this.CheckHourSettingsValues())
+        if (!this.CheckAddressSettingsValues())
         {
             return;
         }
-        HttpWebRequest request = (HttpWebRequest)WebRequest.Create((this.mShowReceivedCheck.Checked ? "https://" : "http://") + this.mStartingTimeText.Text + ":" + this.mEndingTimeText.Text + (this.cb_choose_label.SelectedIndex == 1 ? "/api/tlg/" : "/parlgw/v1/"));
+        HttpWebRequest request = (HttpWebRequest)WebRequest.Create((this.mShowReceivedCheck.Checked ? "https://" : "http://") + this.mHostText.Text + ":" + this.mPortText.Text + (this.cb_choose_label.SelectedIndex == 1 ? "/api/tlg/" : "/parlgw/v1/"));
         if (this.mReceiveDeviceInfoCheck.Checked)
         {
             request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(this.mLoginText.Text + ":" + this.mPasswordText.Text));

@@ -75,9 +75,9 @@ sealed partial class AlarmSettingsForm : Form
 
     private Label label1;
 
-    private TextBox mEndingTimeText;
+    private TextBox mPortText;
 
-    private TextBox mStartingTimeText;
+    private TextBox mHostText;
 
     private Label label7;
 
@@ -123,10 +123,10 @@ sealed partial class AlarmSettingsForm : Form
         this.mOnlyRangeCheck.CheckedChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mStartingTimeText.TextChanged +=
+        this.mHostText.TextChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mEndingTimeText.TextChanged +=
+        this.mPortText.TextChanged +=
             new EventHandler(OnTextChanged);
 
         this.mLabelText.TextChanged +=
@@ -162,7 +162,7 @@ sealed partial class AlarmSettingsForm : Form
         this.mLoginText.TextChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mEndingTimeText.TextChanged +=
+        this.mPortText.TextChanged +=
             new EventHandler(OnTextChanged);
 
         this.cb_choose_label.TextChanged +=
@@ -272,8 +272,8 @@ sealed partial class AlarmSettingsForm : Form
         //	Override default values for this dialog
         this.mCfgNameText.Text = c.GetLabel();
         this.mOnlyRangeCheck.Checked = c.IsEnabled();
-        this.mStartingTimeText.Text = c.GetHost();
-        this.mEndingTimeText.Text = c.GetRepeatCount().ToString();
+        this.mHostText.Text = c.GetHost();
+        this.mPortText.Text = c.GetRepeatCount().ToString();
         this.mShowReceivedCheck.Checked = c.IsSoundEnabled();
         this.mLabelText.Text = c.GetReportPath();
         this.mReceiveDeviceInfoCheck.Checked = c.IsAutoStart();
@@ -352,10 +352,10 @@ sealed partial class AlarmSettingsForm : Form
         filter.SetEnabled(this.mOnlyRangeCheck.Checked);
         filter.SetLabel(this.mCfgNameText.Text);
         filter.SetSoundEnabled(this.mShowReceivedCheck.Checked);
-        filter.SetHost(this.mStartingTimeText.Text);
-        // CheckTimeTexts has already ensured this parses as a positive integer, so the conversion
-        // does not throw here.
-        filter.SetRepeatCount(Convert.ToInt32(this.mEndingTimeText.Text));
+        filter.SetHost(this.mHostText.Text);
+        // CheckAddressTexts has already ensured this parses as a positive integer, so the
+        // conversion does not throw here.
+        filter.SetRepeatCount(Convert.ToInt32(this.mPortText.Text));
         filter.SetAutoStart(this.mReceiveDeviceInfoCheck.Checked);
         filter.SetTitle(this.mLoginText.Text);
         filter.SetFileName(this.mPasswordText.Text);
@@ -392,23 +392,23 @@ sealed partial class AlarmSettingsForm : Form
     }
 
     /// <summary>
-    /// The start time is only checked for being non-empty. The end time must parse as an integer
-    /// greater than 0. For example, "0", "-3", "abc" and values beyond Int32 range are all
-    /// rejected, and focus moves to the end box.
+    /// The host is only checked for being non-empty. The port must parse as an integer greater
+    /// than 0. For example, "0", "-3", "abc" and values beyond Int32 range are all rejected, and
+    /// focus moves to the port box.
     /// </summary>
-    private bool CheckTimeTexts(TextBox mStartingTimeText, TextBox mEndingTimeText)
+    private bool CheckAddressTexts(TextBox hostText, TextBox portText)
     {
-        if (String.IsNullOrEmpty(mStartingTimeText.Text))
+        if (String.IsNullOrEmpty(hostText.Text))
         {
             BosMonMessageBox.Show("Bitte geben Sie der Startzeit bitte in richtigen Format ein.", "Fehlende Angaben");
-            mStartingTimeText.Focus();
+            hostText.Focus();
             return false;
         }
 
-        if (String.IsNullOrEmpty(mEndingTimeText.Text))
+        if (String.IsNullOrEmpty(portText.Text))
         {
             BosMonMessageBox.Show("Bitte geben Sie der Endezeit bitte in richtigen Format ein.", "Fehlende Angaben");
-            mEndingTimeText.Focus();
+            portText.Focus();
             return false;
         }
 
@@ -416,7 +416,7 @@ sealed partial class AlarmSettingsForm : Form
 
         try
         {
-            if (Convert.ToInt32(mEndingTimeText.Text) <= 0)
+            if (Convert.ToInt32(portText.Text) <= 0)
             {
                 bResult = false;
             }
@@ -429,16 +429,16 @@ sealed partial class AlarmSettingsForm : Form
         if (!bResult)
         {
             BosMonMessageBox.Show("Bitte geben Sie die Zeit bitte in richtigen Format ein.", "Fehlende Angaben");
-            mEndingTimeText.Focus();
+            portText.Focus();
             return false;
         }
 
         return true;
     }
 
-    private bool CheckHourSettingsValues()
+    private bool CheckAddressSettingsValues()
     {
-        return CheckTimeTexts(mStartingTimeText, mEndingTimeText);
+        return CheckAddressTexts(mHostText, mPortText);
     }
 
     private bool CheckLabelSettingsValues()
@@ -580,7 +580,7 @@ sealed partial class AlarmSettingsForm : Form
         try
         {
             //	Validity checks
-            if (!(this.Validate() && this.CheckHourSettingsValues() && this.CheckLabelSettingsValues() && CheckLoginSettingsValues()))
+            if (!(this.Validate() && this.CheckAddressSettingsValues() && this.CheckLabelSettingsValues() && CheckLoginSettingsValues()))
             {
                 return;
             }
@@ -651,12 +651,12 @@ sealed partial class AlarmSettingsForm : Form
         this.mCheckForChanged = true;
     }
 
-    private void mStartingTimeText_TextChanged(object sender, EventArgs e)
+    private void mHostText_TextChanged(object sender, EventArgs e)
     {
         this.mCheckForChanged = true;
     }
 
-    private void mEndingTimeText_TextChanged(object sender, EventArgs e)
+    private void mPortText_TextChanged(object sender, EventArgs e)
     {
         this.mCheckForChanged = true;
     }
@@ -822,8 +822,8 @@ sealed partial class AlarmSettingsForm : Form
         this.label3 = new System.Windows.Forms.Label();
         this.label2 = new System.Windows.Forms.Label();
         this.label1 = new System.Windows.Forms.Label();
-        this.mEndingTimeText = new System.Windows.Forms.TextBox();
-        this.mStartingTimeText = new System.Windows.Forms.TextBox();
+        this.mPortText = new System.Windows.Forms.TextBox();
+        this.mHostText = new System.Windows.Forms.TextBox();
         this.label7 = new System.Windows.Forms.Label();
         this.label6 = new System.Windows.Forms.Label();
         this.mCancelButton = new System.Windows.Forms.Button();
@@ -890,8 +890,8 @@ sealed partial class AlarmSettingsForm : Form
         this.pnl_settings.Controls.Add(this.mReceiveDeviceInfoCheck);
         this.pnl_settings.Controls.Add(this.mTimeSlotGroup);
         this.pnl_settings.Controls.Add(this.label1);
-        this.pnl_settings.Controls.Add(this.mEndingTimeText);
-        this.pnl_settings.Controls.Add(this.mStartingTimeText);
+        this.pnl_settings.Controls.Add(this.mPortText);
+        this.pnl_settings.Controls.Add(this.mHostText);
         this.pnl_settings.Controls.Add(this.label7);
         this.pnl_settings.Controls.Add(this.label6);
         this.pnl_settings.Location = new System.Drawing.Point(6, 19);
@@ -1153,21 +1153,21 @@ sealed partial class AlarmSettingsForm : Form
         this.label1.TabIndex = 10;
         this.label1.Text = "Abonnieren";
         // 
-        // mEndingTimeText
+        // mPortText
         // 
-        this.mEndingTimeText.Location = new System.Drawing.Point(235, 12);
-        this.mEndingTimeText.Name = "mEndingTimeText";
-        this.mEndingTimeText.Size = new System.Drawing.Size(50, 20);
-        this.mEndingTimeText.TabIndex = 9;
-        this.mEndingTimeText.TextChanged += new System.EventHandler(this.mEndingTimeText_TextChanged);
+        this.mPortText.Location = new System.Drawing.Point(235, 12);
+        this.mPortText.Name = "mEndingTimeText";
+        this.mPortText.Size = new System.Drawing.Size(50, 20);
+        this.mPortText.TabIndex = 9;
+        this.mPortText.TextChanged += new System.EventHandler(this.mPortText_TextChanged);
         // 
-        // mStartingTimeText
+        // mHostText
         // 
-        this.mStartingTimeText.Location = new System.Drawing.Point(73, 12);
-        this.mStartingTimeText.Name = "mStartingTimeText";
-        this.mStartingTimeText.Size = new System.Drawing.Size(126, 20);
-        this.mStartingTimeText.TabIndex = 7;
-        this.mStartingTimeText.TextChanged += new System.EventHandler(this.mStartingTimeText_TextChanged);
+        this.mHostText.Location = new System.Drawing.Point(73, 12);
+        this.mHostText.Name = "mStartingTimeText";
+        this.mHostText.Size = new System.Drawing.Size(126, 20);
+        this.mHostText.TabIndex = 7;
+        this.mHostText.TextChanged += new System.EventHandler(this.mHostText_TextChanged);
         // 
         // label7
         // 

@@ -65,8 +65,8 @@ public class WebSocketClientTests
             {
                 Field<TextBox>(form, "mCfgNameText").Text = "alarms";
                 Field<CheckBox>(form, "mOnlyRangeCheck").Checked = true;
-                Field<TextBox>(form, "mStartingTimeText").Text = "127.0.0.1";
-                Field<TextBox>(form, "mEndingTimeText").Text = server.Port.ToString();
+                Field<TextBox>(form, "mHostText").Text = "127.0.0.1";
+                Field<TextBox>(form, "mPortText").Text = server.Port.ToString();
                 Field<ComboBox>(form, "mLabelText").Text = "alarms";
                 Field<ComboBox>(form, "cb_choose_label").SelectedIndex = 0;
                 Field<CheckBox>(form, "chkb_answer_only_pei").Checked = true; // the system's proxy, without credentials
@@ -146,8 +146,8 @@ public class WebSocketClientTests
             DialogResult result = RunningPlugin.WhenShown<AlarmSettingsForm, DialogResult>(_ =>
             {
                 Field<TextBox>(form, "mCfgNameText").Text = "";
-                Field<TextBox>(form, "mStartingTimeText").Text = "127.0.0.1";
-                Field<TextBox>(form, "mEndingTimeText").Text = "8080";
+                Field<TextBox>(form, "mHostText").Text = "127.0.0.1";
+                Field<TextBox>(form, "mPortText").Text = "8080";
                 Field<ComboBox>(form, "mLabelText").Text = "alarms";
                 EventHandler idle = null;
                 idle = (sender, e) =>
