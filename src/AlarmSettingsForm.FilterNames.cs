@@ -19,7 +19,7 @@ sealed partial class AlarmSettingsForm
         {
             return;
         }
-        HttpWebRequest request = (HttpWebRequest)WebRequest.Create((this.mShowReceivedCheck.Checked ? "https://" : "http://") + this.mHostText.Text + ":" + this.mPortText.Text + (this.cb_choose_label.SelectedIndex == 1 ? "/api/tlg/" : "/parlgw/v1/"));
+        HttpWebRequest request = (HttpWebRequest)WebRequest.Create((this.mUseHttpsCheck.Checked ? "https://" : "http://") + this.mHostText.Text + ":" + this.mPortText.Text + (this.cb_choose_label.SelectedIndex == 1 ? "/api/tlg/" : "/parlgw/v1/"));
         if (this.mReceiveDeviceInfoCheck.Checked)
         {
             request.Headers[HttpRequestHeader.Authorization] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(this.mLoginText.Text + ":" + this.mPasswordText.Text));

@@ -37,7 +37,7 @@ sealed partial class AlarmSettingsForm : Form
 
     private Panel pnl_settings;
 
-    private CheckBox mShowReceivedCheck;
+    private CheckBox mUseHttpsCheck;
 
     private CheckBox mReceiveDeviceInfoCheck;
 
@@ -63,7 +63,7 @@ sealed partial class AlarmSettingsForm : Form
 
     private CheckBox mOnlyTimeSlotCheck;
 
-    private GroupBox mTimeSlotGroup;
+    private GroupBox mLoginGroup;
 
     private TextBox mPasswordText;
 
@@ -132,7 +132,7 @@ sealed partial class AlarmSettingsForm : Form
         this.mLabelText.TextChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mShowReceivedCheck.CheckedChanged +=
+        this.mUseHttpsCheck.CheckedChanged +=
             new EventHandler(OnTextChanged);
 
         this.chkb_answer_only_pei.CheckedChanged +=
@@ -274,7 +274,7 @@ sealed partial class AlarmSettingsForm : Form
         this.mOnlyRangeCheck.Checked = c.IsEnabled();
         this.mHostText.Text = c.GetHost();
         this.mPortText.Text = c.GetRepeatCount().ToString();
-        this.mShowReceivedCheck.Checked = c.IsSoundEnabled();
+        this.mUseHttpsCheck.Checked = c.IsSoundEnabled();
         this.mLabelText.Text = c.GetReportPath();
         this.mReceiveDeviceInfoCheck.Checked = c.IsAutoStart();
         this.chkb_answer_only_pei.Checked = c.IsAlarmEnabled();
@@ -351,7 +351,7 @@ sealed partial class AlarmSettingsForm : Form
 
         filter.SetEnabled(this.mOnlyRangeCheck.Checked);
         filter.SetLabel(this.mCfgNameText.Text);
-        filter.SetSoundEnabled(this.mShowReceivedCheck.Checked);
+        filter.SetSoundEnabled(this.mUseHttpsCheck.Checked);
         filter.SetHost(this.mHostText.Text);
         // CheckAddressTexts has already ensured this parses as a positive integer, so the
         // conversion does not throw here.
@@ -759,7 +759,7 @@ sealed partial class AlarmSettingsForm : Form
         {
             // The title and file-name fields are editable only while device info is requested.
             // This matches the check in CheckLoginSettingsValues.
-            this.mTimeSlotGroup.Enabled = this.mReceiveDeviceInfoCheck.Checked;
+            this.mLoginGroup.Enabled = this.mReceiveDeviceInfoCheck.Checked;
             this.mCheckForChanged = true;
         }
         catch (Exception exc)
@@ -814,9 +814,9 @@ sealed partial class AlarmSettingsForm : Form
         this.mDefaultHoursText = new System.Windows.Forms.TextBox();
         this.mVirtualHoursRadio = new System.Windows.Forms.RadioButton();
         this.mLabelText = new System.Windows.Forms.ComboBox();
-        this.mShowReceivedCheck = new System.Windows.Forms.CheckBox();
+        this.mUseHttpsCheck = new System.Windows.Forms.CheckBox();
         this.mReceiveDeviceInfoCheck = new System.Windows.Forms.CheckBox();
-        this.mTimeSlotGroup = new System.Windows.Forms.GroupBox();
+        this.mLoginGroup = new System.Windows.Forms.GroupBox();
         this.mPasswordText = new System.Windows.Forms.TextBox();
         this.mLoginText = new System.Windows.Forms.TextBox();
         this.label3 = new System.Windows.Forms.Label();
@@ -833,7 +833,7 @@ sealed partial class AlarmSettingsForm : Form
         this.pnl_settings.SuspendLayout();
         this.grb_range_alarm.SuspendLayout();
         this.mLoadModeBox.SuspendLayout();
-        this.mTimeSlotGroup.SuspendLayout();
+        this.mLoginGroup.SuspendLayout();
         this.SuspendLayout();
         // 
         // mCfgNameText
@@ -886,9 +886,9 @@ sealed partial class AlarmSettingsForm : Form
         this.pnl_settings.Controls.Add(this.mOnlyTimeSlotCheck);
         this.pnl_settings.Controls.Add(this.mLoadModeBox);
         this.pnl_settings.Controls.Add(this.mLabelText);
-        this.pnl_settings.Controls.Add(this.mShowReceivedCheck);
+        this.pnl_settings.Controls.Add(this.mUseHttpsCheck);
         this.pnl_settings.Controls.Add(this.mReceiveDeviceInfoCheck);
-        this.pnl_settings.Controls.Add(this.mTimeSlotGroup);
+        this.pnl_settings.Controls.Add(this.mLoginGroup);
         this.pnl_settings.Controls.Add(this.label1);
         this.pnl_settings.Controls.Add(this.mPortText);
         this.pnl_settings.Controls.Add(this.mHostText);
@@ -1074,16 +1074,16 @@ sealed partial class AlarmSettingsForm : Form
         this.mLabelText.DropDown += new System.EventHandler(this.OnLabelComboDropDown);
         this.mLabelText.TextChanged += new System.EventHandler(this.cb_receiver_label_TextChanged);
         // 
-        // mShowReceivedCheck
+        // mUseHttpsCheck
         // 
-        this.mShowReceivedCheck.AutoSize = true;
-        this.mShowReceivedCheck.Location = new System.Drawing.Point(73, 98);
-        this.mShowReceivedCheck.Name = "mShowReceivedCheck";
-        this.mShowReceivedCheck.Size = new System.Drawing.Size(126, 17);
-        this.mShowReceivedCheck.TabIndex = 12;
-        this.mShowReceivedCheck.Text = "Erfolgreich empfangen";
-        this.mShowReceivedCheck.UseVisualStyleBackColor = true;
-        this.mShowReceivedCheck.CheckedChanged += new System.EventHandler(this.OnShowReceivedCheckChanged);
+        this.mUseHttpsCheck.AutoSize = true;
+        this.mUseHttpsCheck.Location = new System.Drawing.Point(73, 98);
+        this.mUseHttpsCheck.Name = "mShowReceivedCheck";
+        this.mUseHttpsCheck.Size = new System.Drawing.Size(126, 17);
+        this.mUseHttpsCheck.TabIndex = 12;
+        this.mUseHttpsCheck.Text = "Erfolgreich empfangen";
+        this.mUseHttpsCheck.UseVisualStyleBackColor = true;
+        this.mUseHttpsCheck.CheckedChanged += new System.EventHandler(this.OnShowReceivedCheckChanged);
         // 
         // mReceiveDeviceInfoCheck
         // 
@@ -1096,18 +1096,18 @@ sealed partial class AlarmSettingsForm : Form
         this.mReceiveDeviceInfoCheck.UseVisualStyleBackColor = true;
         this.mReceiveDeviceInfoCheck.CheckedChanged += new System.EventHandler(this.OnReceiveDeviceInfoCheckChanged);
         // 
-        // mTimeSlotGroup
+        // mLoginGroup
         // 
-        this.mTimeSlotGroup.Controls.Add(this.mPasswordText);
-        this.mTimeSlotGroup.Controls.Add(this.mLoginText);
-        this.mTimeSlotGroup.Controls.Add(this.label3);
-        this.mTimeSlotGroup.Controls.Add(this.label2);
-        this.mTimeSlotGroup.Enabled = false;
-        this.mTimeSlotGroup.Location = new System.Drawing.Point(3, 333);
-        this.mTimeSlotGroup.Name = "mTimeSlotGroup";
-        this.mTimeSlotGroup.Size = new System.Drawing.Size(290, 75);
-        this.mTimeSlotGroup.TabIndex = 14;
-        this.mTimeSlotGroup.TabStop = false;
+        this.mLoginGroup.Controls.Add(this.mPasswordText);
+        this.mLoginGroup.Controls.Add(this.mLoginText);
+        this.mLoginGroup.Controls.Add(this.label3);
+        this.mLoginGroup.Controls.Add(this.label2);
+        this.mLoginGroup.Enabled = false;
+        this.mLoginGroup.Location = new System.Drawing.Point(3, 333);
+        this.mLoginGroup.Name = "mTimeSlotGroup";
+        this.mLoginGroup.Size = new System.Drawing.Size(290, 75);
+        this.mLoginGroup.TabIndex = 14;
+        this.mLoginGroup.TabStop = false;
         // 
         // mPasswordText
         // 
@@ -1249,8 +1249,8 @@ sealed partial class AlarmSettingsForm : Form
         this.grb_range_alarm.PerformLayout();
         this.mLoadModeBox.ResumeLayout(false);
         this.mLoadModeBox.PerformLayout();
-        this.mTimeSlotGroup.ResumeLayout(false);
-        this.mTimeSlotGroup.PerformLayout();
+        this.mLoginGroup.ResumeLayout(false);
+        this.mLoginGroup.PerformLayout();
         this.ResumeLayout(false);
         this.PerformLayout();
 
