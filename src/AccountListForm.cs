@@ -22,7 +22,7 @@ internal sealed partial class AccountListForm : Form
     private static bool hiddenModeEnabled = false;    
     private TagsControlConnector tagsConnector;
 
-    public AccountListForm(ActionExecutor client, PrefsActionSettings addressInfo)
+    public AccountListForm(ActionExecutor client, PrefsActionSettings settings)
     {
         InitializeComponent();
 
@@ -31,7 +31,7 @@ internal sealed partial class AccountListForm : Form
         // designer resizes the dialog.
         ClientSize = new Size(lbl_CollapsedSize.Location.X, lbl_CollapsedSize.Location.Y);
 
-        this.settings = addressInfo;
+        this.settings = settings;
 
         tagsConnector = new TagsControlConnector(tagsControl);
         tagsConnector.TagsAdded += HandleTagsChanged;
