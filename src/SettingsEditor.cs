@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
 using BosMon.Gui;
 using BosMon.Data;
 using DemodWaveBML.TelegramGrouping;
@@ -51,18 +50,18 @@ sealed class SettingsEditor : Form
     CheckBox rangeAlarmCheckBox;
     Button groupingSettingsButton;
 
-    public SettingsEditor(SettingsData o)
+    public SettingsEditor(SettingsData sourceSettings)
     {
 
         InitializeComponent();
 
-        settings = o;
+        settings = sourceSettings;
 
         // These are the same objects held by the passed settings, not copies, so sub-dialogs
         // change them directly.
-        groupingConfiguration = o.GetTelegramGrouping();
+        groupingConfiguration = sourceSettings.GetTelegramGrouping();
 
-        rangeAlarmConfiguration = o.GetRangeAlarm();
+        rangeAlarmConfiguration = sourceSettings.GetRangeAlarm();
 
         // Several controls also get a designer handler that sets the same flag, so one change may
         // fire twice; harmless because it only sets a flag.
@@ -123,42 +122,42 @@ sealed class SettingsEditor : Form
     /// Checks host first, then port, focusing the first bad field. A port passes if it parses as a
     /// positive Int32, for example "8080"; "0", "-1" and "abc" fail. No upper bound is checked.
     /// </summary>
-    bool ValidateAddress(TextBox textBox, TextBox textBox2)
+    bool ValidateAddress(TextBox host, TextBox port)
     {
 
-        if (string.IsNullOrEmpty(textBox.Text))
+        if (string.IsNullOrEmpty(host.Text))
         {
             BosMonMessageBox.Show("Enter IP address!", "BosMon");
-            textBox.Focus();
+            host.Focus();
             return false;
         }
 
-        if (string.IsNullOrEmpty(textBox2.Text))
+        if (string.IsNullOrEmpty(port.Text))
         {
             BosMonMessageBox.Show("Enter server port!", "BosMon");
-            textBox2.Focus();
+            port.Focus();
             return false;
         }
 
 
-        bool flag = true;
+        bool valid = true;
 
         try
         {
-            if (Convert.ToInt32(textBox2.Text) <= 0)
+            if (Convert.ToInt32(port.Text) <= 0)
             {
-                flag = false;
+                valid = false;
             }
         }
         catch (Exception)
         {
-            flag = false;
+            valid = false;
         }
 
-        if (!flag)
+        if (!valid)
         {
             BosMonMessageBox.Show("Incorrect port number!", "BosMon");
-            textBox2.Focus();
+            port.Focus();
             return false;
         }
 
@@ -302,20 +301,20 @@ sealed class SettingsEditor : Form
             if (modified)
             {
 
-                string s;
+                string groupingError;
 
                 // These checks read the live configuration objects through settings, the same ones
                 // the sub-dialogs edit.
-                if (groupingCheckBox.Checked && !TelegramGroupingManager.CheckConfiguration(settings.GetTelegramGrouping(), out s))
+                if (groupingCheckBox.Checked && !TelegramGroupingManager.CheckConfiguration(settings.GetTelegramGrouping(), out groupingError))
                 {
-                    throw new Exception("Telegram grouping: " + s);
+                    throw new Exception("Telegram grouping: " + groupingError);
                 }
 
-                string s2;
+                string rangeAlarmError;
 
-                if (rangeAlarmCheckBox.Checked && !RangeAlarmManager.CheckConfiguration(settings.GetRangeAlarm(), out s2))
+                if (rangeAlarmCheckBox.Checked && !RangeAlarmManager.CheckConfiguration(settings.GetRangeAlarm(), out rangeAlarmError))
                 {
-                    throw new Exception("Range alarm: " + s2);
+                    throw new Exception("Range alarm: " + rangeAlarmError);
                 }
 
 
@@ -396,18 +395,16 @@ sealed class SettingsEditor : Form
     void GroupingCheckedChanged(object sender, EventArgs e)
     {
 
-        bool flag = default(bool);
+        bool enabled = false;
 
         try
         {
 
-            TelegramGroupingConfiguration telegramGroupingConfiguration = groupingConfiguration;
-
             // One checkbox drives the settings button and the shared configuration's Enabled flag,
             // so both stay in step.
-            bool flag2 = (groupingSettingsButton.Enabled = (flag = groupingCheckBox.Checked));
+            groupingSettingsButton.Enabled = (enabled = groupingCheckBox.Checked);
 
-            telegramGroupingConfiguration.Enabled = flag;
+            groupingConfiguration.Enabled = enabled;
 
             modified = true;
 
@@ -489,16 +486,14 @@ sealed class SettingsEditor : Form
     void RangeAlarmCheckedChanged(object sender, EventArgs e)
     {
 
-        bool flag = default(bool);
+        bool enabled = false;
 
         try
         {
 
-            RangeAlarmConfiguration rangeAlarmConfig = rangeAlarmConfiguration;
+            rangeAlarmSettingsButton.Enabled = (enabled = rangeAlarmCheckBox.Checked);
 
-            bool flag2 = (rangeAlarmSettingsButton.Enabled = (flag = rangeAlarmCheckBox.Checked));
-
-            rangeAlarmConfig.Enabled = flag;
+            rangeAlarmConfiguration.Enabled = enabled;
 
             modified = true;
 
