@@ -98,7 +98,7 @@ public sealed class TelegramStreamTests : IDisposable
     static string Telegram(string sender, int minutes) =>
         $"<t>\n<timestamp>{Base + minutes * 60000L}</timestamp>\n<sender>{sender}</sender>\n<protocol>1</protocol>\n<flags>0</flags>\n</t>\n";
 
-    ITelegramInputProvider Provider => host.InputProviders.OfType<TelegramInputProvider2>().Single();
+    ITelegramInputProvider Provider => host.InputProviders.OfType<TelegramStreamProvider>().Single();
 
     string[] Next(int count) => Enumerable.Range(0, count).Select(i => telegrams.TryTake(out string t, 10000) ? t : "none").ToArray();
 
