@@ -385,9 +385,9 @@ internal sealed class LoadSettingsDialog : Form
                 // not fetched while loading.
                 xmlDocument.XmlResolver = null;
                 xmlDocument.Load(stream);
-                foreach (object parent in xmlDocument.GetElementsByTagName(StringTable.GetString(-1719599814)))
+                foreach (XmlNode parent in xmlDocument.GetElementsByTagName(StringTable.GetString(-1719599814)))
                 {
-                    foreach (XmlNode xmlNode in ((XmlNode)parent).ChildNodes)
+                    foreach (XmlNode xmlNode in parent.ChildNodes)
                     {
                         // Duplicate entries are skipped, and the first occurrence keeps its
                         // position. For example, the values a, b, a give the list a, b.
@@ -436,7 +436,7 @@ internal sealed class LoadSettingsDialog : Form
         }
         // Asynchronous so that the UI does not block. The request is passed as state so that
         // OnResponse can call EndGetResponse on it.
-        httpWebRequest.BeginGetResponse(new AsyncCallback(this.OnResponse), (object)httpWebRequest);
+        httpWebRequest.BeginGetResponse(new AsyncCallback(this.OnResponse), httpWebRequest);
     }
 
     /// <summary>

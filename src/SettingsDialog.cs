@@ -54,7 +54,7 @@ sealed class SettingsDialog : Form
         /// [tr] Prüfen ob der Verbindungsname korrekt ist
         foreach (IConnectionEvents walk in mPlugin.GetInChannels())
         {
-            if ((object)walk.GetSettings() == mChannelSetting)
+            if (walk.GetSettings() == mChannelSetting)
                 continue;
 
             // Casts every in-channel to IConnectionEvents; one that does not implement it throws
