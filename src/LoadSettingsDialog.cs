@@ -55,9 +55,9 @@ internal sealed class LoadSettingsDialog : Form
     private Label secretLabel;
     private Label sourceNameLabel;
     private Label outputPathLabel;
-    private TextBox repeatCountTextBox;
+    private TextBox portTextBox;
     private TextBox hostTextBox;
-    private Label repeatCountLabel;
+    private Label portLabel;
     private Label hostLabel;
     private Button cancelButton;
     private Button okButton;
@@ -82,7 +82,7 @@ internal sealed class LoadSettingsDialog : Form
         this.nameTextBox.TextChanged += OnInputChanged;
         this.enabledCheckBox.CheckedChanged += OnInputChanged;
         this.hostTextBox.TextChanged += OnInputChanged;
-        this.repeatCountTextBox.TextChanged += OnInputChanged;
+        this.portTextBox.TextChanged += OnInputChanged;
         this.outputPathComboBox.TextChanged += OnInputChanged;
         this.logCheckBox.CheckedChanged += OnInputChanged;
         this.alarmCheckBox.CheckedChanged += OnInputChanged;
@@ -94,7 +94,7 @@ internal sealed class LoadSettingsDialog : Form
         this.historyLimitTextBox.TextChanged += OnInputChanged;
         this.soundCheckBox.CheckedChanged += OnInputChanged;
         this.sourceNameTextBox.TextChanged += OnInputChanged;
-        this.repeatCountTextBox.TextChanged += OnInputChanged;
+        this.portTextBox.TextChanged += OnInputChanged;
         this.modeComboBox.TextChanged += OnInputChanged;
     }
 
@@ -195,7 +195,7 @@ internal sealed class LoadSettingsDialog : Form
         MonitorSettingsTemplate current = this.settings;
         this.enabledCheckBox.Checked = current.IsEnabled();
         this.hostTextBox.Text = current.GetHost();
-        this.repeatCountTextBox.Text = current.GetRepeatCount().ToString();
+        this.portTextBox.Text = current.GetRepeatCount().ToString();
         this.logCheckBox.Checked = current.GetLogEnabled();
         this.outputPathComboBox.Text = current.GetOutputPath();
         this.soundCheckBox.Checked = current.GetSoundEnabled();
@@ -244,7 +244,7 @@ internal sealed class LoadSettingsDialog : Form
         target.SetHost(hostTextBox.Text);
         // Parsing cannot fail here when called from OnOkClick, because CheckConnection has already
         // accepted this text as a positive integer.
-        target.SetRepeatCount(System.Convert.ToInt32(repeatCountTextBox.Text));
+        target.SetRepeatCount(System.Convert.ToInt32(portTextBox.Text));
         target.SetSoundEnabled(soundCheckBox.Checked);
         target.SetSourceName(sourceNameTextBox.Text);
         target.SetStoredSecret(secretTextBox.Text);
@@ -312,7 +312,7 @@ internal sealed class LoadSettingsDialog : Form
     ///
     private bool CheckConnection()
     {
-        return CheckHostAndPort(this.hostTextBox, this.repeatCountTextBox);
+        return CheckHostAndPort(this.hostTextBox, this.portTextBox);
     }
 
     /// <summary>
@@ -425,7 +425,7 @@ internal sealed class LoadSettingsDialog : Form
         }
         // The port text has just been validated as a positive integer. The log checkbox picks the
         // address prefix, and the mode index (0 or 1) picks the path segment.
-        HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((this.logCheckBox.Checked ? StringTable.GetString(-1719599754) : StringTable.GetString(-1719599772)) + this.hostTextBox.Text + StringTable.GetString(-1719599801) + this.repeatCountTextBox.Text + (this.modeComboBox.SelectedIndex == 0 ? StringTable.GetString(-1719599712) : StringTable.GetString(-1719599777)) + StringTable.GetString(-1719599690));
+        HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((this.logCheckBox.Checked ? StringTable.GetString(-1719599754) : StringTable.GetString(-1719599772)) + this.hostTextBox.Text + StringTable.GetString(-1719599801) + this.portTextBox.Text + (this.modeComboBox.SelectedIndex == 0 ? StringTable.GetString(-1719599712) : StringTable.GetString(-1719599777)) + StringTable.GetString(-1719599690));
         if (this.soundCheckBox.Checked)
         {
             string text = this.sourceNameTextBox.Text + StringTable.GetString(-1719599801) + this.secretTextBox.Text;
@@ -626,7 +626,7 @@ internal sealed class LoadSettingsDialog : Form
     /// Ereignis wenn sich der Text im Textfeld ändert.
     /// </summary>
     ///
-    private void OnRepeatCountTextChanged(object sender, EventArgs e)
+    private void OnPortTextChanged(object sender, EventArgs e)
     {
         changed = true;
     }
@@ -833,9 +833,9 @@ internal sealed class LoadSettingsDialog : Form
         this.secretLabel = new Label();
         this.sourceNameLabel = new Label();
         this.outputPathLabel = new Label();
-        this.repeatCountTextBox = new TextBox();
+        this.portTextBox = new TextBox();
         this.hostTextBox = new TextBox();
-        this.repeatCountLabel = new Label();
+        this.portLabel = new Label();
         this.hostLabel = new Label();
         this.cancelButton = new Button();
         this.okButton = new Button();
@@ -888,9 +888,9 @@ internal sealed class LoadSettingsDialog : Form
         this.settingsPanel.Controls.Add(this.soundCheckBox);
         this.settingsPanel.Controls.Add(this.credentialsGroupBox);
         this.settingsPanel.Controls.Add(this.outputPathLabel);
-        this.settingsPanel.Controls.Add(this.repeatCountTextBox);
+        this.settingsPanel.Controls.Add(this.portTextBox);
         this.settingsPanel.Controls.Add(this.hostTextBox);
-        this.settingsPanel.Controls.Add(this.repeatCountLabel);
+        this.settingsPanel.Controls.Add(this.portLabel);
         this.settingsPanel.Controls.Add(this.hostLabel);
         this.settingsPanel.Location = new Point(6, 19);
         this.settingsPanel.Name = StringTable.GetString(-1719599548);
@@ -1103,25 +1103,25 @@ internal sealed class LoadSettingsDialog : Form
         this.outputPathLabel.Size = new Size(63, 13);
         this.outputPathLabel.TabIndex = 10;
         this.outputPathLabel.Text = StringTable.GetString(-1719600651);
-        // repeatCountTextBox
-        this.repeatCountTextBox.Location = new Point(235, 12);
-        this.repeatCountTextBox.Name = StringTable.GetString(-1719600700);
-        this.repeatCountTextBox.Size = new Size(50, 20);
-        this.repeatCountTextBox.TabIndex = 9;
-        this.repeatCountTextBox.TextChanged += new EventHandler(this.OnRepeatCountTextChanged);
+        // portTextBox
+        this.portTextBox.Location = new Point(235, 12);
+        this.portTextBox.Name = StringTable.GetString(-1719600700);
+        this.portTextBox.Size = new Size(50, 20);
+        this.portTextBox.TabIndex = 9;
+        this.portTextBox.TextChanged += new EventHandler(this.OnPortTextChanged);
         // hostTextBox
         this.hostTextBox.Location = new Point(73, 12);
         this.hostTextBox.Name = StringTable.GetString(-1719600593);
         this.hostTextBox.Size = new Size(126, 20);
         this.hostTextBox.TabIndex = 7;
         this.hostTextBox.TextChanged += new EventHandler(this.OnHostTextChanged);
-        // repeatCountLabel
-        this.repeatCountLabel.AutoSize = true;
-        this.repeatCountLabel.Location = new Point(205, 15);
-        this.repeatCountLabel.Name = StringTable.GetString(-1719602588);
-        this.repeatCountLabel.Size = new Size(29, 13);
-        this.repeatCountLabel.TabIndex = 8;
-        this.repeatCountLabel.Text = StringTable.GetString(-1719600592);
+        // portLabel
+        this.portLabel.AutoSize = true;
+        this.portLabel.Location = new Point(205, 15);
+        this.portLabel.Name = StringTable.GetString(-1719602588);
+        this.portLabel.Size = new Size(29, 13);
+        this.portLabel.TabIndex = 8;
+        this.portLabel.Text = StringTable.GetString(-1719600592);
         // hostLabel
         this.hostLabel.AutoSize = true;
         this.hostLabel.Location = new Point(28, 15);

@@ -138,7 +138,7 @@ public sealed class TelegramStreamTests : IDisposable
             Field<TextBox>(form, "nameTextBox").Text = "remote";
             Field<CheckBox>(form, "enabledCheckBox").Checked = true;
             Field<TextBox>(form, "hostTextBox").Text = "127.0.0.1";
-            Field<TextBox>(form, "repeatCountTextBox").Text = remote.Port.ToString();
+            Field<TextBox>(form, "portTextBox").Text = remote.Port.ToString();
             Field<ComboBox>(form, "outputPathComboBox").Text = "/stream?via=";
             Field<CheckBox>(form, "reloadCheckBox").Checked = true;
         }));
