@@ -47,7 +47,7 @@ internal sealed class LoadSettingsDialog : Form
     private TextBox historyLimitTextBox;
     private RadioButton linesRadioButton;
     private ComboBox outputPathComboBox;
-    private CheckBox logCheckBox;
+    private CheckBox httpsCheckBox;
     private CheckBox soundCheckBox;
     private GroupBox credentialsGroupBox;
     private TextBox secretTextBox;
@@ -84,7 +84,7 @@ internal sealed class LoadSettingsDialog : Form
         this.hostTextBox.TextChanged += OnInputChanged;
         this.portTextBox.TextChanged += OnInputChanged;
         this.outputPathComboBox.TextChanged += OnInputChanged;
-        this.logCheckBox.CheckedChanged += OnInputChanged;
+        this.httpsCheckBox.CheckedChanged += OnInputChanged;
         this.alarmCheckBox.CheckedChanged += OnInputChanged;
         this.reloadCheckBox.CheckedChanged += OnInputChanged;
         this.allRadioButton.CheckedChanged += OnInputChanged;
@@ -196,7 +196,7 @@ internal sealed class LoadSettingsDialog : Form
         this.enabledCheckBox.Checked = current.IsEnabled();
         this.hostTextBox.Text = current.GetHost();
         this.portTextBox.Text = current.GetRepeatCount().ToString();
-        this.logCheckBox.Checked = current.GetLogEnabled();
+        this.httpsCheckBox.Checked = current.GetLogEnabled();
         this.outputPathComboBox.Text = current.GetOutputPath();
         this.soundCheckBox.Checked = current.GetSoundEnabled();
         this.alarmCheckBox.Checked = current.GetAlarmEnabled();
@@ -240,7 +240,7 @@ internal sealed class LoadSettingsDialog : Form
         }
         target.SetEnabled(enabledCheckBox.Checked);
         target.SetLabel(nameTextBox.Text);
-        target.SetLogEnabled(logCheckBox.Checked);
+        target.SetLogEnabled(httpsCheckBox.Checked);
         target.SetHost(hostTextBox.Text);
         // Parsing cannot fail here when called from OnOkClick, because CheckConnection has already
         // accepted this text as a positive integer.
@@ -423,9 +423,9 @@ internal sealed class LoadSettingsDialog : Form
         {
             return;
         }
-        // The port text has just been validated as a positive integer. The log checkbox picks the
+        // The port text has just been validated as a positive integer. The HTTPS checkbox picks the
         // address prefix, and the mode index (0 or 1) picks the path segment.
-        HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((this.logCheckBox.Checked ? StringTable.GetString(-1719599754) : StringTable.GetString(-1719599772)) + this.hostTextBox.Text + StringTable.GetString(-1719599801) + this.portTextBox.Text + (this.modeComboBox.SelectedIndex == 0 ? StringTable.GetString(-1719599712) : StringTable.GetString(-1719599777)) + StringTable.GetString(-1719599690));
+        HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((this.httpsCheckBox.Checked ? StringTable.GetString(-1719599754) : StringTable.GetString(-1719599772)) + this.hostTextBox.Text + StringTable.GetString(-1719599801) + this.portTextBox.Text + (this.modeComboBox.SelectedIndex == 0 ? StringTable.GetString(-1719599712) : StringTable.GetString(-1719599777)) + StringTable.GetString(-1719599690));
         if (this.soundCheckBox.Checked)
         {
             string text = this.sourceNameTextBox.Text + StringTable.GetString(-1719599801) + this.secretTextBox.Text;
@@ -725,7 +725,7 @@ internal sealed class LoadSettingsDialog : Form
         changed = true;
     }
 
-    private void OnLogCheckedChanged(object sender, EventArgs e)
+    private void OnHttpsCheckedChanged(object sender, EventArgs e)
     {
         changed = true;
     }
@@ -825,7 +825,7 @@ internal sealed class LoadSettingsDialog : Form
         this.historyLimitTextBox = new TextBox();
         this.linesRadioButton = new RadioButton();
         this.outputPathComboBox = new ComboBox();
-        this.logCheckBox = new CheckBox();
+        this.httpsCheckBox = new CheckBox();
         this.soundCheckBox = new CheckBox();
         this.credentialsGroupBox = new GroupBox();
         this.secretTextBox = new TextBox();
@@ -884,7 +884,7 @@ internal sealed class LoadSettingsDialog : Form
         this.settingsPanel.Controls.Add(this.reloadCheckBox);
         this.settingsPanel.Controls.Add(this.loadGroupBox);
         this.settingsPanel.Controls.Add(this.outputPathComboBox);
-        this.settingsPanel.Controls.Add(this.logCheckBox);
+        this.settingsPanel.Controls.Add(this.httpsCheckBox);
         this.settingsPanel.Controls.Add(this.soundCheckBox);
         this.settingsPanel.Controls.Add(this.credentialsGroupBox);
         this.settingsPanel.Controls.Add(this.outputPathLabel);
@@ -1040,15 +1040,15 @@ internal sealed class LoadSettingsDialog : Form
         this.outputPathComboBox.TabIndex = 11;
         this.outputPathComboBox.DropDown += new EventHandler(this.OnOutputPathDropDown);
         this.outputPathComboBox.TextChanged += new EventHandler(this.OnOutputPathTextChanged);
-        // logCheckBox
-        this.logCheckBox.AutoSize = true;
-        this.logCheckBox.Location = new Point(73, 98);
-        this.logCheckBox.Name = StringTable.GetString(-1719600940);
-        this.logCheckBox.Size = new Size(126, 17);
-        this.logCheckBox.TabIndex = 12;
-        this.logCheckBox.Text = StringTable.GetString(-1719600840);
-        this.logCheckBox.UseVisualStyleBackColor = true;
-        this.logCheckBox.CheckedChanged += new EventHandler(this.OnLogCheckedChanged);
+        // httpsCheckBox
+        this.httpsCheckBox.AutoSize = true;
+        this.httpsCheckBox.Location = new Point(73, 98);
+        this.httpsCheckBox.Name = StringTable.GetString(-1719600940);
+        this.httpsCheckBox.Size = new Size(126, 17);
+        this.httpsCheckBox.TabIndex = 12;
+        this.httpsCheckBox.Text = StringTable.GetString(-1719600840);
+        this.httpsCheckBox.UseVisualStyleBackColor = true;
+        this.httpsCheckBox.CheckedChanged += new EventHandler(this.OnHttpsCheckedChanged);
         // soundCheckBox
         this.soundCheckBox.AutoSize = true;
         this.soundCheckBox.Location = new Point(13, 296);
