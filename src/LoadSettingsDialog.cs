@@ -47,7 +47,7 @@ internal sealed class LoadSettingsDialog : Form
     private TextBox historyLimitTextBox;
     private RadioButton linesRadioButton;
     private ComboBox outputPathComboBox;
-    private CheckBox logCheckBox;
+    private CheckBox httpsCheckBox;
     private CheckBox soundCheckBox;
     private GroupBox credentialsGroupBox;
     private TextBox secretTextBox;
@@ -55,9 +55,9 @@ internal sealed class LoadSettingsDialog : Form
     private Label secretLabel;
     private Label sourceNameLabel;
     private Label outputPathLabel;
-    private TextBox repeatCountTextBox;
+    private TextBox portTextBox;
     private TextBox hostTextBox;
-    private Label repeatCountLabel;
+    private Label portLabel;
     private Label hostLabel;
     private Button cancelButton;
     private Button okButton;
@@ -82,9 +82,9 @@ internal sealed class LoadSettingsDialog : Form
         this.nameTextBox.TextChanged += OnInputChanged;
         this.enabledCheckBox.CheckedChanged += OnInputChanged;
         this.hostTextBox.TextChanged += OnInputChanged;
-        this.repeatCountTextBox.TextChanged += OnInputChanged;
+        this.portTextBox.TextChanged += OnInputChanged;
         this.outputPathComboBox.TextChanged += OnInputChanged;
-        this.logCheckBox.CheckedChanged += OnInputChanged;
+        this.httpsCheckBox.CheckedChanged += OnInputChanged;
         this.alarmCheckBox.CheckedChanged += OnInputChanged;
         this.reloadCheckBox.CheckedChanged += OnInputChanged;
         this.allRadioButton.CheckedChanged += OnInputChanged;
@@ -94,7 +94,7 @@ internal sealed class LoadSettingsDialog : Form
         this.historyLimitTextBox.TextChanged += OnInputChanged;
         this.soundCheckBox.CheckedChanged += OnInputChanged;
         this.sourceNameTextBox.TextChanged += OnInputChanged;
-        this.repeatCountTextBox.TextChanged += OnInputChanged;
+        this.portTextBox.TextChanged += OnInputChanged;
         this.modeComboBox.TextChanged += OnInputChanged;
     }
 
@@ -195,8 +195,8 @@ internal sealed class LoadSettingsDialog : Form
         MonitorSettingsTemplate current = this.settings;
         this.enabledCheckBox.Checked = current.IsEnabled();
         this.hostTextBox.Text = current.GetHost();
-        this.repeatCountTextBox.Text = current.GetRepeatCount().ToString();
-        this.logCheckBox.Checked = current.GetLogEnabled();
+        this.portTextBox.Text = current.GetRepeatCount().ToString();
+        this.httpsCheckBox.Checked = current.GetLogEnabled();
         this.outputPathComboBox.Text = current.GetOutputPath();
         this.soundCheckBox.Checked = current.GetSoundEnabled();
         this.alarmCheckBox.Checked = current.GetAlarmEnabled();
@@ -240,11 +240,11 @@ internal sealed class LoadSettingsDialog : Form
         }
         target.SetEnabled(enabledCheckBox.Checked);
         target.SetLabel(nameTextBox.Text);
-        target.SetLogEnabled(logCheckBox.Checked);
+        target.SetLogEnabled(httpsCheckBox.Checked);
         target.SetHost(hostTextBox.Text);
         // Parsing cannot fail here when called from OnOkClick, because CheckConnection has already
         // accepted this text as a positive integer.
-        target.SetRepeatCount(System.Convert.ToInt32(repeatCountTextBox.Text));
+        target.SetRepeatCount(System.Convert.ToInt32(portTextBox.Text));
         target.SetSoundEnabled(soundCheckBox.Checked);
         target.SetSourceName(sourceNameTextBox.Text);
         target.SetStoredSecret(secretTextBox.Text);
@@ -312,7 +312,7 @@ internal sealed class LoadSettingsDialog : Form
     ///
     private bool CheckConnection()
     {
-        return CheckHostAndPort(this.hostTextBox, this.repeatCountTextBox);
+        return CheckHostAndPort(this.hostTextBox, this.portTextBox);
     }
 
     /// <summary>
@@ -385,9 +385,9 @@ internal sealed class LoadSettingsDialog : Form
                 // not fetched while loading.
                 xmlDocument.XmlResolver = null;
                 xmlDocument.Load(stream);
-                foreach (object parent in xmlDocument.GetElementsByTagName(StringTable.GetString(-1719599814)))
+                foreach (XmlNode parent in xmlDocument.GetElementsByTagName(StringTable.GetString(-1719599814)))
                 {
-                    foreach (XmlNode xmlNode in ((XmlNode)parent).ChildNodes)
+                    foreach (XmlNode xmlNode in parent.ChildNodes)
                     {
                         // Duplicate entries are skipped, and the first occurrence keeps its
                         // position. For example, the values a, b, a give the list a, b.
@@ -423,9 +423,9 @@ internal sealed class LoadSettingsDialog : Form
         {
             return;
         }
-        // The port text has just been validated as a positive integer. The log checkbox picks the
+        // The port text has just been validated as a positive integer. The HTTPS checkbox picks the
         // address prefix, and the mode index (0 or 1) picks the path segment.
-        HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((this.logCheckBox.Checked ? StringTable.GetString(-1719599754) : StringTable.GetString(-1719599772)) + this.hostTextBox.Text + StringTable.GetString(-1719599801) + this.repeatCountTextBox.Text + (this.modeComboBox.SelectedIndex == 0 ? StringTable.GetString(-1719599712) : StringTable.GetString(-1719599777)) + StringTable.GetString(-1719599690));
+        HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((this.httpsCheckBox.Checked ? StringTable.GetString(-1719599754) : StringTable.GetString(-1719599772)) + this.hostTextBox.Text + StringTable.GetString(-1719599801) + this.portTextBox.Text + (this.modeComboBox.SelectedIndex == 0 ? StringTable.GetString(-1719599712) : StringTable.GetString(-1719599777)) + StringTable.GetString(-1719599690));
         if (this.soundCheckBox.Checked)
         {
             string text = this.sourceNameTextBox.Text + StringTable.GetString(-1719599801) + this.secretTextBox.Text;
@@ -436,7 +436,7 @@ internal sealed class LoadSettingsDialog : Form
         }
         // Asynchronous so that the UI does not block. The request is passed as state so that
         // OnResponse can call EndGetResponse on it.
-        httpWebRequest.BeginGetResponse(new AsyncCallback(this.OnResponse), (object)httpWebRequest);
+        httpWebRequest.BeginGetResponse(new AsyncCallback(this.OnResponse), httpWebRequest);
     }
 
     /// <summary>
@@ -626,7 +626,7 @@ internal sealed class LoadSettingsDialog : Form
     /// Ereignis wenn sich der Text im Textfeld ändert.
     /// </summary>
     ///
-    private void OnRepeatCountTextChanged(object sender, EventArgs e)
+    private void OnPortTextChanged(object sender, EventArgs e)
     {
         changed = true;
     }
@@ -725,7 +725,7 @@ internal sealed class LoadSettingsDialog : Form
         changed = true;
     }
 
-    private void OnLogCheckedChanged(object sender, EventArgs e)
+    private void OnHttpsCheckedChanged(object sender, EventArgs e)
     {
         changed = true;
     }
@@ -825,7 +825,7 @@ internal sealed class LoadSettingsDialog : Form
         this.historyLimitTextBox = new TextBox();
         this.linesRadioButton = new RadioButton();
         this.outputPathComboBox = new ComboBox();
-        this.logCheckBox = new CheckBox();
+        this.httpsCheckBox = new CheckBox();
         this.soundCheckBox = new CheckBox();
         this.credentialsGroupBox = new GroupBox();
         this.secretTextBox = new TextBox();
@@ -833,9 +833,9 @@ internal sealed class LoadSettingsDialog : Form
         this.secretLabel = new Label();
         this.sourceNameLabel = new Label();
         this.outputPathLabel = new Label();
-        this.repeatCountTextBox = new TextBox();
+        this.portTextBox = new TextBox();
         this.hostTextBox = new TextBox();
-        this.repeatCountLabel = new Label();
+        this.portLabel = new Label();
         this.hostLabel = new Label();
         this.cancelButton = new Button();
         this.okButton = new Button();
@@ -884,13 +884,13 @@ internal sealed class LoadSettingsDialog : Form
         this.settingsPanel.Controls.Add(this.reloadCheckBox);
         this.settingsPanel.Controls.Add(this.loadGroupBox);
         this.settingsPanel.Controls.Add(this.outputPathComboBox);
-        this.settingsPanel.Controls.Add(this.logCheckBox);
+        this.settingsPanel.Controls.Add(this.httpsCheckBox);
         this.settingsPanel.Controls.Add(this.soundCheckBox);
         this.settingsPanel.Controls.Add(this.credentialsGroupBox);
         this.settingsPanel.Controls.Add(this.outputPathLabel);
-        this.settingsPanel.Controls.Add(this.repeatCountTextBox);
+        this.settingsPanel.Controls.Add(this.portTextBox);
         this.settingsPanel.Controls.Add(this.hostTextBox);
-        this.settingsPanel.Controls.Add(this.repeatCountLabel);
+        this.settingsPanel.Controls.Add(this.portLabel);
         this.settingsPanel.Controls.Add(this.hostLabel);
         this.settingsPanel.Location = new Point(6, 19);
         this.settingsPanel.Name = StringTable.GetString(-1719599548);
@@ -1040,15 +1040,15 @@ internal sealed class LoadSettingsDialog : Form
         this.outputPathComboBox.TabIndex = 11;
         this.outputPathComboBox.DropDown += new EventHandler(this.OnOutputPathDropDown);
         this.outputPathComboBox.TextChanged += new EventHandler(this.OnOutputPathTextChanged);
-        // logCheckBox
-        this.logCheckBox.AutoSize = true;
-        this.logCheckBox.Location = new Point(73, 98);
-        this.logCheckBox.Name = StringTable.GetString(-1719600940);
-        this.logCheckBox.Size = new Size(126, 17);
-        this.logCheckBox.TabIndex = 12;
-        this.logCheckBox.Text = StringTable.GetString(-1719600840);
-        this.logCheckBox.UseVisualStyleBackColor = true;
-        this.logCheckBox.CheckedChanged += new EventHandler(this.OnLogCheckedChanged);
+        // httpsCheckBox
+        this.httpsCheckBox.AutoSize = true;
+        this.httpsCheckBox.Location = new Point(73, 98);
+        this.httpsCheckBox.Name = StringTable.GetString(-1719600940);
+        this.httpsCheckBox.Size = new Size(126, 17);
+        this.httpsCheckBox.TabIndex = 12;
+        this.httpsCheckBox.Text = StringTable.GetString(-1719600840);
+        this.httpsCheckBox.UseVisualStyleBackColor = true;
+        this.httpsCheckBox.CheckedChanged += new EventHandler(this.OnHttpsCheckedChanged);
         // soundCheckBox
         this.soundCheckBox.AutoSize = true;
         this.soundCheckBox.Location = new Point(13, 296);
@@ -1103,25 +1103,25 @@ internal sealed class LoadSettingsDialog : Form
         this.outputPathLabel.Size = new Size(63, 13);
         this.outputPathLabel.TabIndex = 10;
         this.outputPathLabel.Text = StringTable.GetString(-1719600651);
-        // repeatCountTextBox
-        this.repeatCountTextBox.Location = new Point(235, 12);
-        this.repeatCountTextBox.Name = StringTable.GetString(-1719600700);
-        this.repeatCountTextBox.Size = new Size(50, 20);
-        this.repeatCountTextBox.TabIndex = 9;
-        this.repeatCountTextBox.TextChanged += new EventHandler(this.OnRepeatCountTextChanged);
+        // portTextBox
+        this.portTextBox.Location = new Point(235, 12);
+        this.portTextBox.Name = StringTable.GetString(-1719600700);
+        this.portTextBox.Size = new Size(50, 20);
+        this.portTextBox.TabIndex = 9;
+        this.portTextBox.TextChanged += new EventHandler(this.OnPortTextChanged);
         // hostTextBox
         this.hostTextBox.Location = new Point(73, 12);
         this.hostTextBox.Name = StringTable.GetString(-1719600593);
         this.hostTextBox.Size = new Size(126, 20);
         this.hostTextBox.TabIndex = 7;
         this.hostTextBox.TextChanged += new EventHandler(this.OnHostTextChanged);
-        // repeatCountLabel
-        this.repeatCountLabel.AutoSize = true;
-        this.repeatCountLabel.Location = new Point(205, 15);
-        this.repeatCountLabel.Name = StringTable.GetString(-1719602588);
-        this.repeatCountLabel.Size = new Size(29, 13);
-        this.repeatCountLabel.TabIndex = 8;
-        this.repeatCountLabel.Text = StringTable.GetString(-1719600592);
+        // portLabel
+        this.portLabel.AutoSize = true;
+        this.portLabel.Location = new Point(205, 15);
+        this.portLabel.Name = StringTable.GetString(-1719602588);
+        this.portLabel.Size = new Size(29, 13);
+        this.portLabel.TabIndex = 8;
+        this.portLabel.Text = StringTable.GetString(-1719600592);
         // hostLabel
         this.hostLabel.AutoSize = true;
         this.hostLabel.Location = new Point(28, 15);
