@@ -29,7 +29,6 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     private ActivationMode messageEventType;
     private bool enabled = true;
     private string details = string.Empty;
-    private string storedDescription = string.Empty;
     private string standardMessage = string.Empty;
     private string optionalMessageTitle = string.Empty;
     private string subject = string.Empty;
@@ -55,8 +54,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public AccountEntry[] GetActions()
     {
-        var @this = this;
-        return @this.emailingSections;
+        return this.emailingSections;
     }
 
     public void SetActions(AccountEntry[] value)
@@ -150,8 +148,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public AlarmPriority GetPriority()
     {
-        var @this = this;
-        return @this.priority;
+        return this.priority;
     }
 
     public void SetPriority(AlarmPriority value)
@@ -162,8 +159,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public ILocation GetLocation()
     {
-        var @this = this;
-        return @this.messageLocation;
+        return this.messageLocation;
     }
 
     public void SetLocation(ILocation value)
@@ -175,8 +171,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetMessageText()
     {
-        var @this = this;
-        return @this.optionalMessageTitle;
+        return this.optionalMessageTitle;
     }
 
     public void SetMessageText(string value)
@@ -187,8 +182,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetMessageTemplate()
     {
-        var @this = this;
-        return @this.standardMessage;
+        return this.standardMessage;
     }
 
     public void SetMessageTemplate(string value)
@@ -205,8 +199,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetDetails()
     {
-        var @this = this;
-        return @this.details;
+        return this.details;
     }
 
     public void SetDetails(string value)
@@ -217,8 +210,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetSubject()
     {
-        var @this = this;
-        return @this.subject;
+        return this.subject;
     }
 
     public void SetSubject(string value)
@@ -229,8 +221,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public bool GetAutoSave()
     {
-        var @this = this;
-        return @this.autoSave;
+        return this.autoSave;
     }
 
     public void SetAutoSave(bool value)
