@@ -114,20 +114,16 @@ internal sealed class AccountEntry : BosMonConfiguration, ICloneable
                 new TKeyVal<int>(_settingAccountId, -1)
             };
 
-            TKeyVal<int>[] some = arr;
-
             return
-                base.Merge(base.IntVariables, some);
+                base.Merge(base.IntVariables, arr);
         }
     }
 
 
     public object Clone()
     {
-        AccountEntry clone = new AccountEntry(
+        return new AccountEntry(
             this
             );
-
-        return clone;
     }
 }
