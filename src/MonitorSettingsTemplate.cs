@@ -22,7 +22,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 
     private DemodWaveBML.RangeAlarm.RangeAlarmConfiguration rangeAlarmConfiguration;
 
-    private string? sourceName = string.Empty;
+    private string sourceName = string.Empty;
 
     private bool alarmEnabled;
 
@@ -71,7 +71,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		return outputPath;
 	}
 
-    public void SetOutputPath(string? a)
+    public void SetOutputPath(string a)
     {
 		outputPath = a;
 		// Does nothing to storage if GetStorage() returns null. The field still changes.
@@ -119,7 +119,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		return sourceName;
 	}
 
-    public void SetSourceName(string? a)
+    public void SetSourceName(string a)
     {
 		sourceName = a;
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Application.EntitiesColorSchemePath", a);
@@ -401,7 +401,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		rangeAlarmConfiguration = new DemodWaveBML.RangeAlarm.RangeAlarmConfiguration();
 	}
 
-	public MonitorSettingsTemplate(IBosMonConfigurationStorage? a)
+	public MonitorSettingsTemplate(IBosMonConfigurationStorage a)
         : base(a, ChannelBase.AlarmState.aau)
 	{
 		// When the AutoConnect key only reads back as the fallback value, any non-empty
