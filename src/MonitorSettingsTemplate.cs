@@ -242,7 +242,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 	{
 		// Only these two states are accepted. They are the same two that the constructors pass to
 		// the base class.
-		if (a != ChannelBase.AlarmState.aaq && a != ChannelBase.AlarmState.aau)
+		if (a != ChannelBase.AlarmState.HTTP && a != ChannelBase.AlarmState.W3C_WEBSOCKET)
 		{
 			throw new BosMonArgumentException();
 		}
@@ -396,13 +396,13 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 	/// <summary>
 	/// Without storage, LoadSettings is never called and the field initializers stay in effect.
 	/// </summary>
-	public MonitorSettingsTemplate() : base(ChannelBase.AlarmState.aaq)
+	public MonitorSettingsTemplate() : base(ChannelBase.AlarmState.HTTP)
 	{
 		rangeAlarmConfiguration = new DemodWaveBML.RangeAlarm.RangeAlarmConfiguration();
 	}
 
 	public MonitorSettingsTemplate(IBosMonConfigurationStorage a)
-        : base(a, ChannelBase.AlarmState.aau)
+        : base(a, ChannelBase.AlarmState.W3C_WEBSOCKET)
 	{
 		// When the AutoConnect key only reads back as the fallback value, any non-empty
 		// CurrentLogFile is treated as plain text and rewritten encrypted. This happens before

@@ -170,7 +170,7 @@ public class SettingsTests
         Assert.Throws<BosMonArgumentException>(() => stream.SetIdleTimeoutMs(0));
         Assert.Throws<BosMonArgumentException>(() => stream.SetMinLineCount(-1));
         Assert.Throws<BosMonArgumentException>(() => stream.SetHistoryLimit(-1));
-        Assert.Throws<BosMonArgumentException>(() => ws.SetMode(ChannelBase.AlarmState.aaq));
+        Assert.Throws<BosMonArgumentException>(() => ws.SetMode(ChannelBase.AlarmState.HTTP));
         Assert.Throws<BosMonArgumentException>(() => ws.SetMaxCount(-1));
         Assert.Throws<BosMonArgumentException>(() => ws.SetMinCount(-1));
         Assert.Throws<BosMonArgumentException>(() => ws.SetTimeoutMs(0));
@@ -180,7 +180,7 @@ public class SettingsTests
         Assert.Throws<BosMonArgumentException>(() => extended.SetRetryCount(-1));
         Assert.Throws<BosMonArgumentNullException>(() => new ConfigTemplate(null));
         Assert.Throws<BosMonArgumentNullException>(() => new SourceConfiguration((IBosMonConfigurationStorage)null));
-        Assert.Equal((ChannelBase.AlarmState.aaq, ChannelBase.AlarmState.NETWORKIO, 30000), (stream.GetMode(), ws.GetMode(), stream.GetTimeoutMs()));
+        Assert.Equal((ChannelBase.AlarmState.HTTP, ChannelBase.AlarmState.NETWORKIO, 30000), (stream.GetMode(), ws.GetMode(), stream.GetTimeoutMs()));
         stream.SetMinLineCount(0);
         ws.SetMaxCount(0);
         extended.SetTimeout(0);
