@@ -188,21 +188,21 @@ sealed class AppConfiguration : IBosMonConfigurationTemplate
         int kind = section.ReadInteger(StringTable.Get(-1719609093), -1);
         switch (kind)
         {
-            case 1:
-            case 5:
+            case (int)ChannelBase.AlarmState.HTTP:
+            case (int)ChannelBase.AlarmState.W3C_WEBSOCKET:
                 channel = new MonitorSettingsTemplate(section);
                 return (true);
-            case 2:
+            case (int)ChannelBase.AlarmState.TCPSERVER:
                 channel = new SettingsData(section);
                 return (true);
-            case 3:
+            case (int)ChannelBase.AlarmState.TCPSTREAM:
                 channel = new SettingsData(section);
                 return (true);
-            case 4:
+            case (int)ChannelBase.AlarmState.WEBSERVER:
                 channel = new ConfigTemplate(section);
                 return (true);
-            case 6:
-            case 7:
+            case (int)ChannelBase.AlarmState.NETWORKIO:
+            case (int)ChannelBase.AlarmState.FILEIO:
                 channel = new RangeAlarmPrefs(section);
                 return (true);
             default:
