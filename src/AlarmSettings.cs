@@ -12,7 +12,7 @@ internal class AlarmSettings : ChannelBase
 {
     #region Members
 
-    private int _repeatCount;
+    private int _port;
     private string _host = string.Empty;
     private bool _enabled = true;
 
@@ -24,7 +24,7 @@ internal class AlarmSettings : ChannelBase
 
     public int GetRepeatCount()
     {
-        return this._repeatCount;
+        return this._port;
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ internal class AlarmSettings : ChannelBase
     {
         if (value <= 0)
             throw new BosMon.Exceptions.BosMonArgumentException();
-        this._repeatCount = value;
+        this._port = value;
         BosMonConfigurationTools.WriteIfNotNull(GetStorage(), Resources.strHTTPAPIPortPersistence, value);
     }
 
@@ -68,7 +68,7 @@ internal class AlarmSettings : ChannelBase
         AlarmSettings input = (AlarmSettings)defaults;
         this._enabled = input.IsEnabled();
         this._host = input.GetHost();
-        this._repeatCount = input.GetRepeatCount();
+        this._port = input.GetRepeatCount();
     }
 
     protected override void LoadSettings()
@@ -79,7 +79,7 @@ internal class AlarmSettings : ChannelBase
         {
             this._host = persistence.ReadString(Resources.strHTTPAPIHostPersistence);
             // The stored value is read back without the positive check the setter applies.
-            this._repeatCount = persistence.ReadInteger(Resources.strHTTPAPIPortPersistence);
+            this._port = persistence.ReadInteger(Resources.strHTTPAPIPortPersistence);
             this._enabled = persistence.ReadBoolean(Resources.strHTTPAPIEnabledPersistence);
         }
     }
@@ -91,7 +91,7 @@ internal class AlarmSettings : ChannelBase
         if (persistence != null)
         {
             persistence.Write(Resources.strHTTPAPIHostPersistence, this._host);
-            persistence.Write(Resources.strHTTPAPIPortPersistence, this._repeatCount);
+            persistence.Write(Resources.strHTTPAPIPortPersistence, this._port);
             persistence.Write(Resources.strHTTPAPIEnabledPersistence, this._enabled);
         }
     }
