@@ -26,7 +26,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     private IBosMonConfigurationStorage settingsStorage;
     private ActionExecutor actionProvider;
     private AccountEntry[] emailingSections;
-    private ActivationMode messageEventType;
+    private ActivationMode activationMode;
     private bool enabled = true;
     private string details = string.Empty;
     private string standardMessage = string.Empty;
@@ -112,11 +112,11 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         );
     }
 
-    public ActivationMode GetActivationMode() => this.messageEventType;
+    public ActivationMode GetActivationMode() => this.activationMode;
 
     public void SetActivationMode(ActivationMode value)
     {
-        this.messageEventType = value;
+        this.activationMode = value;
         settingsStorage.WriteIfNotNull(StringTable.ie(-1719607660), value.ToString());
     }
 
@@ -282,8 +282,8 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
             optionalMessageTitle = settingsStorage.ReadString(StringTable.ie(-1719602014), string.Empty);
             standardMessage = settingsStorage.ReadString(StringTable.ie(-1719602086), string.Empty);
         }
-        if (!Enum.TryParse<ActivationMode>(settingsStorage.ReadString(StringTable.ie(-1719607660), ActivationMode.Manual.ToString()), true, out messageEventType))
-            messageEventType = ActivationMode.Manual;
+        if (!Enum.TryParse<ActivationMode>(settingsStorage.ReadString(StringTable.ie(-1719607660), ActivationMode.Manual.ToString()), true, out activationMode))
+            activationMode = ActivationMode.Manual;
     }
 
     private void InternalSave()
@@ -321,7 +321,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
             settingsStorage.Write(StringTable.ie(-1719602014), optionalMessageTitle);
             settingsStorage.Write(StringTable.ie(-1719602086), standardMessage);
         }
-        settingsStorage.Write(StringTable.ie(-1719607660), messageEventType.ToString());
+        settingsStorage.Write(StringTable.ie(-1719607660), activationMode.ToString());
         settingsStorage.Write(StringTable.ie(-1719607679), ArrayEx.Concat(StringTable.ie(-1719607652), tags?.Values?.Select(t => t.Id), true));
     }
 
