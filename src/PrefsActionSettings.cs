@@ -251,14 +251,12 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         // Read attached sections count
         int sectionsCount = settingsStorage.ReadInteger(StringTable.ie(-1719607629));
         var converted = new List<AccountEntry>(sectionsCount);
-        AccountEntry configSection;
         // Read attached sections
         for (int index = 0; index < sectionsCount; ++index)
         {
             try
             {
-                configSection = new AccountEntry(settingsStorage.GetSection(StringTable.ie(-1719607646) + index));
-                converted.Add(configSection);
+                converted.Add(new AccountEntry(settingsStorage.GetSection(StringTable.ie(-1719607646) + index)));
             }
             catch (Exception ex)
             {
@@ -333,7 +331,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         var additionalInfoB = eventArgs.GetAdditionalData<IVariablesCollection>();
         if (additionalInfoA != null)
             actionProvider.ProcessEvent(message, triggerName, this, additionalInfoB, additionalInfoA);
-        else actionProvider.ProcessEvent(message, triggerName, this, additionalInfoB, (BosMon.Data.Serialization.IBosMonSerializable)null);
+        else actionProvider.ProcessEvent(message, triggerName, this, additionalInfoB, null);
     }
 
 
