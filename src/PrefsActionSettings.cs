@@ -26,10 +26,9 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     private IBosMonConfigurationStorage settingsStorage;
     private ActionExecutor actionProvider;
     private AccountEntry[] emailingSections;
-    private ActivationMode messageEventType;
+    private ActivationMode activationMode;
     private bool enabled = true;
     private string details = string.Empty;
-    private string storedDescription = string.Empty;
     private string standardMessage = string.Empty;
     private string optionalMessageTitle = string.Empty;
     private string subject = string.Empty;
@@ -55,8 +54,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public AccountEntry[] GetActions()
     {
-        var @this = this;
-        return @this.emailingSections;
+        return this.emailingSections;
     }
 
     public void SetActions(AccountEntry[] value)
@@ -114,11 +112,11 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         );
     }
 
-    public ActivationMode GetActivationMode() => this.messageEventType;
+    public ActivationMode GetActivationMode() => this.activationMode;
 
     public void SetActivationMode(ActivationMode value)
     {
-        this.messageEventType = value;
+        this.activationMode = value;
         settingsStorage.WriteIfNotNull(StringTable.ie(-1719607660), value.ToString());
     }
 
@@ -150,8 +148,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public AlarmPriority GetPriority()
     {
-        var @this = this;
-        return @this.priority;
+        return this.priority;
     }
 
     public void SetPriority(AlarmPriority value)
@@ -162,8 +159,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public ILocation GetLocation()
     {
-        var @this = this;
-        return @this.messageLocation;
+        return this.messageLocation;
     }
 
     public void SetLocation(ILocation value)
@@ -175,8 +171,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetMessageText()
     {
-        var @this = this;
-        return @this.optionalMessageTitle;
+        return this.optionalMessageTitle;
     }
 
     public void SetMessageText(string value)
@@ -187,8 +182,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetMessageTemplate()
     {
-        var @this = this;
-        return @this.standardMessage;
+        return this.standardMessage;
     }
 
     public void SetMessageTemplate(string value)
@@ -205,8 +199,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetDetails()
     {
-        var @this = this;
-        return @this.details;
+        return this.details;
     }
 
     public void SetDetails(string value)
@@ -217,8 +210,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public string GetSubject()
     {
-        var @this = this;
-        return @this.subject;
+        return this.subject;
     }
 
     public void SetSubject(string value)
@@ -229,8 +221,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
 
     public bool GetAutoSave()
     {
-        var @this = this;
-        return @this.autoSave;
+        return this.autoSave;
     }
 
     public void SetAutoSave(bool value)
@@ -260,14 +251,12 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         // Read attached sections count
         int sectionsCount = settingsStorage.ReadInteger(StringTable.ie(-1719607629));
         var converted = new List<AccountEntry>(sectionsCount);
-        AccountEntry configSection;
         // Read attached sections
         for (int index = 0; index < sectionsCount; ++index)
         {
             try
             {
-                configSection = new AccountEntry(settingsStorage.GetSection(StringTable.ie(-1719607646) + index));
-                converted.Add(configSection);
+                converted.Add(new AccountEntry(settingsStorage.GetSection(StringTable.ie(-1719607646) + index)));
             }
             catch (Exception ex)
             {
@@ -291,8 +280,8 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
             optionalMessageTitle = settingsStorage.ReadString(StringTable.ie(-1719602014), string.Empty);
             standardMessage = settingsStorage.ReadString(StringTable.ie(-1719602086), string.Empty);
         }
-        if (!Enum.TryParse<ActivationMode>(settingsStorage.ReadString(StringTable.ie(-1719607660), ActivationMode.Manual.ToString()), true, out messageEventType))
-            messageEventType = ActivationMode.Manual;
+        if (!Enum.TryParse<ActivationMode>(settingsStorage.ReadString(StringTable.ie(-1719607660), ActivationMode.Manual.ToString()), true, out activationMode))
+            activationMode = ActivationMode.Manual;
     }
 
     private void InternalSave()
@@ -330,7 +319,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
             settingsStorage.Write(StringTable.ie(-1719602014), optionalMessageTitle);
             settingsStorage.Write(StringTable.ie(-1719602086), standardMessage);
         }
-        settingsStorage.Write(StringTable.ie(-1719607660), messageEventType.ToString());
+        settingsStorage.Write(StringTable.ie(-1719607660), activationMode.ToString());
         settingsStorage.Write(StringTable.ie(-1719607679), ArrayEx.Concat(StringTable.ie(-1719607652), tags?.Values?.Select(t => t.Id), true));
     }
 
@@ -342,7 +331,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         var additionalInfoB = eventArgs.GetAdditionalData<IVariablesCollection>();
         if (additionalInfoA != null)
             actionProvider.ProcessEvent(message, triggerName, this, additionalInfoB, additionalInfoA);
-        else actionProvider.ProcessEvent(message, triggerName, this, additionalInfoB, (BosMon.Data.Serialization.IBosMonSerializable)null);
+        else actionProvider.ProcessEvent(message, triggerName, this, additionalInfoB, null);
     }
 
 
