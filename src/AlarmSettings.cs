@@ -5,7 +5,7 @@ using Resources = TelegramNetIO.Resources.Resources;
 using BosMon.Utils;
 
 /// <summary>
-/// Channel settings for the enabled state, host and repeat count. Each setter writes straight
+/// Channel settings for the enabled state, host and port. Each setter writes straight
 /// through to storage whenever storage is available.
 /// </summary>
 internal class AlarmSettings : ChannelBase
@@ -22,16 +22,16 @@ internal class AlarmSettings : ChannelBase
 
     public AlarmSettings(IBosMonConfigurationStorage storage, ChannelBase.AlarmState state) : base(storage, state) { }
 
-    public int GetRepeatCount()
+    public int GetPort()
     {
         return this._port;
     }
 
     /// <summary>
-    /// Only positive counts are accepted. The value is stored under the same key that LoadSettings
-    /// and SaveSettings use for the repeat count.
+    /// Only positive ports are accepted. The value is stored under the same key that LoadSettings
+    /// and SaveSettings use for the port.
     /// </summary>
-    public void SetRepeatCount(int value)
+    public void SetPort(int value)
     {
         if (value <= 0)
             throw new BosMon.Exceptions.BosMonArgumentException();
@@ -68,7 +68,7 @@ internal class AlarmSettings : ChannelBase
         AlarmSettings input = (AlarmSettings)defaults;
         this._enabled = input.IsEnabled();
         this._host = input.GetHost();
-        this._port = input.GetRepeatCount();
+        this._port = input.GetPort();
     }
 
     protected override void LoadSettings()
@@ -112,7 +112,7 @@ internal class AlarmSettings : ChannelBase
     }
 
     /// <summary>
-    /// The default listed here is 0, whereas SetRepeatCount refuses anything below 1.
+    /// The default listed here is 0, whereas SetPort refuses anything below 1.
     /// </summary>
     public override TKeyVal<int>[] IntVariables
     {

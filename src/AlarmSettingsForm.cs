@@ -21,9 +21,9 @@ sealed partial class AlarmSettingsForm : Form
 
     private bool mCheckForChanged;
 
-    private int mVirtualLoadHours;
+    private int mLoadHours;
 
-    private int mDefaultLoadHours;
+    private int mLoadLines;
 
     private IContainer components;
 
@@ -43,17 +43,17 @@ sealed partial class AlarmSettingsForm : Form
 
     private GroupBox mLoadModeBox;
 
-    private TextBox mVirtualHoursText;
+    private TextBox mHoursText;
 
-    private RadioButton mVirtualHoursRadio;
+    private RadioButton mLinesRadio;
 
-    private RadioButton mDefaultHoursRadio;
+    private RadioButton mHoursRadio;
 
     private Label label4;
 
     private Label label5;
 
-    private TextBox mDefaultHoursText;
+    private TextBox mLinesText;
 
     private RadioButton mLoadAllRadio;
 
@@ -144,16 +144,16 @@ sealed partial class AlarmSettingsForm : Form
         this.mLoadAllRadio.CheckedChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mVirtualHoursRadio.CheckedChanged +=
+        this.mLinesRadio.CheckedChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mDefaultHoursRadio.CheckedChanged +=
+        this.mHoursRadio.CheckedChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mVirtualHoursText.TextChanged +=
+        this.mHoursText.TextChanged +=
             new EventHandler(OnTextChanged);
 
-        this.mDefaultHoursText.TextChanged +=
+        this.mLinesText.TextChanged +=
             new EventHandler(OnTextChanged);
 
         this.mReceiveDeviceInfoCheck.CheckedChanged +=
@@ -229,11 +229,11 @@ sealed partial class AlarmSettingsForm : Form
                 break;
 
             case RangeAlarmPrefs.LOAD_MODES.HOURS:
-                this.mDefaultHoursRadio.Checked = true;
+                this.mHoursRadio.Checked = true;
                 break;
 
             case RangeAlarmPrefs.LOAD_MODES.LINES:
-                this.mVirtualHoursRadio.Checked = true;
+                this.mLinesRadio.Checked = true;
                 break;
         }
     }
@@ -249,11 +249,11 @@ sealed partial class AlarmSettingsForm : Form
         {
             filter.SetLoadMode(RangeAlarmPrefs.LOAD_MODES.ALL);
         }
-        else if ((this.mDefaultHoursRadio.Checked) && (filter.GetLoadMode() != RangeAlarmPrefs.LOAD_MODES.HOURS))
+        else if ((this.mHoursRadio.Checked) && (filter.GetLoadMode() != RangeAlarmPrefs.LOAD_MODES.HOURS))
         {
             filter.SetLoadMode(RangeAlarmPrefs.LOAD_MODES.HOURS);
         }
-        else if ((this.mVirtualHoursRadio.Checked) && (filter.GetLoadMode() != RangeAlarmPrefs.LOAD_MODES.LINES))
+        else if ((this.mLinesRadio.Checked) && (filter.GetLoadMode() != RangeAlarmPrefs.LOAD_MODES.LINES))
         {
             filter.SetLoadMode(RangeAlarmPrefs.LOAD_MODES.LINES);
         }
@@ -273,27 +273,27 @@ sealed partial class AlarmSettingsForm : Form
         this.mCfgNameText.Text = c.GetLabel();
         this.mOnlyRangeCheck.Checked = c.IsEnabled();
         this.mHostText.Text = c.GetHost();
-        this.mPortText.Text = c.GetRepeatCount().ToString();
-        this.mUseHttpsCheck.Checked = c.IsSoundEnabled();
-        this.mLabelText.Text = c.GetReportPath();
-        this.mReceiveDeviceInfoCheck.Checked = c.IsAutoStart();
-        this.chkb_answer_only_pei.Checked = c.IsAlarmEnabled();
-        this.mLoginText.Text = c.GetTitle();
-        this.mPasswordText.Text = c.GetFileName();
+        this.mPortText.Text = c.GetPort().ToString();
+        this.mUseHttpsCheck.Checked = c.IsSecure();
+        this.mLabelText.Text = c.GetPath();
+        this.mReceiveDeviceInfoCheck.Checked = c.IsAuthenticationEnabled();
+        this.chkb_answer_only_pei.Checked = c.IsProxyEnabled();
+        this.mLoginText.Text = c.GetUserName();
+        this.mPasswordText.Text = c.GetPassword();
         this.mACKrequiredCheck.Checked = c.IsFlagged();
 
         InitLoadModeRadioButtons();
         this.InitChooseLabel();
 
-        this.mOnlyTimeSlotCheck.Checked = c.IsStrictLoad();
+        this.mOnlyTimeSlotCheck.Checked = c.IsReloadOnChange();
 
         // The cached counts are what get saved. The text boxes update them only on Leave, after a
         // non-negative parse succeeds.
-        this.mVirtualLoadHours = c.GetMaxCount();
-        this.mVirtualHoursText.Text = this.mVirtualLoadHours.ToString();
+        this.mLoadHours = c.GetHourCount();
+        this.mHoursText.Text = this.mLoadHours.ToString();
 
-        this.mDefaultLoadHours = c.GetMinCount();
-        this.mDefaultHoursText.Text = this.mDefaultLoadHours.ToString();
+        this.mLoadLines = c.GetLineCount();
+        this.mLinesText.Text = this.mLoadLines.ToString();
 
         // Remember the initial range-alarm state so Cancel can restore it on the shared config.
         // Checking the box fires OnRangeAlarmEnabledChanged, which syncs the button's enabled
@@ -351,22 +351,22 @@ sealed partial class AlarmSettingsForm : Form
 
         filter.SetEnabled(this.mOnlyRangeCheck.Checked);
         filter.SetLabel(this.mCfgNameText.Text);
-        filter.SetSoundEnabled(this.mUseHttpsCheck.Checked);
+        filter.SetSecure(this.mUseHttpsCheck.Checked);
         filter.SetHost(this.mHostText.Text);
         // CheckAddressTexts has already ensured this parses as a positive integer, so the
         // conversion does not throw here.
-        filter.SetRepeatCount(Convert.ToInt32(this.mPortText.Text));
-        filter.SetAutoStart(this.mReceiveDeviceInfoCheck.Checked);
-        filter.SetTitle(this.mLoginText.Text);
-        filter.SetFileName(this.mPasswordText.Text);
-        filter.SetReportPath(this.mLabelText.Text);
-        filter.SetAlarmEnabled(this.chkb_answer_only_pei.Checked);
+        filter.SetPort(Convert.ToInt32(this.mPortText.Text));
+        filter.SetAuthenticationEnabled(this.mReceiveDeviceInfoCheck.Checked);
+        filter.SetUserName(this.mLoginText.Text);
+        filter.SetPassword(this.mPasswordText.Text);
+        filter.SetPath(this.mLabelText.Text);
+        filter.SetProxyEnabled(this.chkb_answer_only_pei.Checked);
         filter.SetFlagged(this.mACKrequiredCheck.Checked);
-        filter.SetStrictLoad(this.mOnlyTimeSlotCheck.Checked);
+        filter.SetReloadOnChange(this.mOnlyTimeSlotCheck.Checked);
         // Uses the cached values from the last successful Leave. Text typed afterwards without
         // leaving the box is not saved.
-        filter.SetMaxCount(this.mVirtualLoadHours);
-        filter.SetMinCount(this.mDefaultLoadHours);
+        filter.SetHourCount(this.mLoadHours);
+        filter.SetLineCount(this.mLoadLines);
 
         GetLoadModeRadioButtons(filter);
         GetChooseLabel(filter);
@@ -456,7 +456,7 @@ sealed partial class AlarmSettingsForm : Form
     }
 
     /// <summary>
-    /// A title is required only while the device-info box is checked. The file-name box is not
+    /// A user name is required only while the device-info box is checked. The password box is not
     /// checked.
     /// </summary>
     private bool CheckLoginSettingsValues()
@@ -502,16 +502,16 @@ sealed partial class AlarmSettingsForm : Form
     /// Accepts only integers of 0 or more. Otherwise the box reverts to the last accepted value and
     /// keeps focus.
     /// </summary>
-    private void mVirtualHoursText_Leave(object sender, EventArgs e)
+    private void mHoursText_Leave(object sender, EventArgs e)
     {
         int zeile = 0;
         try
         {
-            zeile = Convert.ToInt32(this.mVirtualHoursText.Text);
+            zeile = Convert.ToInt32(this.mHoursText.Text);
 
             if (zeile >= 0)
             {
-                this.mVirtualLoadHours = zeile;
+                this.mLoadHours = zeile;
             }
             else
             {
@@ -522,9 +522,9 @@ sealed partial class AlarmSettingsForm : Form
         {
             BosMonMessageBox.Show("Bitte geben Sie die Zeit bitte in richtigen Format ein.", "Fehlende Angaben");
 
-            this.mVirtualHoursText.Text = this.mVirtualLoadHours.ToString();
-            this.mVirtualHoursText.Focus();
-            this.mVirtualHoursText.SelectAll();
+            this.mHoursText.Text = this.mLoadHours.ToString();
+            this.mHoursText.Focus();
+            this.mHoursText.SelectAll();
         }
 
     }
@@ -533,17 +533,17 @@ sealed partial class AlarmSettingsForm : Form
     /// Parse errors, overflow and the negative case (thrown as FormatException) revert the box to
     /// the last accepted value. Any other exception goes to the error box.
     /// </summary>
-    private void mLoadHoursText_Leave(object sender, EventArgs e)
+    private void mLinesText_Leave(object sender, EventArgs e)
     {
         int zeile = 0;
 
         try
         {
-            zeile = Convert.ToInt32(this.mDefaultHoursText.Text);
+            zeile = Convert.ToInt32(this.mLinesText.Text);
 
             if (zeile >= 0)
             {
-                this.mDefaultLoadHours = zeile;
+                this.mLoadLines = zeile;
             }
             else
             {
@@ -556,9 +556,9 @@ sealed partial class AlarmSettingsForm : Form
             {
                 BosMonMessageBox.Show("Bitte geben Sie die Zeit bitte in richtigen Format ein.", "Fehlende Angaben");
 
-                this.mDefaultHoursText.Text = this.mDefaultLoadHours.ToString();
-                this.mDefaultHoursText.Focus();
-                this.mDefaultHoursText.SelectAll();
+                this.mLinesText.Text = this.mLoadLines.ToString();
+                this.mLinesText.Focus();
+                this.mLinesText.SelectAll();
             }
             else
             {
@@ -641,12 +641,12 @@ sealed partial class AlarmSettingsForm : Form
         this.mCheckForChanged = true;
     }
 
-    private void mVirtualHoursText_TextChanged(object sender, EventArgs e)
+    private void mHoursText_TextChanged(object sender, EventArgs e)
     {
         this.mCheckForChanged = true;
     }
 
-    private void mDefaultHoursText_TextChanged(object sender, EventArgs e)
+    private void mLinesText_TextChanged(object sender, EventArgs e)
     {
         this.mCheckForChanged = true;
     }
@@ -716,12 +716,12 @@ sealed partial class AlarmSettingsForm : Form
         this.mCheckForChanged = true;
     }
 
-    private void OnVirtualHoursRadioChanged(object sender, EventArgs e)
+    private void OnLinesRadioChanged(object sender, EventArgs e)
     {
         this.mCheckForChanged = true;
     }
 
-    private void OnDefaultHoursRadioChanged(object sender, EventArgs e)
+    private void OnHoursRadioChanged(object sender, EventArgs e)
     {
         this.mCheckForChanged = true;
     }
@@ -757,7 +757,7 @@ sealed partial class AlarmSettingsForm : Form
     {
         try
         {
-            // The title and file-name fields are editable only while device info is requested.
+            // The user name and password fields are editable only while device info is requested.
             // This matches the check in CheckLoginSettingsValues.
             this.mLoginGroup.Enabled = this.mReceiveDeviceInfoCheck.Checked;
             this.mCheckForChanged = true;
@@ -806,13 +806,13 @@ sealed partial class AlarmSettingsForm : Form
         this.chkb_answer_only_pei = new System.Windows.Forms.CheckBox();
         this.mOnlyTimeSlotCheck = new System.Windows.Forms.CheckBox();
         this.mLoadModeBox = new System.Windows.Forms.GroupBox();
-        this.mVirtualHoursText = new System.Windows.Forms.TextBox();
+        this.mHoursText = new System.Windows.Forms.TextBox();
         this.mLoadAllRadio = new System.Windows.Forms.RadioButton();
-        this.mDefaultHoursRadio = new System.Windows.Forms.RadioButton();
+        this.mHoursRadio = new System.Windows.Forms.RadioButton();
         this.label4 = new System.Windows.Forms.Label();
         this.label5 = new System.Windows.Forms.Label();
-        this.mDefaultHoursText = new System.Windows.Forms.TextBox();
-        this.mVirtualHoursRadio = new System.Windows.Forms.RadioButton();
+        this.mLinesText = new System.Windows.Forms.TextBox();
+        this.mLinesRadio = new System.Windows.Forms.RadioButton();
         this.mLabelText = new System.Windows.Forms.ComboBox();
         this.mUseHttpsCheck = new System.Windows.Forms.CheckBox();
         this.mReceiveDeviceInfoCheck = new System.Windows.Forms.CheckBox();
@@ -978,13 +978,13 @@ sealed partial class AlarmSettingsForm : Form
         // 
         // mLoadModeBox
         // 
-        this.mLoadModeBox.Controls.Add(this.mVirtualHoursText);
+        this.mLoadModeBox.Controls.Add(this.mHoursText);
         this.mLoadModeBox.Controls.Add(this.mLoadAllRadio);
-        this.mLoadModeBox.Controls.Add(this.mDefaultHoursRadio);
+        this.mLoadModeBox.Controls.Add(this.mHoursRadio);
         this.mLoadModeBox.Controls.Add(this.label4);
         this.mLoadModeBox.Controls.Add(this.label5);
-        this.mLoadModeBox.Controls.Add(this.mDefaultHoursText);
-        this.mLoadModeBox.Controls.Add(this.mVirtualHoursRadio);
+        this.mLoadModeBox.Controls.Add(this.mLinesText);
+        this.mLoadModeBox.Controls.Add(this.mLinesRadio);
         this.mLoadModeBox.Enabled = false;
         this.mLoadModeBox.Location = new System.Drawing.Point(3, 233);
         this.mLoadModeBox.Name = "mLoadModeBox";
@@ -992,14 +992,14 @@ sealed partial class AlarmSettingsForm : Form
         this.mLoadModeBox.TabIndex = 15;
         this.mLoadModeBox.TabStop = false;
         // 
-        // mVirtualHoursText
+        // mHoursText
         // 
-        this.mVirtualHoursText.Location = new System.Drawing.Point(103, 66);
-        this.mVirtualHoursText.Name = "mVirtualHoursText";
-        this.mVirtualHoursText.Size = new System.Drawing.Size(52, 20);
-        this.mVirtualHoursText.TabIndex = 17;
-        this.mVirtualHoursText.TextChanged += new System.EventHandler(this.mVirtualHoursText_TextChanged);
-        this.mVirtualHoursText.Leave += new System.EventHandler(this.mVirtualHoursText_Leave);
+        this.mHoursText.Location = new System.Drawing.Point(103, 66);
+        this.mHoursText.Name = "mVirtualHoursText";
+        this.mHoursText.Size = new System.Drawing.Size(52, 20);
+        this.mHoursText.TabIndex = 17;
+        this.mHoursText.TextChanged += new System.EventHandler(this.mHoursText_TextChanged);
+        this.mHoursText.Leave += new System.EventHandler(this.mHoursText_Leave);
         // 
         // mLoadAllRadio
         // 
@@ -1013,17 +1013,17 @@ sealed partial class AlarmSettingsForm : Form
         this.mLoadAllRadio.UseVisualStyleBackColor = true;
         this.mLoadAllRadio.CheckedChanged += new System.EventHandler(this.OnLoadAllRadioChanged);
         // 
-        // mDefaultHoursRadio
+        // mHoursRadio
         // 
-        this.mDefaultHoursRadio.AutoSize = true;
-        this.mDefaultHoursRadio.Location = new System.Drawing.Point(6, 66);
-        this.mDefaultHoursRadio.Name = "mDefaultHoursRadio";
-        this.mDefaultHoursRadio.Size = new System.Drawing.Size(100, 17);
-        this.mDefaultHoursRadio.TabIndex = 15;
-        this.mDefaultHoursRadio.TabStop = true;
-        this.mDefaultHoursRadio.Text = "Begrenzt auf";
-        this.mDefaultHoursRadio.UseVisualStyleBackColor = true;
-        this.mDefaultHoursRadio.CheckedChanged += new System.EventHandler(this.OnDefaultHoursRadioChanged);
+        this.mHoursRadio.AutoSize = true;
+        this.mHoursRadio.Location = new System.Drawing.Point(6, 66);
+        this.mHoursRadio.Name = "mDefaultHoursRadio";
+        this.mHoursRadio.Size = new System.Drawing.Size(100, 17);
+        this.mHoursRadio.TabIndex = 15;
+        this.mHoursRadio.TabStop = true;
+        this.mHoursRadio.Text = "Begrenzt auf";
+        this.mHoursRadio.UseVisualStyleBackColor = true;
+        this.mHoursRadio.CheckedChanged += new System.EventHandler(this.OnHoursRadioChanged);
         // 
         // label4
         // 
@@ -1043,26 +1043,26 @@ sealed partial class AlarmSettingsForm : Form
         this.label5.TabIndex = 18;
         this.label5.Text = "Stunden";
         // 
-        // mDefaultHoursText
+        // mLinesText
         // 
-        this.mDefaultHoursText.Location = new System.Drawing.Point(103, 43);
-        this.mDefaultHoursText.Name = "mDefaultHoursText";
-        this.mDefaultHoursText.Size = new System.Drawing.Size(52, 20);
-        this.mDefaultHoursText.TabIndex = 16;
-        this.mDefaultHoursText.TextChanged += new System.EventHandler(this.mDefaultHoursText_TextChanged);
-        this.mDefaultHoursText.Leave += new System.EventHandler(this.mLoadHoursText_Leave);
+        this.mLinesText.Location = new System.Drawing.Point(103, 43);
+        this.mLinesText.Name = "mDefaultHoursText";
+        this.mLinesText.Size = new System.Drawing.Size(52, 20);
+        this.mLinesText.TabIndex = 16;
+        this.mLinesText.TextChanged += new System.EventHandler(this.mLinesText_TextChanged);
+        this.mLinesText.Leave += new System.EventHandler(this.mLinesText_Leave);
         // 
-        // mVirtualHoursRadio
+        // mLinesRadio
         // 
-        this.mVirtualHoursRadio.AutoSize = true;
-        this.mVirtualHoursRadio.Location = new System.Drawing.Point(6, 43);
-        this.mVirtualHoursRadio.Name = "mVirtualHoursRadio";
-        this.mVirtualHoursRadio.Size = new System.Drawing.Size(100, 17);
-        this.mVirtualHoursRadio.TabIndex = 14;
-        this.mVirtualHoursRadio.TabStop = true;
-        this.mVirtualHoursRadio.Text = "Begrenzt auf";
-        this.mVirtualHoursRadio.UseVisualStyleBackColor = true;
-        this.mVirtualHoursRadio.CheckedChanged += new System.EventHandler(this.OnVirtualHoursRadioChanged);
+        this.mLinesRadio.AutoSize = true;
+        this.mLinesRadio.Location = new System.Drawing.Point(6, 43);
+        this.mLinesRadio.Name = "mVirtualHoursRadio";
+        this.mLinesRadio.Size = new System.Drawing.Size(100, 17);
+        this.mLinesRadio.TabIndex = 14;
+        this.mLinesRadio.TabStop = true;
+        this.mLinesRadio.Text = "Begrenzt auf";
+        this.mLinesRadio.UseVisualStyleBackColor = true;
+        this.mLinesRadio.CheckedChanged += new System.EventHandler(this.OnLinesRadioChanged);
         // 
         // mLabelText
         // 

@@ -26,7 +26,7 @@ internal sealed class LoadSettingsDialog : Form
     
     private bool changed;
 
-    private int minLineCount;
+    private int hourCount;
     
     private int historyLimit;
 
@@ -36,24 +36,24 @@ internal sealed class LoadSettingsDialog : Form
     private CheckBox enabledCheckBox;
     private GroupBox settingsGroupBox;
     private Panel settingsPanel;
-    private CheckBox alarmCheckBox;
+    private CheckBox proxyCheckBox;
     private CheckBox reloadCheckBox;
     private GroupBox loadGroupBox;
-    private TextBox minLineCountTextBox;
+    private TextBox hourCountTextBox;
     private RadioButton allRadioButton;
     private RadioButton hoursRadioButton;
-    private Label minLineCountLabel;
+    private Label hourCountLabel;
     private Label historyLimitLabel;
     private TextBox historyLimitTextBox;
     private RadioButton linesRadioButton;
     private ComboBox outputPathComboBox;
     private CheckBox httpsCheckBox;
-    private CheckBox soundCheckBox;
+    private CheckBox authenticationCheckBox;
     private GroupBox credentialsGroupBox;
     private TextBox secretTextBox;
-    private TextBox sourceNameTextBox;
+    private TextBox userNameTextBox;
     private Label secretLabel;
-    private Label sourceNameLabel;
+    private Label userNameLabel;
     private Label outputPathLabel;
     private TextBox portTextBox;
     private TextBox hostTextBox;
@@ -85,15 +85,15 @@ internal sealed class LoadSettingsDialog : Form
         this.portTextBox.TextChanged += OnInputChanged;
         this.outputPathComboBox.TextChanged += OnInputChanged;
         this.httpsCheckBox.CheckedChanged += OnInputChanged;
-        this.alarmCheckBox.CheckedChanged += OnInputChanged;
+        this.proxyCheckBox.CheckedChanged += OnInputChanged;
         this.reloadCheckBox.CheckedChanged += OnInputChanged;
         this.allRadioButton.CheckedChanged += OnInputChanged;
         this.linesRadioButton.CheckedChanged += OnInputChanged;
         this.hoursRadioButton.CheckedChanged += OnInputChanged;
-        this.minLineCountTextBox.TextChanged += OnInputChanged;
+        this.hourCountTextBox.TextChanged += OnInputChanged;
         this.historyLimitTextBox.TextChanged += OnInputChanged;
-        this.soundCheckBox.CheckedChanged += OnInputChanged;
-        this.sourceNameTextBox.TextChanged += OnInputChanged;
+        this.authenticationCheckBox.CheckedChanged += OnInputChanged;
+        this.userNameTextBox.TextChanged += OnInputChanged;
         this.portTextBox.TextChanged += OnInputChanged;
         this.modeComboBox.TextChanged += OnInputChanged;
     }
@@ -195,18 +195,18 @@ internal sealed class LoadSettingsDialog : Form
         MonitorSettingsTemplate current = this.settings;
         this.enabledCheckBox.Checked = current.IsEnabled();
         this.hostTextBox.Text = current.GetHost();
-        this.portTextBox.Text = current.GetRepeatCount().ToString();
-        this.httpsCheckBox.Checked = current.GetLogEnabled();
+        this.portTextBox.Text = current.GetPort().ToString();
+        this.httpsCheckBox.Checked = current.GetSecure();
         this.outputPathComboBox.Text = current.GetOutputPath();
-        this.soundCheckBox.Checked = current.GetSoundEnabled();
-        this.alarmCheckBox.Checked = current.GetAlarmEnabled();
-        this.sourceNameTextBox.Text = current.GetSourceName();
+        this.authenticationCheckBox.Checked = current.GetAuthenticationEnabled();
+        this.proxyCheckBox.Checked = current.GetProxyEnabled();
+        this.userNameTextBox.Text = current.GetUserName();
         this.secretTextBox.Text = current.GetStoredSecret();
         this.ShowLoadMode();
         this.ShowMode();
         this.reloadCheckBox.Checked = current.GetReloadOnChange();
-        this.minLineCount = current.GetMinLineCount();
-        this.minLineCountTextBox.Text = this.minLineCount.ToString();
+        this.hourCount = current.GetHourCount();
+        this.hourCountTextBox.Text = this.hourCount.ToString();
         // The cached fields, not the text boxes, are what SaveSettings stores. They hold the last
         // value accepted by the Leave handlers.
         this.historyLimit = current.GetHistoryLimit();
@@ -240,20 +240,20 @@ internal sealed class LoadSettingsDialog : Form
         }
         target.SetEnabled(enabledCheckBox.Checked);
         target.SetLabel(nameTextBox.Text);
-        target.SetLogEnabled(httpsCheckBox.Checked);
+        target.SetSecure(httpsCheckBox.Checked);
         target.SetHost(hostTextBox.Text);
         // Parsing cannot fail here when called from OnOkClick, because CheckConnection has already
         // accepted this text as a positive integer.
-        target.SetRepeatCount(System.Convert.ToInt32(portTextBox.Text));
-        target.SetSoundEnabled(soundCheckBox.Checked);
-        target.SetSourceName(sourceNameTextBox.Text);
+        target.SetPort(System.Convert.ToInt32(portTextBox.Text));
+        target.SetAuthenticationEnabled(authenticationCheckBox.Checked);
+        target.SetUserName(userNameTextBox.Text);
         target.SetStoredSecret(secretTextBox.Text);
         target.SetOutputPath(outputPathComboBox.Text);
-        target.SetAlarmEnabled(alarmCheckBox.Checked);
+        target.SetProxyEnabled(proxyCheckBox.Checked);
         target.SetReloadOnChange(reloadCheckBox.Checked);
         // Uses the cached values. For example, if "-3" was typed and focus left the box, the field
         // kept the previous value and the text was reset to it.
-        target.SetMinLineCount(minLineCount);
+        target.SetHourCount(hourCount);
         target.SetHistoryLimit(historyLimit);
         this.SaveLoadMode(target);
         this.SaveMode(target);
@@ -336,13 +336,13 @@ internal sealed class LoadSettingsDialog : Form
     ///
     private bool CheckCredentials()
     {
-        // A source name is required only while the checkbox is ticked. The secret may be empty.
-        if (!this.soundCheckBox.Checked || !string.IsNullOrEmpty(this.sourceNameTextBox.Text))
+        // A user name is required only while the checkbox is ticked. The secret may be empty.
+        if (!this.authenticationCheckBox.Checked || !string.IsNullOrEmpty(this.userNameTextBox.Text))
         {
             return true;
         }
         BosMonMessageBox.Show(StringTable.GetString(-1719599921), StringTable.GetString(-1719600119));
-        this.sourceNameTextBox.Focus();
+        this.userNameTextBox.Focus();
         return false;
     }
 
@@ -426,9 +426,9 @@ internal sealed class LoadSettingsDialog : Form
         // The port text has just been validated as a positive integer. The HTTPS checkbox picks the
         // address prefix, and the mode index (0 or 1) picks the path segment.
         HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create((this.httpsCheckBox.Checked ? StringTable.GetString(-1719599754) : StringTable.GetString(-1719599772)) + this.hostTextBox.Text + StringTable.GetString(-1719599801) + this.portTextBox.Text + (this.modeComboBox.SelectedIndex == 0 ? StringTable.GetString(-1719599712) : StringTable.GetString(-1719599777)) + StringTable.GetString(-1719599690));
-        if (this.soundCheckBox.Checked)
+        if (this.authenticationCheckBox.Checked)
         {
-            string text = this.sourceNameTextBox.Text + StringTable.GetString(-1719599801) + this.secretTextBox.Text;
+            string text = this.userNameTextBox.Text + StringTable.GetString(-1719599801) + this.secretTextBox.Text;
             // Encoding.Default is the system ANSI code page, so characters outside it are not
             // encoded faithfully.
             text = Convert.ToBase64String(Encoding.Default.GetBytes(text));
@@ -466,27 +466,27 @@ internal sealed class LoadSettingsDialog : Form
     /// Ereignis tritt auf nachdem in TextEingabe für die Zeit eine Zahl eingegeben wurde.
     /// </summary>
     ///
-    private void OnMinLineCountLeave(object sender, EventArgs e)
+    private void OnHourCountLeave(object sender, EventArgs e)
     {
         try
         {
             // Zero is accepted. A negative number is turned into a FormatException so that it
             // shares the error path with unparsable text.
-            int value = System.Convert.ToInt32(this.minLineCountTextBox.Text);
+            int value = System.Convert.ToInt32(this.hourCountTextBox.Text);
             if (value < 0)
             {
                 throw new System.FormatException();
             }
-            this.minLineCount = value;
+            this.hourCount = value;
         }
         catch (Exception)
         {
             BosMonMessageBox.Show(StringTable.GetString(-1719599644), StringTable.GetString(-1719600119));
             // Restore the last accepted value and keep focus in the box so the user can correct
             // it.
-            this.minLineCountTextBox.Text = this.minLineCount.ToString();
-            this.minLineCountTextBox.Focus();
-            this.minLineCountTextBox.SelectAll();
+            this.hourCountTextBox.Text = this.hourCount.ToString();
+            this.hourCountTextBox.Focus();
+            this.hourCountTextBox.SelectAll();
         }
     }
 
@@ -644,7 +644,7 @@ internal sealed class LoadSettingsDialog : Form
     /// Wenn sich der Text in der Eingabe ändert.
     /// </summary>
     ///
-    private void OnMinLineCountTextChanged(object sender, EventArgs e)
+    private void OnHourCountTextChanged(object sender, EventArgs e)
     {
         changed = true;
     }
@@ -653,7 +653,7 @@ internal sealed class LoadSettingsDialog : Form
     /// Ereignis wenn sich der Text im Textfeld ändert.
     /// </summary>
     ///
-    private void OnSourceNameTextChanged(object sender, EventArgs e)
+    private void OnUserNameTextChanged(object sender, EventArgs e)
     {
         changed = true;
     }
@@ -689,7 +689,7 @@ internal sealed class LoadSettingsDialog : Form
     /// Ereignis wenn sich der Textinhalt im Textfeld ändert.
     /// </summary>
     ///
-    private void OnAlarmCheckedChanged(object sender, EventArgs e)
+    private void OnProxyCheckedChanged(object sender, EventArgs e)
     {
         changed = true;
     }
@@ -730,11 +730,11 @@ internal sealed class LoadSettingsDialog : Form
         changed = true;
     }
 
-    private void OnSoundCheckedChanged(object sender, EventArgs e)
+    private void OnAuthenticationCheckedChanged(object sender, EventArgs e)
     {
         try
         {
-            credentialsGroupBox.Enabled = soundCheckBox.Checked;
+            credentialsGroupBox.Enabled = authenticationCheckBox.Checked;
             changed = true;
         }
         catch (Exception ex)
@@ -814,24 +814,24 @@ internal sealed class LoadSettingsDialog : Form
         this.rangeAlarmCheckBox = new CheckBox();
         this.modeLabel = new Label();
         this.modeComboBox = new ComboBox();
-        this.alarmCheckBox = new CheckBox();
+        this.proxyCheckBox = new CheckBox();
         this.reloadCheckBox = new CheckBox();
         this.loadGroupBox = new GroupBox();
-        this.minLineCountTextBox = new TextBox();
+        this.hourCountTextBox = new TextBox();
         this.allRadioButton = new RadioButton();
         this.hoursRadioButton = new RadioButton();
-        this.minLineCountLabel = new Label();
+        this.hourCountLabel = new Label();
         this.historyLimitLabel = new Label();
         this.historyLimitTextBox = new TextBox();
         this.linesRadioButton = new RadioButton();
         this.outputPathComboBox = new ComboBox();
         this.httpsCheckBox = new CheckBox();
-        this.soundCheckBox = new CheckBox();
+        this.authenticationCheckBox = new CheckBox();
         this.credentialsGroupBox = new GroupBox();
         this.secretTextBox = new TextBox();
-        this.sourceNameTextBox = new TextBox();
+        this.userNameTextBox = new TextBox();
         this.secretLabel = new Label();
-        this.sourceNameLabel = new Label();
+        this.userNameLabel = new Label();
         this.outputPathLabel = new Label();
         this.portTextBox = new TextBox();
         this.hostTextBox = new TextBox();
@@ -880,12 +880,12 @@ internal sealed class LoadSettingsDialog : Form
         this.settingsPanel.Controls.Add(this.rangeAlarmGroupBox);
         this.settingsPanel.Controls.Add(this.modeLabel);
         this.settingsPanel.Controls.Add(this.modeComboBox);
-        this.settingsPanel.Controls.Add(this.alarmCheckBox);
+        this.settingsPanel.Controls.Add(this.proxyCheckBox);
         this.settingsPanel.Controls.Add(this.reloadCheckBox);
         this.settingsPanel.Controls.Add(this.loadGroupBox);
         this.settingsPanel.Controls.Add(this.outputPathComboBox);
         this.settingsPanel.Controls.Add(this.httpsCheckBox);
-        this.settingsPanel.Controls.Add(this.soundCheckBox);
+        this.settingsPanel.Controls.Add(this.authenticationCheckBox);
         this.settingsPanel.Controls.Add(this.credentialsGroupBox);
         this.settingsPanel.Controls.Add(this.outputPathLabel);
         this.settingsPanel.Controls.Add(this.portTextBox);
@@ -942,15 +942,15 @@ internal sealed class LoadSettingsDialog : Form
         this.modeComboBox.Name = StringTable.GetString(-1719599258);
         this.modeComboBox.Size = new Size(126, 21);
         this.modeComboBox.TabIndex = 17;
-        // alarmCheckBox
-        this.alarmCheckBox.AutoSize = true;
-        this.alarmCheckBox.Location = new Point(73, 121);
-        this.alarmCheckBox.Name = StringTable.GetString(-1719599295);
-        this.alarmCheckBox.Size = new Size(208, 17);
-        this.alarmCheckBox.TabIndex = 16;
-        this.alarmCheckBox.Text = StringTable.GetString(-1719599274);
-        this.alarmCheckBox.UseVisualStyleBackColor = true;
-        this.alarmCheckBox.CheckedChanged += new EventHandler(this.OnAlarmCheckedChanged);
+        // proxyCheckBox
+        this.proxyCheckBox.AutoSize = true;
+        this.proxyCheckBox.Location = new Point(73, 121);
+        this.proxyCheckBox.Name = StringTable.GetString(-1719599295);
+        this.proxyCheckBox.Size = new Size(208, 17);
+        this.proxyCheckBox.TabIndex = 16;
+        this.proxyCheckBox.Text = StringTable.GetString(-1719599274);
+        this.proxyCheckBox.UseVisualStyleBackColor = true;
+        this.proxyCheckBox.CheckedChanged += new EventHandler(this.OnProxyCheckedChanged);
         // reloadCheckBox
         this.reloadCheckBox.AutoSize = true;
         this.reloadCheckBox.Location = new Point(13, 196);
@@ -961,10 +961,10 @@ internal sealed class LoadSettingsDialog : Form
         this.reloadCheckBox.UseVisualStyleBackColor = true;
         this.reloadCheckBox.CheckedChanged += new EventHandler(this.OnReloadCheckedChanged);
         // loadGroupBox
-        this.loadGroupBox.Controls.Add(this.minLineCountTextBox);
+        this.loadGroupBox.Controls.Add(this.hourCountTextBox);
         this.loadGroupBox.Controls.Add(this.allRadioButton);
         this.loadGroupBox.Controls.Add(this.hoursRadioButton);
-        this.loadGroupBox.Controls.Add(this.minLineCountLabel);
+        this.loadGroupBox.Controls.Add(this.hourCountLabel);
         this.loadGroupBox.Controls.Add(this.historyLimitLabel);
         this.loadGroupBox.Controls.Add(this.historyLimitTextBox);
         this.loadGroupBox.Controls.Add(this.linesRadioButton);
@@ -974,13 +974,13 @@ internal sealed class LoadSettingsDialog : Form
         this.loadGroupBox.Size = new Size(290, 91);
         this.loadGroupBox.TabIndex = 15;
         this.loadGroupBox.TabStop = false;
-        // minLineCountTextBox
-        this.minLineCountTextBox.Location = new Point(103, 66);
-        this.minLineCountTextBox.Name = StringTable.GetString(-1719599142);
-        this.minLineCountTextBox.Size = new Size(52, 20);
-        this.minLineCountTextBox.TabIndex = 17;
-        this.minLineCountTextBox.TextChanged += new EventHandler(this.OnMinLineCountTextChanged);
-        this.minLineCountTextBox.Leave += new EventHandler(this.OnMinLineCountLeave);
+        // hourCountTextBox
+        this.hourCountTextBox.Location = new Point(103, 66);
+        this.hourCountTextBox.Name = StringTable.GetString(-1719599142);
+        this.hourCountTextBox.Size = new Size(52, 20);
+        this.hourCountTextBox.TabIndex = 17;
+        this.hourCountTextBox.TextChanged += new EventHandler(this.OnHourCountTextChanged);
+        this.hourCountTextBox.Leave += new EventHandler(this.OnHourCountLeave);
         // allRadioButton
         this.allRadioButton.AutoSize = true;
         this.allRadioButton.Location = new Point(6, 20);
@@ -1001,13 +1001,13 @@ internal sealed class LoadSettingsDialog : Form
         this.hoursRadioButton.Text = StringTable.GetString(-1719601028);
         this.hoursRadioButton.UseVisualStyleBackColor = true;
         this.hoursRadioButton.CheckedChanged += new EventHandler(this.OnHoursCheckedChanged);
-        // minLineCountLabel
-        this.minLineCountLabel.AutoSize = true;
-        this.minLineCountLabel.Location = new Point(161, 70);
-        this.minLineCountLabel.Name = StringTable.GetString(-1719601083);
-        this.minLineCountLabel.Size = new Size(47, 13);
-        this.minLineCountLabel.TabIndex = 19;
-        this.minLineCountLabel.Text = StringTable.GetString(-1719600980);
+        // hourCountLabel
+        this.hourCountLabel.AutoSize = true;
+        this.hourCountLabel.Location = new Point(161, 70);
+        this.hourCountLabel.Name = StringTable.GetString(-1719601083);
+        this.hourCountLabel.Size = new Size(47, 13);
+        this.hourCountLabel.TabIndex = 19;
+        this.hourCountLabel.Text = StringTable.GetString(-1719600980);
         // historyLimitLabel
         this.historyLimitLabel.AutoSize = true;
         this.historyLimitLabel.Location = new Point(161, 45);
@@ -1049,20 +1049,20 @@ internal sealed class LoadSettingsDialog : Form
         this.httpsCheckBox.Text = StringTable.GetString(-1719600840);
         this.httpsCheckBox.UseVisualStyleBackColor = true;
         this.httpsCheckBox.CheckedChanged += new EventHandler(this.OnHttpsCheckedChanged);
-        // soundCheckBox
-        this.soundCheckBox.AutoSize = true;
-        this.soundCheckBox.Location = new Point(13, 296);
-        this.soundCheckBox.Name = StringTable.GetString(-1719600890);
-        this.soundCheckBox.Size = new Size(156, 17);
-        this.soundCheckBox.TabIndex = 13;
-        this.soundCheckBox.Text = StringTable.GetString(-1719600787);
-        this.soundCheckBox.UseVisualStyleBackColor = true;
-        this.soundCheckBox.CheckedChanged += new EventHandler(this.OnSoundCheckedChanged);
+        // authenticationCheckBox
+        this.authenticationCheckBox.AutoSize = true;
+        this.authenticationCheckBox.Location = new Point(13, 296);
+        this.authenticationCheckBox.Name = StringTable.GetString(-1719600890);
+        this.authenticationCheckBox.Size = new Size(156, 17);
+        this.authenticationCheckBox.TabIndex = 13;
+        this.authenticationCheckBox.Text = StringTable.GetString(-1719600787);
+        this.authenticationCheckBox.UseVisualStyleBackColor = true;
+        this.authenticationCheckBox.CheckedChanged += new EventHandler(this.OnAuthenticationCheckedChanged);
         // credentialsGroupBox
         this.credentialsGroupBox.Controls.Add(this.secretTextBox);
-        this.credentialsGroupBox.Controls.Add(this.sourceNameTextBox);
+        this.credentialsGroupBox.Controls.Add(this.userNameTextBox);
         this.credentialsGroupBox.Controls.Add(this.secretLabel);
-        this.credentialsGroupBox.Controls.Add(this.sourceNameLabel);
+        this.credentialsGroupBox.Controls.Add(this.userNameLabel);
         this.credentialsGroupBox.Enabled = false;
         this.credentialsGroupBox.Location = new Point(3, 298);
         this.credentialsGroupBox.Name = StringTable.GetString(-1719600829);
@@ -1076,12 +1076,12 @@ internal sealed class LoadSettingsDialog : Form
         this.secretTextBox.TabIndex = 18;
         this.secretTextBox.UseSystemPasswordChar = true;
         this.secretTextBox.TextChanged += new EventHandler(this.OnSecretTextChanged);
-        // sourceNameTextBox
-        this.sourceNameTextBox.Location = new Point(88, 20);
-        this.sourceNameTextBox.Name = StringTable.GetString(-1719600705);
-        this.sourceNameTextBox.Size = new Size(100, 20);
-        this.sourceNameTextBox.TabIndex = 16;
-        this.sourceNameTextBox.TextChanged += new EventHandler(this.OnSourceNameTextChanged);
+        // userNameTextBox
+        this.userNameTextBox.Location = new Point(88, 20);
+        this.userNameTextBox.Name = StringTable.GetString(-1719600705);
+        this.userNameTextBox.Size = new Size(100, 20);
+        this.userNameTextBox.TabIndex = 16;
+        this.userNameTextBox.TextChanged += new EventHandler(this.OnUserNameTextChanged);
         // secretLabel
         this.secretLabel.AutoSize = true;
         this.secretLabel.Location = new Point(29, 56);
@@ -1089,13 +1089,13 @@ internal sealed class LoadSettingsDialog : Form
         this.secretLabel.Size = new Size(53, 13);
         this.secretLabel.TabIndex = 17;
         this.secretLabel.Text = StringTable.GetString(-1719600762);
-        // sourceNameLabel
-        this.sourceNameLabel.AutoSize = true;
-        this.sourceNameLabel.Location = new Point(6, 20);
-        this.sourceNameLabel.Name = StringTable.GetString(-1719602858);
-        this.sourceNameLabel.Size = new Size(78, 13);
-        this.sourceNameLabel.TabIndex = 15;
-        this.sourceNameLabel.Text = StringTable.GetString(-1719600746);
+        // userNameLabel
+        this.userNameLabel.AutoSize = true;
+        this.userNameLabel.Location = new Point(6, 20);
+        this.userNameLabel.Name = StringTable.GetString(-1719602858);
+        this.userNameLabel.Size = new Size(78, 13);
+        this.userNameLabel.TabIndex = 15;
+        this.userNameLabel.Text = StringTable.GetString(-1719600746);
         // outputPathLabel
         this.outputPathLabel.AutoSize = true;
         this.outputPathLabel.Location = new Point(8, 68);

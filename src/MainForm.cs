@@ -21,11 +21,11 @@ internal sealed class MainForm : Form
     {
         RangeAlarmPrefs prefs = new RangeAlarmPrefs();
         prefs.SetHost("e:\\hcd");
-        prefs.SetRepeatCount(8080);
-        prefs.SetReportPath("init.txt");
-        prefs.SetTitle("command.pe");
-        prefs.SetFileName("command.pe");
-        prefs.SetAutoStart(true);
+        prefs.SetPort(8080);
+        prefs.SetPath("init.txt");
+        prefs.SetUserName("command.pe");
+        prefs.SetPassword("command.pe");
+        prefs.SetAuthenticationEnabled(true);
 
         // Starting again stops the previous listener first.
         button2_Click(sender, e);
@@ -48,11 +48,11 @@ internal sealed class MainForm : Form
     {
         RangeAlarmPrefs prefs = new RangeAlarmPrefs();
         prefs.SetHost("0.0.0.0");
-        prefs.SetRepeatCount(8080);
-        prefs.SetReportPath("init.txt");
-        prefs.SetTitle("command.pe");
-        prefs.SetFileName("command.pe");
-        prefs.SetAutoStart(true);
+        prefs.SetPort(8080);
+        prefs.SetPath("init.txt");
+        prefs.SetUserName("command.pe");
+        prefs.SetPassword("command.pe");
+        prefs.SetAuthenticationEnabled(true);
 
         button2_Click(sender, e);
         m_listener = new WebSocketInChannel(m_plugin, prefs);

@@ -22,13 +22,13 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 
     private DemodWaveBML.RangeAlarm.RangeAlarmConfiguration rangeAlarmConfiguration;
 
-    private string sourceName = string.Empty;
+    private string userName = string.Empty;
 
-    private bool alarmEnabled;
+    private bool proxyEnabled;
 
-    private bool logEnabled;
+    private bool secure;
 
-    private bool soundEnabled;
+    private bool authenticationEnabled;
 
     private string storedSecret = string.Empty;
 
@@ -42,7 +42,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 
     private int historyLimit;
 
-    private int minLineCount;
+    private int hourCount;
 
     /// <summary>
     /// Defaults of 30000 and 90000 must match the IntVariables defaults and the fallbacks in
@@ -78,50 +78,50 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Analyser.MessageBoard", a);
 	}
 
-    public bool GetAlarmEnabled()
+    public bool GetProxyEnabled()
     {
-		return alarmEnabled;
+		return proxyEnabled;
 	}
 
-    public void SetAlarmEnabled(bool a)
+    public void SetProxyEnabled(bool a)
     {
-		alarmEnabled = a;
+		proxyEnabled = a;
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Application.AutoConnect", a);
 	}
 
-    public bool GetLogEnabled()
+    public bool GetSecure()
     {
-		return logEnabled;
+		return secure;
 	}
 
-    public void SetLogEnabled(bool a)
+    public void SetSecure(bool a)
     {
-		logEnabled = a;
-		// logEnabled is stored under the MinimizeToTray key. Keep this key matched with
+		secure = a;
+		// secure is stored under the MinimizeToTray key. Keep this key matched with
 		// LoadSettings and SaveSettings.
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Application.MinimizeToTray", a);
 	}
 
-    public bool GetSoundEnabled()
+    public bool GetAuthenticationEnabled()
     {
-		return soundEnabled;
+		return authenticationEnabled;
 	}
 
-    public void SetSoundEnabled(bool a)
+    public void SetAuthenticationEnabled(bool a)
     {
-		soundEnabled = a;
-		// soundEnabled is stored under the Autorunning key.
+		authenticationEnabled = a;
+		// authenticationEnabled is stored under the Autorunning key.
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Application.Autorunning", a);
 	}
 
-    public string GetSourceName()
+    public string GetUserName()
     {
-		return sourceName;
+		return userName;
 	}
 
-    public void SetSourceName(string a)
+    public void SetUserName(string a)
     {
-		sourceName = a;
+		userName = a;
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Application.EntitiesColorSchemePath", a);
 	}
 
@@ -159,12 +159,12 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Application.LastLoadHour.Mode", (int)a);
 	}
 
-    public int GetMinLineCount()
+    public int GetHourCount()
     {
-		return minLineCount;
+		return hourCount;
 	}
 
-	public void SetMinLineCount(int a)
+	public void SetHourCount(int a)
 	{
 		if (a < 0)
 		{
@@ -172,7 +172,7 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 			// 0 instead of throwing.
 			throw new BosMonArgumentException();
 		}
-		minLineCount = a;
+		hourCount = a;
 		BosMonConfigurationTools.WriteIfNotNull(GetStorage(), "Application.LastLoadHour.Count", a);
 	}
 
@@ -274,15 +274,15 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		// storage and not only memory.
 		base.CopyFrom(a);
 		reloadOnChange = a.GetReloadOnChange();
-		minLineCount = a.GetMinLineCount();
+		hourCount = a.GetHourCount();
 		loadMode = a.GetLoadMode();
 		historyLimit = a.GetHistoryLimit();
 		storedSecret = a.GetStoredSecret();
 		outputPath = a.GetOutputPath();
-		logEnabled = a.GetLogEnabled();
-		soundEnabled = a.GetSoundEnabled();
-		alarmEnabled = a.GetAlarmEnabled();
-		sourceName = a.GetSourceName();
+		secure = a.GetSecure();
+		authenticationEnabled = a.GetAuthenticationEnabled();
+		proxyEnabled = a.GetProxyEnabled();
+		userName = a.GetUserName();
 		autoReload = a.GetAutoReload();
 		timeoutMs = a.GetTimeoutMs();
 		idleTimeoutMs = a.GetIdleTimeoutMs();
@@ -300,11 +300,11 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		IBosMonConfigurationStorage iBosMonConfigurationStorage = GetStorage();
 		if (iBosMonConfigurationStorage != null)
 		{
-			logEnabled = iBosMonConfigurationStorage.ReadBoolean("Application.MinimizeToTray");
-			alarmEnabled = iBosMonConfigurationStorage.ReadBoolean("Application.AutoConnect");
-			soundEnabled = iBosMonConfigurationStorage.ReadBoolean("Application.Autorunning");
+			secure = iBosMonConfigurationStorage.ReadBoolean("Application.MinimizeToTray");
+			proxyEnabled = iBosMonConfigurationStorage.ReadBoolean("Application.AutoConnect");
+			authenticationEnabled = iBosMonConfigurationStorage.ReadBoolean("Application.Autorunning");
 			autoReload = iBosMonConfigurationStorage.ReadBoolean("Application.LastLoadHour.OneLastLine");
-			sourceName = iBosMonConfigurationStorage.ReadString("Application.EntitiesColorSchemePath");
+			userName = iBosMonConfigurationStorage.ReadString("Application.EntitiesColorSchemePath");
 			try
 			{
 				// If decryption fails, the error box is shown and storedSecret keeps its previous
@@ -317,13 +317,13 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 			}
 			outputPath = iBosMonConfigurationStorage.ReadString("Analyser.MessageBoard");
 			reloadOnChange = iBosMonConfigurationStorage.ReadBoolean("Application.LastLoadHour.Enable");
-			minLineCount = iBosMonConfigurationStorage.ReadInteger("Application.LastLoadHour.Count");
+			hourCount = iBosMonConfigurationStorage.ReadInteger("Application.LastLoadHour.Count");
 			historyLimit = iBosMonConfigurationStorage.ReadInteger("Application.LastLoadHour.Last");
 			// Clamp instead of throwing, so bad stored numbers cannot stop the settings from
 			// loading.
-			if (minLineCount < 0)
+			if (hourCount < 0)
 			{
-				minLineCount = 0;
+				hourCount = 0;
 			}
 			if (historyLimit < 0)
 			{
@@ -360,14 +360,14 @@ internal sealed class MonitorSettingsTemplate : AlarmSettings, IBosMonConfigurat
 		{
 			// Keys and order mirror LoadSettings. A key added in one place needs adding in the
 			// other and in the Variables lists.
-			iBosMonConfigurationStorage.Write("Application.AutoConnect", alarmEnabled);
-			iBosMonConfigurationStorage.Write("Application.MinimizeToTray", logEnabled);
-			iBosMonConfigurationStorage.Write("Application.Autorunning", soundEnabled);
-			iBosMonConfigurationStorage.Write("Application.EntitiesColorSchemePath", sourceName);
+			iBosMonConfigurationStorage.Write("Application.AutoConnect", proxyEnabled);
+			iBosMonConfigurationStorage.Write("Application.MinimizeToTray", secure);
+			iBosMonConfigurationStorage.Write("Application.Autorunning", authenticationEnabled);
+			iBosMonConfigurationStorage.Write("Application.EntitiesColorSchemePath", userName);
 			iBosMonConfigurationStorage.Write("Application.CurrentLogFile", SettingsCipher.Encrypt(storedSecret));
 			iBosMonConfigurationStorage.Write("Analyser.MessageBoard", outputPath);
 			iBosMonConfigurationStorage.Write("Application.LastLoadHour.Enable", reloadOnChange);
-			iBosMonConfigurationStorage.Write("Application.LastLoadHour.Count", minLineCount);
+			iBosMonConfigurationStorage.Write("Application.LastLoadHour.Count", hourCount);
 			iBosMonConfigurationStorage.Write("Application.LastLoadHour.Last", historyLimit);
 			iBosMonConfigurationStorage.Write("Application.LastLoadHour.Mode", (int)loadMode);
 			iBosMonConfigurationStorage.Write("Application.LastLoadHour.OneLastLine", autoReload);

@@ -54,7 +54,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         if(aStorage.ReadString(STR_AutoLoadVar, _AutoLoadVar) == _AutoLoadVar)
         {
             // Only reached when the stored auto-load flag still equals its default, i.e. the key
-            // was never written; then a plain-text file name from older settings is encrypted in
+            // was never written; then a plain-text password from older settings is encrypted in
             // place, since LoadSettings always decrypts it.
             string FileName = aStorage.ReadString(STR_FilenameVar, string.Empty);
             if(FileName != string.Empty)
@@ -82,89 +82,89 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         return _rangeAlarmConfiguration;
     }
 
-    private string _ReportPath = string.Empty;
-    public string GetReportPath()
+    private string _Path = string.Empty;
+    public string GetPath()
     {  
-        return _ReportPath;
+        return _Path;
     }
 
-    public void SetReportPath(string aPath)
+    public void SetPath(string aPath)
     {
-        _ReportPath = aPath;
+        _Path = aPath;
         // Every setter updates the field and at once writes the value under its storage key; the
         // key names do not match the property names, so keep them in step with LoadSettings,
         // SaveSettings and the variable lists.
         BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpAutoLoadPathVar, aPath);
     }
 
-    private bool _AlarmEnabled = false;
-    public bool IsAlarmEnabled()
+    private bool _ProxyEnabled = false;
+    public bool IsProxyEnabled()
     {
-        return _AlarmEnabled;
+        return _ProxyEnabled;
     }
-    public void SetAlarmEnabled(bool aAlarmEnabled)
+    public void SetProxyEnabled(bool aProxyEnabled)
     {
-        _AlarmEnabled = aAlarmEnabled;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_AutoLoadVar, aAlarmEnabled);
-    }
-
-    private bool _SoundEnabled = false;
-    public bool IsSoundEnabled()
-    {
-        return _SoundEnabled;
-    }
-    public void SetSoundEnabled(bool aSoundEnabled)
-    {
-        _SoundEnabled = aSoundEnabled;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpHourSplitVar, aSoundEnabled);
+        _ProxyEnabled = aProxyEnabled;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_AutoLoadVar, aProxyEnabled);
     }
 
-    private bool _AutoStart = false;
-    public bool IsAutoStart()
+    private bool _Secure = false;
+    public bool IsSecure()
     {
-        return _AutoStart;
+        return _Secure;
     }
-    public void SetAutoStart(bool aAutoStart)
+    public void SetSecure(bool aSecure)
     {
-        _AutoStart = aAutoStart;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpLineSplitVar, aAutoStart);
-    }
-
-    private string _Title = string.Empty;
-    public string GetTitle()
-    {
-        return _Title;
-    }
-    public void SetTitle(string aTitle)
-    {
-        _Title = aTitle;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_TimestampVar, aTitle);
+        _Secure = aSecure;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpHourSplitVar, aSecure);
     }
 
-    private string _Filename = string.Empty;
+    private bool _AuthenticationEnabled = false;
+    public bool IsAuthenticationEnabled()
+    {
+        return _AuthenticationEnabled;
+    }
+    public void SetAuthenticationEnabled(bool aAuthenticationEnabled)
+    {
+        _AuthenticationEnabled = aAuthenticationEnabled;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_HttpLineSplitVar, aAuthenticationEnabled);
+    }
+
+    private string _UserName = string.Empty;
+    public string GetUserName()
+    {
+        return _UserName;
+    }
+    public void SetUserName(string aUserName)
+    {
+        _UserName = aUserName;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_TimestampVar, aUserName);
+    }
+
+    private string _Password = string.Empty;
     /// <summary>
     /// Gibt den letzten zu ladenden Dateinamen zurück
     /// </summary>
     /// <returns></returns>
-    public string GetFileName()
+    public string GetPassword()
     {
-        return _Filename;
+        return _Password;
     }
-    public void SetFileName(string aFilename)
+    public void SetPassword(string aPassword)
     {
-        _Filename = aFilename;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_FilenameVar, SettingsCipher.Encrypt(aFilename));
+        _Password = aPassword;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_FilenameVar, SettingsCipher.Encrypt(aPassword));
     }
 
-    private bool _StrictLoad = false;
-    public bool IsStrictLoad()
+    private bool _ReloadOnChange = false;
+    public bool IsReloadOnChange()
     {
-        return _StrictLoad;
+        return _ReloadOnChange;
     }
-    public void SetStrictLoad(bool aStrictLoad)
+    public void SetReloadOnChange(bool aReloadOnChange)
     {
-        _StrictLoad = aStrictLoad;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadHourVar, aStrictLoad);
+        _ReloadOnChange = aReloadOnChange;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadHourVar, aReloadOnChange);
     }
 
     private LOAD_MODES _LoadMode = LOAD_MODES.ALL;
@@ -178,34 +178,34 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadModeVar, (int)aLoadMode);
     }
 
-    private int _MaxCount = 0;
-    public int GetMaxCount()
+    private int _HourCount = 0;
+    public int GetHourCount()
     {
-        return _MaxCount;
+        return _HourCount;
     }
-    public void SetMaxCount(int aMaxCount)
+    public void SetHourCount(int aHourCount)
     {
         // Negative counts are refused; zero is allowed.
-        if(aMaxCount < 0)
+        if(aHourCount < 0)
         {
             throw new BosMonArgumentException();
         }
-        _MaxCount = aMaxCount;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadFromVar, aMaxCount);
+        _HourCount = aHourCount;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadFromVar, aHourCount);
     }
-    private int _MinCount = 0;
-    public int GetMinCount()
+    private int _LineCount = 0;
+    public int GetLineCount()
     {
-        return _MinCount;
+        return _LineCount;
     }
-    public void SetMinCount(int aMinCount)
+    public void SetLineCount(int aLineCount)
     {
-        if(aMinCount < 0)
+        if(aLineCount < 0)
         {
             throw new BosMonArgumentException();
         }
-        _MinCount = aMinCount;
-        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadToVar, aMinCount);
+        _LineCount = aLineCount;
+        BosMonConfigurationTools.WriteIfNotNull(GetStorage(), STR_LoadToVar, aLineCount);
     }
 
     private bool _EnabledByDefault = true;
@@ -316,16 +316,16 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
     public void CopyFrom(RangeAlarmPrefs aConf)
     {
         base.CopyFrom(aConf);
-        _StrictLoad = aConf.IsStrictLoad();
-        _MaxCount = aConf.GetMaxCount();
+        _ReloadOnChange = aConf.IsReloadOnChange();
+        _HourCount = aConf.GetHourCount();
         _LoadMode = aConf.GetLoadMode();
-        _MinCount = aConf.GetMinCount();
-        _Filename = aConf.GetFileName();
-        _ReportPath = aConf.GetReportPath();
-        _SoundEnabled = aConf.IsSoundEnabled();
-        _AutoStart = aConf.IsAutoStart();
-        _AlarmEnabled = aConf.IsAlarmEnabled();
-        _Title = aConf.GetTitle();
+        _LineCount = aConf.GetLineCount();
+        _Password = aConf.GetPassword();
+        _Path = aConf.GetPath();
+        _Secure = aConf.IsSecure();
+        _AuthenticationEnabled = aConf.IsAuthenticationEnabled();
+        _ProxyEnabled = aConf.IsProxyEnabled();
+        _UserName = aConf.GetUserName();
         _Flagged = aConf.IsFlagged();
         _EnabledByDefault = aConf.IsEnabledByDefault();
         _TimeoutMs = aConf.GetTimeoutMs();
@@ -349,41 +349,41 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         IBosMonConfigurationStorage Storage = GetStorage();
         if(Storage != null)
         {
-            _SoundEnabled = Storage.ReadBoolean (STR_HttpHourSplitVar);
-            _AlarmEnabled = Storage.ReadBoolean (STR_AutoLoadVar);
-            _AutoStart = Storage.ReadBoolean (STR_HttpLineSplitVar);
+            _Secure = Storage.ReadBoolean (STR_HttpHourSplitVar);
+            _ProxyEnabled = Storage.ReadBoolean (STR_AutoLoadVar);
+            _AuthenticationEnabled = Storage.ReadBoolean (STR_HttpLineSplitVar);
             _EnabledByDefault = Storage.ReadBoolean(STR_LoadBackupVar);
-            _Title = Storage.ReadString(STR_TimestampVar);
+            _UserName = Storage.ReadString(STR_TimestampVar);
             _Flagged = Storage.ReadBoolean(STR_SkipDistribution);
             try
             {
                 // The stored name is always encrypted; an unreadable value leaves the previous
                 // file name in place and only shows an error box, so loading goes on.
-                _Filename = SettingsCipher.Decrypt (Storage.ReadString(STR_FilenameVar));
+                _Password = SettingsCipher.Decrypt (Storage.ReadString(STR_FilenameVar));
             }
             catch(Exception)
             {
                 BosMonErrorBox.Show("Fehler beim Laden des letzten Dateinamens");
             }
-            _ReportPath = Storage.ReadString(STR_HttpAutoLoadPathVar);
+            _Path = Storage.ReadString(STR_HttpAutoLoadPathVar);
 
-            _StrictLoad = Storage.ReadBoolean (STR_LoadHourVar);
+            _ReloadOnChange = Storage.ReadBoolean (STR_LoadHourVar);
 
-            _MaxCount = Storage.ReadInteger (STR_LoadFromVar);
-            _MinCount = Storage.ReadInteger (STR_LoadToVar);
-            // Negative counts from storage are clamped to 0, matching the rule that SetMaxCount
-            // and SetMinCount throw on negative values.
-            if(_MaxCount < 0)
-                { _MaxCount = 0; } 
-            if(_MinCount < 0)
-                { _MinCount = 0; }
+            _HourCount = Storage.ReadInteger (STR_LoadFromVar);
+            _LineCount = Storage.ReadInteger (STR_LoadToVar);
+            // Negative counts from storage are clamped to 0, matching the rule that SetHourCount
+            // and SetLineCount throw on negative values.
+            if(_HourCount < 0)
+                { _HourCount = 0; } 
+            if(_LineCount < 0)
+                { _LineCount = 0; }
             // The mode is written as an int (for example ALL = 0, HOURS = 1, LINES = 2) but read
             // back as a string, so parsing must accept the number text; on failure strict loading
             // is switched off and the mode falls back to ALL.
             if(!EnumEx.TryParse <LOAD_MODES>(Storage.ReadString (STR_LoadModeVar), out _LoadMode))
             {
                 BosMonLog.WriteLine(LogSeverity.WARN, "TelegramNetIO", "LoadSettings", "Lade-Modus konnte nicht gelesen werden.");
-                _StrictLoad = false;
+                _ReloadOnChange = false;
                 _LoadMode = LOAD_MODES.ALL;
             }
 
@@ -410,16 +410,16 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
         IBosMonConfigurationStorage Storage = GetStorage();
         if(Storage != null)
         {
-            Storage.Write (STR_AutoLoadVar, _AlarmEnabled);
-            Storage.Write (STR_HttpHourSplitVar, _SoundEnabled);
-            Storage.Write (STR_HttpLineSplitVar, _AutoStart);
-            Storage.Write (STR_TimestampVar, _Title);
-            Storage.Write (STR_FilenameVar, SettingsCipher.Encrypt(_Filename));
-            Storage.Write (STR_HttpAutoLoadPathVar, _ReportPath);
+            Storage.Write (STR_AutoLoadVar, _ProxyEnabled);
+            Storage.Write (STR_HttpHourSplitVar, _Secure);
+            Storage.Write (STR_HttpLineSplitVar, _AuthenticationEnabled);
+            Storage.Write (STR_TimestampVar, _UserName);
+            Storage.Write (STR_FilenameVar, SettingsCipher.Encrypt(_Password));
+            Storage.Write (STR_HttpAutoLoadPathVar, _Path);
 
-            Storage.Write (STR_LoadHourVar, _StrictLoad);
-            Storage.Write (STR_LoadFromVar, _MaxCount);
-            Storage.Write (STR_LoadToVar, _MinCount);
+            Storage.Write (STR_LoadHourVar, _ReloadOnChange);
+            Storage.Write (STR_LoadFromVar, _HourCount);
+            Storage.Write (STR_LoadToVar, _LineCount);
             Storage.Write (STR_LoadModeVar, (int)_LoadMode);
 
             Storage.Write (STR_LoadBackupVar, _EnabledByDefault);

@@ -6,7 +6,7 @@ using DemodWaveBML.TelegramGrouping;
 using TelegramFilter.Filter;
 
 /// <summary>
-/// Settings of a TCP decoder source: server address and port (host and repeat count of
+/// Settings of a TCP decoder source: server address and port (host and port of
 /// AlarmSettings), SSL, the login password (stored encrypted), keep-alive and repeat timings, the
 /// channel ids, a filter list, and the telegram grouping and range alarm configurations in
 /// sections of their own. Each setter writes its value to storage at once.

@@ -181,7 +181,7 @@ sealed class SettingsEditor : Form
 
         serverTextBox.Text = settings.GetHost();
 
-        portTextBox.Text = settings.GetRepeatCount().ToString();
+        portTextBox.Text = settings.GetPort().ToString();
 
         mqttPasswordTextBox.Text = settings.GetMqttPassword();
 
@@ -232,7 +232,7 @@ sealed class SettingsEditor : Form
 
             // Safe to convert here only because OkButtonClick validated the port when TCP is on,
             // the one case that reaches this line.
-            teleNetIOOptions.SetRepeatCount(Convert.ToInt32(portTextBox.Text));
+            teleNetIOOptions.SetPort(Convert.ToInt32(portTextBox.Text));
 
 
             teleNetIOOptions.SetUseSsl(sslCheckBox.Checked);

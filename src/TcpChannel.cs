@@ -181,7 +181,7 @@ internal abstract class TcpChannel : TelegramSourceBase
 						OnConnecting();
 						try
 						{
-							IAsyncResult asyncResult = client.BeginConnect(settings.GetHost(), settings.GetRepeatCount(), null, null);
+							IAsyncResult asyncResult = client.BeginConnect(settings.GetHost(), settings.GetPort(), null, null);
 							using (asyncResult.AsyncWaitHandle)
 							{
 								// Index 0 is stopEvent: a stop wins over a pending connect and

@@ -273,7 +273,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 						// Hours are converted to ticks: N * 3600 * 1000 ms * 10000 ticks/ms. For
 						// example, 2 hours gives 72,000,000,000 ticks. The long cast keeps this
 						// from overflowing int.
-						ret += string.Format("&since={0}", Misc.ConvertToUnixTimestampMilli(DateTime.Now.Ticks - (((long)this.config.GetMinLineCount()) * 3600 * 1000 * 10000), false));
+						ret += string.Format("&since={0}", Misc.ConvertToUnixTimestampMilli(DateTime.Now.Ticks - (((long)this.config.GetHourCount()) * 3600 * 1000 * 10000), false));
 						break;
 
 						case MonitorSettingsTemplate.LOAD_MODES.ALL:
@@ -284,7 +284,7 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 			}
 
 			// The string is built as scheme, host, ':' and then the value used as the port.
-			string connectionString = string.Format(@"{0}{1}:{2}", this.config.GetLogEnabled() ? @"https://" : @"http://", this.config.GetHost(), this.config.GetRepeatCount());
+			string connectionString = string.Format(@"{0}{1}:{2}", this.config.GetSecure() ? @"https://" : @"http://", this.config.GetHost(), this.config.GetPort());
 			switch (this.config.GetMode())
 			{
 				case ChannelBase.AlarmState.HTTP:
@@ -322,16 +322,16 @@ internal sealed class TelegramStreamChannel : TelegramSourceBase, IConnectionEve
 		//
 		// Proxy
 		//
-		ret.Proxy = !this.config.GetAlarmEnabled() ? new WebProxy() : WebRequest.GetSystemWebProxy();
+		ret.Proxy = !this.config.GetProxyEnabled() ? new WebProxy() : WebRequest.GetSystemWebProxy();
 
 		//
 		// Basic Auth
 		//
-		if (this.config.GetSoundEnabled())
+		if (this.config.GetAuthenticationEnabled())
 		{
 			// Encoding.Default is the system ANSI code page, so non-ASCII credentials depend on
 			// the machine's locale.
-			string credentials = this.config.GetSourceName() + ":" + this.config.GetStoredSecret();
+			string credentials = this.config.GetUserName() + ":" + this.config.GetStoredSecret();
 			credentials = Convert.ToBase64String(Encoding.Default.GetBytes(credentials));
 			ret.Headers["Authorization"] = "Basic "+credentials;
 		}

@@ -359,22 +359,22 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
     private WebSocket GetWsToInstance(RangeAlarmPrefs conf)
     {
         StringBuilder sb = new StringBuilder();
-        sb.Append((conf.IsSoundEnabled()) ? "wss://" : "ws://");
+        sb.Append((conf.IsSecure()) ? "wss://" : "ws://");
         sb.Append(conf.GetHost());
         sb.Append(":");
-        // The port number comes from GetRepeatCount(), directly after the host.
-        sb.Append(conf.GetRepeatCount());
+        // The port number comes from GetPort(), directly after the host.
+        sb.Append(conf.GetPort());
 
         if (conf.GetMode() == ChannelBase.AlarmState.AudioModem)
         {
             sb.Append("/api/tlg/");
-            sb.Append(conf.GetReportPath());
+            sb.Append(conf.GetPath());
             sb.Append("/full");
         }
         else if (conf.GetMode() == ChannelBase.AlarmState.ASPECT)
         {
             sb.Append("/parlgw/v1/");
-            sb.Append(conf.GetReportPath());
+            sb.Append(conf.GetPath());
             sb.Append("/plain");
         }
         else
@@ -392,7 +392,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
             sb.Append("&flag");
         }
 
-        if (conf.IsStrictLoad())
+        if (conf.IsReloadOnChange())
         {
             // The since parameter is added only in strict load. If the stored value is 0 or less
             // and no load mode matches, no since parameter is sent at all.
@@ -408,21 +408,21 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
             }
             else if (mConfig.GetLoadMode() == RangeAlarmPrefs.LOAD_MODES.LINES)
             {
-                sb.Append("&since=").Append(mConfig.GetMinCount());
+                sb.Append("&since=").Append(mConfig.GetLineCount());
             }
             else if (mConfig.GetLoadMode() == RangeAlarmPrefs.LOAD_MODES.HOURS)
             {
                 // Going back N hours: 36,000,000,000 ticks is one hour (10,000,000 ticks per
-                // second × 3600). For example, GetMaxCount() = 2 subtracts 72,000,000,000 ticks
+                // second × 3600). For example, GetHourCount() = 2 subtracts 72,000,000,000 ticks
                 // from the local current time before it is converted to Unix milliseconds.
-                sb.Append("&since=").Append(Misc.ConvertToUnixTimestampMilli(DateTime.Now.Ticks - mConfig.GetMaxCount() * 36000000000, false));
+                sb.Append("&since=").Append(Misc.ConvertToUnixTimestampMilli(DateTime.Now.Ticks - mConfig.GetHourCount() * 36000000000, false));
             }
         }
 
         WebSocket ws = new WebSocket(sb.ToString());
 
         // The proxy and its credentials come from the system settings for this exact URI.
-        if (mConfig.IsAlarmEnabled())
+        if (mConfig.IsProxyEnabled())
         {
             IWebProxy solving_proxy = WebRequest.GetSystemWebProxy();
             System.Net.NetworkCredential proxyCredentials = solving_proxy.Credentials?.GetCredential(new Uri(sb.ToString()), string.Empty);
@@ -430,12 +430,12 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
         }
 
         // When set, credentials are always sent with the connection request (preAuth true).
-        if (mConfig.IsAutoStart())
+        if (mConfig.IsAuthenticationEnabled())
         {
-            ws.SetCredentials(mConfig.GetTitle(), mConfig.GetFileName(), true);
+            ws.SetCredentials(mConfig.GetUserName(), mConfig.GetPassword(), true);
         }
 
-        if (mConfig.IsSoundEnabled())
+        if (mConfig.IsSecure())
         {
             // A server certificate is accepted only when there are no SSL policy errors.
             ws.SslConfiguration.ServerCertificateValidationCallback = delegate (object sndr, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)

@@ -34,7 +34,7 @@ public class SettingsTests
         var stream = new MonitorSettingsTemplate();
         stream.SetLabel("stream");
         stream.SetHost("127.0.0.1");
-        stream.SetRepeatCount(8081);
+        stream.SetPort(8081);
         stream.SetStoredSecret("stream-secret");
         stream.SetLoadMode(MonitorSettingsTemplate.LOAD_MODES.LINES);
         stream.SetHistoryLimit(25);
@@ -43,7 +43,7 @@ public class SettingsTests
         var tcp = new SettingsData();
         tcp.SetLabel("tcp");
         tcp.SetHost("127.0.0.1");
-        tcp.SetRepeatCount(9000);
+        tcp.SetPort(9000);
         tcp.SetUseSsl(true);
         tcp.SetMqttPassword("tcp-secret");
         tcp.GetChannelIds().AddRange(new[] { 4, 5 });
@@ -53,8 +53,8 @@ public class SettingsTests
         web.SetLabel("web");
         var ws = new RangeAlarmPrefs();
         ws.SetLabel("ws");
-        ws.SetFileName("ws-secret");
-        ws.SetMaxCount(3);
+        ws.SetPassword("ws-secret");
+        ws.SetHourCount(3);
         ws.SetMode(ChannelBase.AlarmState.FILEIO);
         ws.SetEnabled(false);
         settings.SetChannels(new ChannelBase[] { stream, tcp, web, ws });
@@ -73,14 +73,14 @@ public class SettingsTests
         Assert.Equal(new ChannelBase[] { stream, tcp, web, ws }.Select(c => c.GetUniqueId()), channels.Select(c => c.GetUniqueId()));
         var stream2 = (MonitorSettingsTemplate)channels[0];
         Assert.Equal(("127.0.0.1", 8081, "stream-secret", MonitorSettingsTemplate.LOAD_MODES.LINES, 25, ChannelBase.AlarmState.W3C_WEBSOCKET, true),
-            (stream2.GetHost(), stream2.GetRepeatCount(), stream2.GetStoredSecret(), stream2.GetLoadMode(), stream2.GetHistoryLimit(), stream2.GetMode(), stream2.GetRangeAlarmConfiguration().Enabled));
+            (stream2.GetHost(), stream2.GetPort(), stream2.GetStoredSecret(), stream2.GetLoadMode(), stream2.GetHistoryLimit(), stream2.GetMode(), stream2.GetRangeAlarmConfiguration().Enabled));
         var tcp2 = (SettingsData)channels[1];
-        Assert.Equal(("127.0.0.1", 9000, true, "tcp-secret", true), (tcp2.GetHost(), tcp2.GetRepeatCount(), tcp2.GetUseSsl(), tcp2.GetMqttPassword(), tcp2.GetTelegramGrouping().Enabled));
+        Assert.Equal(("127.0.0.1", 9000, true, "tcp-secret", true), (tcp2.GetHost(), tcp2.GetPort(), tcp2.GetUseSsl(), tcp2.GetMqttPassword(), tcp2.GetTelegramGrouping().Enabled));
         Assert.Equal(new[] { 4, 5 }, tcp2.GetChannelIds());
         Assert.Equal(new[] { "tcp-rule" }, tcp2.GetFilter());
         Assert.Equal(ChannelBase.AlarmState.WEBSERVER, Assert.IsType<ConfigTemplate>(channels[2]).GetKind());
         var ws2 = (RangeAlarmPrefs)channels[3];
-        Assert.Equal(("ws-secret", 3, ChannelBase.AlarmState.FILEIO, false), (ws2.GetFileName(), ws2.GetMaxCount(), ws2.GetMode(), ws2.IsEnabled()));
+        Assert.Equal(("ws-secret", 3, ChannelBase.AlarmState.FILEIO, false), (ws2.GetPassword(), ws2.GetHourCount(), ws2.GetMode(), ws2.IsEnabled()));
         SourceConfiguration endpoint2 = Assert.Single(settings.GetSources());
         Assert.Equal(("alarms", endpoint.GetUid()), (endpoint2.GetLabel(), endpoint2.GetUid()));
         Assert.Equal(new[] { tcp.GetUniqueId(), ws.GetUniqueId() }, endpoint2.GetChannelIds());
@@ -164,15 +164,15 @@ public class SettingsTests
         var ws = new RangeAlarmPrefs();
         var extended = new ExtendedConfiguration();
         Assert.Throws<BosMonArgumentException>(() => stream.SetUniqueId(0));
-        Assert.Throws<BosMonArgumentException>(() => stream.SetRepeatCount(0));
+        Assert.Throws<BosMonArgumentException>(() => stream.SetPort(0));
         Assert.Throws<BosMonArgumentException>(() => stream.SetMode(ChannelBase.AlarmState.FILEIO));
         Assert.Throws<BosMonArgumentException>(() => stream.SetTimeoutMs(0));
         Assert.Throws<BosMonArgumentException>(() => stream.SetIdleTimeoutMs(0));
-        Assert.Throws<BosMonArgumentException>(() => stream.SetMinLineCount(-1));
+        Assert.Throws<BosMonArgumentException>(() => stream.SetHourCount(-1));
         Assert.Throws<BosMonArgumentException>(() => stream.SetHistoryLimit(-1));
         Assert.Throws<BosMonArgumentException>(() => ws.SetMode(ChannelBase.AlarmState.HTTP));
-        Assert.Throws<BosMonArgumentException>(() => ws.SetMaxCount(-1));
-        Assert.Throws<BosMonArgumentException>(() => ws.SetMinCount(-1));
+        Assert.Throws<BosMonArgumentException>(() => ws.SetHourCount(-1));
+        Assert.Throws<BosMonArgumentException>(() => ws.SetLineCount(-1));
         Assert.Throws<BosMonArgumentException>(() => ws.SetTimeoutMs(0));
         Assert.Throws<BosMonArgumentException>(() => ws.SetRetryIntervalMs(0));
         Assert.Throws<BosMonArgumentException>(() => extended.SetBufferSize(0));
@@ -181,8 +181,8 @@ public class SettingsTests
         Assert.Throws<BosMonArgumentNullException>(() => new ConfigTemplate(null));
         Assert.Throws<BosMonArgumentNullException>(() => new SourceConfiguration((IBosMonConfigurationStorage)null));
         Assert.Equal((ChannelBase.AlarmState.HTTP, ChannelBase.AlarmState.NETWORKIO, 30000), (stream.GetMode(), ws.GetMode(), stream.GetTimeoutMs()));
-        stream.SetMinLineCount(0);
-        ws.SetMaxCount(0);
+        stream.SetHourCount(0);
+        ws.SetHourCount(0);
         extended.SetTimeout(0);
     }
 
@@ -201,10 +201,10 @@ public class SettingsTests
 
         bool errorShown = false;
         var stream = RunningPlugin.WhenShown<Form, MonitorSettingsTemplate>(box => { errorShown = true; box.Close(); }, () => new MonitorSettingsTemplate(streamSection));
-        Assert.Equal((0, 0, MonitorSettingsTemplate.LOAD_MODES.ALL, false, 30000, 90000, ""), (stream.GetMinLineCount(), stream.GetHistoryLimit(), stream.GetLoadMode(), stream.GetReloadOnChange(), stream.GetTimeoutMs(), stream.GetIdleTimeoutMs(), stream.GetStoredSecret()));
+        Assert.Equal((0, 0, MonitorSettingsTemplate.LOAD_MODES.ALL, false, 30000, 90000, ""), (stream.GetHourCount(), stream.GetHistoryLimit(), stream.GetLoadMode(), stream.GetReloadOnChange(), stream.GetTimeoutMs(), stream.GetIdleTimeoutMs(), stream.GetStoredSecret()));
         Assert.True(errorShown);
         var ws = new RangeAlarmPrefs(wsSection);
-        Assert.Equal((0, 0, RangeAlarmPrefs.LOAD_MODES.ALL, false, 30000, 90000), (ws.GetMaxCount(), ws.GetMinCount(), ws.GetLoadMode(), ws.IsStrictLoad(), ws.GetTimeoutMs(), ws.GetRetryIntervalMs()));
+        Assert.Equal((0, 0, RangeAlarmPrefs.LOAD_MODES.ALL, false, 30000, 90000), (ws.GetHourCount(), ws.GetLineCount(), ws.GetLoadMode(), ws.IsReloadOnChange(), ws.GetTimeoutMs(), ws.GetRetryIntervalMs()));
         storage = new FileConfigurationStorage(file);
         Assert.Equal((30000, 90000), (storage.GetSection("stream").ReadInteger("AutoLoad.Interval"), storage.GetSection("stream").ReadInteger("AutoConnect.Interval")));
         Assert.Equal((30000, 90000), (storage.GetSection("ws").ReadInteger(RangeAlarmPrefsKey("STR_SendBufferedKeyInterval")), storage.GetSection("ws").ReadInteger(RangeAlarmPrefsKey("STR_AliveTimeoutVar"))));

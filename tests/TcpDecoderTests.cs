@@ -118,7 +118,7 @@ public class TcpDecoderTests
                 ITelegramSource source = host.Provider.CreateSettings();
                 var settings = (SettingsData)((TelegramSocketChannel)source).GetSettings();
                 settings.SetHost("127.0.0.1");
-                settings.SetRepeatCount(((IPEndPoint)listener.LocalEndpoint).Port);
+                settings.SetPort(((IPEndPoint)listener.LocalEndpoint).Port);
                 source.SourceStart();
                 TcpClient decoder = host.Accept(listener);
                 // Each write ends with a valid line, whose telegrams are awaited before the next write

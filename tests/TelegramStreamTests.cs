@@ -121,7 +121,7 @@ public sealed class TelegramStreamTests : IDisposable
         MonitorSettingsTemplate settings = source.GetConfig();
         settings.SetLabel("remote");
         settings.SetHost("127.0.0.1");
-        settings.SetRepeatCount(remote.Port);
+        settings.SetPort(remote.Port);
         settings.SetOutputPath("/stream?via=");
         settings.SetEnabled(true);
         set(settings);
@@ -165,7 +165,7 @@ public sealed class TelegramStreamTests : IDisposable
         Assert.Equal("/stream?via=/connect:raw&num=7", remote.Accept());
         source.SourceStop();
         source.GetConfig().SetLoadMode(MonitorSettingsTemplate.LOAD_MODES.HOURS);
-        source.GetConfig().SetMinLineCount(2);
+        source.GetConfig().SetHourCount(2);
         long before = Misc.ConvertToUnixTimestampMilli(DateTime.Now.Ticks, false) - 2 * 3600000L;
         source.SourceStart();
         string target = remote.Accept();

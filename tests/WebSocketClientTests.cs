@@ -103,18 +103,18 @@ public class WebSocketClientTests
             {
                 var prefs = new RangeAlarmPrefs();
                 prefs.SetHost("127.0.0.1");
-                prefs.SetRepeatCount(server.Port);
-                prefs.SetReportPath(path);
+                prefs.SetPort(server.Port);
+                prefs.SetPath(path);
                 prefs.SetMode(mode);
-                prefs.SetStrictLoad(strictLoad);
+                prefs.SetReloadOnChange(strictLoad);
                 prefs.SetLoadMode(loadMode);
                 return prefs;
             }
             RangeAlarmPrefs lines = Channel("lines", ChannelBase.AlarmState.Messages, true, RangeAlarmPrefs.LOAD_MODES.LINES);
-            lines.SetMinCount(5);
+            lines.SetLineCount(5);
             lines.SetFlagged(true);
             RangeAlarmPrefs hours = Channel("hours", ChannelBase.AlarmState.Messages, true, RangeAlarmPrefs.LOAD_MODES.HOURS);
-            hours.SetMaxCount(2);
+            hours.SetHourCount(2);
             RangeAlarmPrefs off = Channel("off", ChannelBase.AlarmState.Messages, false, RangeAlarmPrefs.LOAD_MODES.ALL);
             off.SetEnabled(false);
             new AppConfiguration(new FileConfigurationStorage(file)).SetChannels(new ChannelBase[]
@@ -166,7 +166,7 @@ public class WebSocketClientTests
                 Field<Button>(form, "mOKButton").PerformClick();
             }, () => form.ShowDialog());
             Assert.Equal(("Fehlende Angaben", DialogResult.OK), (refusal, result));
-            Assert.Equal(("alarms", "127.0.0.1", 8080), (form.GetCurrentSettings().GetLabel(), form.GetCurrentSettings().GetHost(), form.GetCurrentSettings().GetRepeatCount()));
+            Assert.Equal(("alarms", "127.0.0.1", 8080), (form.GetCurrentSettings().GetLabel(), form.GetCurrentSettings().GetHost(), form.GetCurrentSettings().GetPort()));
         }
     }
 }
