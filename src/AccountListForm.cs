@@ -89,9 +89,9 @@ internal sealed partial class AccountListForm : Form
         {
             lst_Scopes.Items.Clear();
 
-            if (settings.GetActions() != null)
+            if (settings.GetAccounts() != null)
             {
-                foreach (AccountEntry scope in settings.GetActions())
+                foreach (AccountEntry scope in settings.GetAccounts())
                 {
                     var accSettings = scope.GetAccountSettings();
 
@@ -112,9 +112,9 @@ internal sealed partial class AccountListForm : Form
     private void SaveScopes()
     {
         if (lst_Scopes.Items.Count > 0)
-            settings.SetActions(lst_Scopes.Items.Cast<ListViewItem>().Select(a => (AccountEntry)a.Tag).ToArray());
+            settings.SetAccounts(lst_Scopes.Items.Cast<ListViewItem>().Select(a => (AccountEntry)a.Tag).ToArray());
         else
-            settings.SetActions(null);
+            settings.SetAccounts(null);
     }
 
     /// <summary>

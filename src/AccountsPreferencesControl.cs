@@ -43,7 +43,7 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
 
     public void LoadSettings()
     {
-        checkBox_endpoints.Checked = _context.GetSettings().GetIsLogging();
+        checkBox_endpoints.Checked = _context.GetSettings().GetUseEndPoints();
         LoadEndpoints();
         // Selecting the first item keeps the edit and remove buttons in step through
         // SelectedIndexChanged.
@@ -62,14 +62,14 @@ internal sealed class AccountsPreferencesControl : UserControl, IPreferencesUser
     /// </summary>
     public bool SaveSettings()
     {
-        _context.GetSettings().SetIsLogging(checkBox_endpoints.Checked);
+        _context.GetSettings().SetUseEndPoints(checkBox_endpoints.Checked);
         SaveEndpoints();
         _context.SaveSettings();
         _context.StopTelegramIO();
         _context.StartTelegramIO();
 
         // Endpoints are initialized only after the restart, and only while the switch is on.
-        if (_context.GetSettings().GetIsLogging())
+        if (_context.GetSettings().GetUseEndPoints())
         {
             _context.InitializeEndPoints();
         }

@@ -69,6 +69,6 @@ internal sealed class ActionExecutor : IActionProvider
             IAccountTag[] tags = settings.GetAccountTags() ?? new IAccountTag[0];
             return Host.GetAccessManager().Accounts.Get<IAccountSettings>().Where(a => a.Qualifiers.Any(t => tags.Contains(t))).Select(a => a.UserName);
         }
-        return (settings.GetActions() ?? new AccountEntry[0]).Select(a => a.GetAccountSettings()).Where(a => a != null).Select(a => a.UserName);
+        return (settings.GetAccounts() ?? new AccountEntry[0]).Select(a => a.GetAccountSettings()).Where(a => a != null).Select(a => a.UserName);
     }
 }

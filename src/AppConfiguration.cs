@@ -16,15 +16,15 @@ sealed class AppConfiguration : IBosMonConfigurationTemplate
         Load();
     }
 
-    private bool isLogging;
-    public bool GetIsLogging()
+    private bool useEndPoints;
+    public bool GetUseEndPoints()
     {
-        return isLogging;
+        return useEndPoints;
     }
 
-    public void SetIsLogging(bool value)
+    public void SetUseEndPoints(bool value)
     {
-        isLogging = value;
+        useEndPoints = value;
         storage.Write(StringTable.Get(-1719609008), value);
     }
 
@@ -228,7 +228,7 @@ sealed class AppConfiguration : IBosMonConfigurationTemplate
         // The template is applied first so that the counts and values read below have defaults.
         storage.ApplyTemplate(this);
         int sourceCount = storage.ReadInteger(StringTable.Get(-1719608792));
-        isLogging = storage.ReadBoolean(StringTable.Get(-1719609008));
+        useEndPoints = storage.ReadBoolean(StringTable.Get(-1719609008));
         for (i = 0; i < sourceCount; i++)
         {
             if (storage.SectionExists(StringTable.Get(-1719608871) + i.ToString()))
@@ -286,7 +286,7 @@ sealed class AppConfiguration : IBosMonConfigurationTemplate
     {
         storage.Write(StringTable.Get(-1719608792), sources.Length);
         storage.Write(StringTable.Get(-1719608829), channels.Length);
-        storage.Write(StringTable.Get(-1719609008), isLogging);
+        storage.Write(StringTable.Get(-1719609008), useEndPoints);
         storage.Write(StringTable.Get(-1719608904), priority);
         storage.Write(StringTable.Get(-1719608860), serverName);
         storage.Write(StringTable.Get(-1719608958), timeoutMs);

@@ -115,7 +115,7 @@ public partial class AppContext
                 AttachSource(source, true);
         }
         StartTelegramIO();
-        if (settings.GetIsLogging())
+        if (settings.GetUseEndPoints())
             InitializeEndPoints();
         OfferPreferencesPages();
         StartAlarmChannel();

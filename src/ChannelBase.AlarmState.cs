@@ -6,13 +6,11 @@ partial class ChannelBase
     /// </summary>
     public enum AlarmState
     {
-        aaq = 1,
         HTTP = 1,
         UDP = 1,
         TCPSERVER = 2,
         TCPSTREAM = 3,
         WEBSERVER = 4,
-        aau = 5,
         W3C_WEBSOCKET = 5,
         TCP = 5,
         NETWORKIO = 6,

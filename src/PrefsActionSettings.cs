@@ -25,7 +25,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     private ILocation messageLocation;
     private IBosMonConfigurationStorage settingsStorage;
     private ActionExecutor actionProvider;
-    private AccountEntry[] emailingSections;
+    private AccountEntry[] accounts;
     private ActivationMode activationMode;
     private bool enabled = true;
     private string details = string.Empty;
@@ -52,12 +52,12 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         InternalRead();
     }
 
-    public AccountEntry[] GetActions()
+    public AccountEntry[] GetAccounts()
     {
-        return this.emailingSections;
+        return this.accounts;
     }
 
-    public void SetActions(AccountEntry[] value)
+    public void SetAccounts(AccountEntry[] value)
     {
         var index = 0;
         if (settingsStorage != null)
@@ -67,17 +67,17 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
             try
             {
                 // Remove old settings (if any) from storage
-                if (emailingSections != null)
+                if (accounts != null)
                 {
-                    foreach (var _section in emailingSections)
+                    foreach (var _section in accounts)
                         settingsStorage.RemoveSection(_section.Storage);
                 }
                 // replace instance variable
-                emailingSections = value;
+                accounts = value;
                 // rewrite to storage (if required)
-                if (emailingSections != null)
+                if (accounts != null)
                 {
-                    foreach (var section in emailingSections)
+                    foreach (var section in accounts)
                     {
                         if (settingsStorage.SectionExists(StringTable.ie(-1719607646) + index))
                             settingsStorage.RemoveSection(StringTable.ie(-1719607646) + index);
@@ -94,7 +94,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
             }
         }
         else
-            emailingSections = value;
+            accounts = value;
     }
 
     public IAccountTag[] GetAccountTags() => tags.Values;
@@ -236,9 +236,9 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
     {
         get
         {
-            if (emailingSections == null)
+            if (accounts == null)
                 return "Solomon Message";
-            string count = emailingSections.Length.ToString(System.Globalization.NumberFormatInfo.CurrentInfo);
+            string count = accounts.Length.ToString(System.Globalization.NumberFormatInfo.CurrentInfo);
             return $"Solomon Message ({count})";
         }
     }
@@ -263,7 +263,7 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
                 BosMonLog.WriteLine(LogSeverity.Error, StringTable.ie(-1719607459), StringTable.ie(-1719607791), StringTable.ie(-1719607390) + ex.Message);
             }
         }
-        this.emailingSections = converted.ToArray();
+        this.accounts = converted.ToArray();
 
         // Read message location
         string locationText = settingsStorage.ReadString(StringTable.ie(-1719607585));
@@ -291,9 +291,9 @@ internal sealed partial class PrefsActionSettings : TelegramsEvents.Prefs.Action
         settingsStorage.Write(StringTable.ie(-1719607421), 8);
         settingsStorage.Write(StringTable.ie(-1719607560), enabled);
         // Write storages & attached sections
-        if (emailingSections != null)
+        if (accounts != null)
         {
-            foreach (AccountEntry attached in emailingSections)
+            foreach (AccountEntry attached in accounts)
             {
                 // Remove section
                 if (settingsStorage.SectionExists(StringTable.ie(-1719607646) + index))

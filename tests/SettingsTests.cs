@@ -63,7 +63,7 @@ public class SettingsTests
         endpoint.SetChannelIds(new[] { tcp.GetUniqueId(), ws.GetUniqueId() });
         endpoint.GetFilters().Add("endpoint-rule");
         settings.SetSources(new[] { endpoint });
-        settings.SetIsLogging(true);
+        settings.SetUseEndPoints(true);
         plugin.Dispose();
         Assert.DoesNotContain("secret", File.ReadAllText(file));
 
@@ -85,7 +85,7 @@ public class SettingsTests
         Assert.Equal(("alarms", endpoint.GetUid()), (endpoint2.GetLabel(), endpoint2.GetUid()));
         Assert.Equal(new[] { tcp.GetUniqueId(), ws.GetUniqueId() }, endpoint2.GetChannelIds());
         Assert.Equal(new[] { "endpoint-rule" }, endpoint2.GetFilters());
-        Assert.True(settings.GetIsLogging());
+        Assert.True(settings.GetUseEndPoints());
         plugin.Dispose();
         File.Delete(file);
     }
