@@ -330,9 +330,9 @@ internal sealed partial class AccountListForm : Form
                 settings.SetAutoSave(hiddenModeEnabled);
                 settings.SetSubject(txtbox_Name.Text);
                 settings.SetDescription(txtbox_Descr.Text);
-                settings.SetMessageTemplate(num_box1.Text);
-                settings.SetDetails(num_box2.Text);
-                settings.SetMessageText(num_box3.Text);
+                settings.SetMessageTemplate(txtbox_Template.Text);
+                settings.SetDetails(txtbox_Details.Text);
+                settings.SetMessageText(txtbox_Text.Text);
                 settings.Enabled = chkbox_Enabled.Checked;
 
                 SaveQualifiersToAddress();
@@ -396,9 +396,9 @@ internal sealed partial class AccountListForm : Form
         chkbox_Enabled.Checked = settings.Enabled;
         txtbox_Name.Text = settings.GetSubject();
         txtbox_Descr.Text = settings.Description;
-        num_box1.Text = settings.GetMessageTemplate();
-        num_box2.Text = settings.GetDetails();
-        num_box3.Text = settings.GetMessageText();
+        txtbox_Template.Text = settings.GetMessageTemplate();
+        txtbox_Details.Text = settings.GetDetails();
+        txtbox_Text.Text = settings.GetMessageText();
 
         // The location is written back with format "o", so the text can be parsed by
         // Location.FromString on save.
@@ -476,14 +476,14 @@ internal sealed partial class AccountListForm : Form
     private ToolTip toolTip;
     private Button btn_Expand;
     private Timer timer;
-    private TextBox num_box2;
+    private TextBox txtbox_Details;
     private TextBox txtbox_Name;
-    private TextBox num_box3;
+    private TextBox txtbox_Text;
     private Label lbl_Name;
     private Label lbl_Details;
     private Label lbl_Text;
     private Label lbl_Template;
-    private TextBox num_box1;
+    private TextBox txtbox_Template;
     private Label lbl_Descr;
     private TextBox txtbox_Descr;
     private TextBox txtbox_Slej;
@@ -529,14 +529,14 @@ internal sealed partial class AccountListForm : Form
         toolTip = new ToolTip(components);
         btn_Expand = new Button();
         timer = new Timer(components);
-        num_box2 = new TextBox();
+        txtbox_Details = new TextBox();
         txtbox_Name = new TextBox();
-        num_box3 = new TextBox();
+        txtbox_Text = new TextBox();
         lbl_Name = new Label();
         lbl_Details = new Label();
         lbl_Text = new Label();
         lbl_Template = new Label();
-        num_box1 = new TextBox();
+        txtbox_Template = new TextBox();
         lbl_Descr = new Label();
         txtbox_Descr = new TextBox();
         txtbox_Slej = new TextBox();
@@ -764,13 +764,13 @@ internal sealed partial class AccountListForm : Form
         btn_Expand.Visible = false;
         btn_Expand.Click += btn_Expand_Click;
         // 
-        // num_box2
+        // txtbox_Details
         // 
-        num_box2.Location = new Point(498, 82);
-        num_box2.Name = StringTable.ie(-1719605891);
-        num_box2.Size = new Size(100, 20);
-        num_box2.TabIndex = 16;
-        num_box2.TextChanged += txtArea_TextChanged;
+        txtbox_Details.Location = new Point(498, 82);
+        txtbox_Details.Name = StringTable.ie(-1719605891);
+        txtbox_Details.Size = new Size(100, 20);
+        txtbox_Details.TabIndex = 16;
+        txtbox_Details.TextChanged += txtArea_TextChanged;
         // 
         // txtbox_Name
         // 
@@ -780,13 +780,13 @@ internal sealed partial class AccountListForm : Form
         txtbox_Name.TabIndex = 17;
         txtbox_Name.TextChanged += txtArea_TextChanged;
         // 
-        // num_box3
+        // txtbox_Text
         // 
-        num_box3.Location = new Point(498, 130);
-        num_box3.Name = StringTable.ie(-1719605924);
-        num_box3.Size = new Size(100, 20);
-        num_box3.TabIndex = 18;
-        num_box3.TextChanged += txtArea_TextChanged;
+        txtbox_Text.Location = new Point(498, 130);
+        txtbox_Text.Name = StringTable.ie(-1719605924);
+        txtbox_Text.Size = new Size(100, 20);
+        txtbox_Text.TabIndex = 18;
+        txtbox_Text.TextChanged += txtArea_TextChanged;
         // 
         // lbl_Name
         // 
@@ -824,13 +824,13 @@ internal sealed partial class AccountListForm : Form
         lbl_Template.TabIndex = 23;
         lbl_Template.Text = StringTable.ie(-1719605864);
         // 
-        // num_box1
+        // txtbox_Template
         // 
-        num_box1.Location = new Point(498, 169);
-        num_box1.Name = StringTable.ie(-1719605783);
-        num_box1.Size = new Size(100, 20);
-        num_box1.TabIndex = 22;
-        num_box1.TextChanged += txtArea_TextChanged;
+        txtbox_Template.Location = new Point(498, 169);
+        txtbox_Template.Name = StringTable.ie(-1719605783);
+        txtbox_Template.Size = new Size(100, 20);
+        txtbox_Template.TabIndex = 22;
+        txtbox_Template.TextChanged += txtArea_TextChanged;
         // 
         // lbl_Descr
         // 
@@ -948,13 +948,13 @@ internal sealed partial class AccountListForm : Form
         Controls.Add(lbl_Descr);
         Controls.Add(txtbox_Descr);
         Controls.Add(lbl_Template);
-        Controls.Add(num_box1);
+        Controls.Add(txtbox_Template);
         Controls.Add(lbl_Text);
         Controls.Add(lbl_Details);
         Controls.Add(lbl_Name);
-        Controls.Add(num_box3);
+        Controls.Add(txtbox_Text);
         Controls.Add(txtbox_Name);
-        Controls.Add(num_box2);
+        Controls.Add(txtbox_Details);
         Controls.Add(btn_Expand);
         Controls.Add(pnl_Settings);
         Controls.Add(btn_Cancel);
