@@ -378,7 +378,7 @@ internal sealed class RangeAlarmPrefs : AlarmSettings, IBosMonConfigurationTempl
             if(_LineCount < 0)
                 { _LineCount = 0; }
             // The mode is written as an int (for example ALL = 0, HOURS = 1, LINES = 2) but read
-            // back as a string, so parsing must accept the number text; on failure strict loading
+            // back as a string, so parsing must accept the number text; on failure reloading
             // is switched off and the mode falls back to ALL.
             if(!EnumEx.TryParse <LOAD_MODES>(Storage.ReadString (STR_LoadModeVar), out _LoadMode))
             {

@@ -394,7 +394,7 @@ internal sealed class WebSocketInChannel : TelegramSourceBase, IConnectionEvents
 
         if (conf.IsReloadOnChange())
         {
-            // The since parameter is added only in strict load. If the stored value is 0 or less
+            // The since parameter is added only with reload on. If the stored value is 0 or less
             // and no load mode matches, no since parameter is sent at all.
             if ((mConfig.GetLastSeen() > 0))
             {
